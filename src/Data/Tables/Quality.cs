@@ -1,0 +1,31 @@
+using AlsaTix.Deliveries;
+using AlsaTix.Data.Attributes;
+using AlsaTix.Data.Class;
+using AlsaTix.Data.Templates;
+using AlsaTix.EntityFramework;
+
+namespace AlsaTix.Data.Tables
+{
+    /// <summary>
+    /// A quality reference list, loaded from an InfraTable row or a Deliveries record.
+    /// </summary>
+    public class Quality : Auxiliary
+    {
+
+        public Quality()
+        {
+        }
+
+        public Quality(InfraTable a)
+            : base(a)
+        {
+        }
+
+        public Quality(Deliveries.Quality r)
+            : base(r)
+        {
+        }
+
+    }
+
+}

@@ -1,0 +1,31 @@
+using AlsaTix.Deliveries;
+using AlsaTix.Data.Attributes;
+using AlsaTix.Data.Class;
+using AlsaTix.Data.Templates;
+using AlsaTix.EntityFramework;
+
+namespace AlsaTix.Data.Tables
+{
+    /// <summary>
+    /// A route reference list, loaded from an InfraTable row or a Deliveries record.
+    /// </summary>
+    public class Route : Auxiliary
+    {
+
+        public Route()
+        {
+        }
+
+        public Route(InfraTable a)
+            : base(a)
+        {
+        }
+
+        public Route(Deliveries.Route r)
+            : base(r)
+        {
+        }
+
+    }
+
+}

@@ -1,0 +1,31 @@
+using AlsaTix.Deliveries;
+using AlsaTix.Data.Attributes;
+using AlsaTix.Data.Class;
+using AlsaTix.Data.Templates;
+using AlsaTix.EntityFramework;
+
+namespace AlsaTix.Data.Tables
+{
+    /// <summary>
+    /// A document serie, loaded from an InfraTable row or from a Deliveries.DocumentSerie record.
+    /// </summary>
+    internal class Serie : Auxiliary
+    {
+
+        public Serie()
+        {
+        }
+
+        public Serie(InfraTable a)
+            : base(a)
+        {
+        }
+
+        public Serie(Deliveries.DocumentSerie r)
+            : base(r)
+        {
+        }
+        
+    }
+
+}
