@@ -1,0 +1,7 @@
+// Android stand-in: Android.Content.
+namespace Android.Content
+{
+    public abstract class Context
+    {
+    }
+}
