@@ -79,15 +79,14 @@ namespace Android.Content
 
     public sealed class ComponentName : Java.Lang.Object
     {
-        public ComponentName(string pkg, string cls)
+        readonly string name;
+
+        internal ComponentName(string pkg, string cls)
         {
-            PackageName = pkg;
-            ClassName = cls;
+            name = pkg + "/" + cls;
         }
 
-        public string PackageName { get; }
-
-        public string ClassName { get; }
+        public override string ToString() => name;
     }
 
     public class ContentResolver : Java.Lang.Object

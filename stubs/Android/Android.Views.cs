@@ -312,13 +312,7 @@ namespace Android.Views
     {
         int ItemId { get; }
 
-        Java.Lang.ICharSequence TitleFormatted { get; }
-
         bool IsChecked { get; }
-
-        bool IsEnabled { get; }
-
-        bool IsVisible { get; }
 
         ISubMenu SubMenu { get; }
 

@@ -33,7 +33,7 @@ namespace AndroidX.AppCompat.App
             set => toolbar.Title = value;
         }
 
-        public void SetTitle(int resId) => Title = resId == 0 ? "" : toolbar.Context.GetString(resId);
+        public void SetTitle(int resId) => Title = toolbar.Context.GetString(resId);
 
         public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) => toolbar.HomeAsUp = showHomeAsUp;
 

@@ -54,17 +54,11 @@ namespace AndroidX.Preference
 
     public class Preference : Java.Lang.Object
     {
-        string summary;
-
         public string Key { get; set; }
 
         public string Title { get; set; }
 
-        public string Summary
-        {
-            get => summary;
-            set => summary = value;
-        }
+        public string Summary { get; set; }
 
         public void SetSummary(int summaryResId) => Summary = StandIn.Res.String(summaryResId);
 

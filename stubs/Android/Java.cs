@@ -24,8 +24,6 @@ namespace Java.Lang
         public static implicit operator Object(string value) => value == null ? null : new String(value);
 
         public static explicit operator int(Object value) => ((Integer)value).Value;
-
-        public static explicit operator string(Object value) => value?.ToString();
     }
 
     public interface ICharSequence : IJavaObject, Java.Interop.IJavaPeerable
@@ -136,8 +134,6 @@ namespace Java.IO
         public string Path { get; }
 
         public string Name => System.IO.Path.GetFileName(Path);
-
-        public string AbsolutePath => Path;
 
         public bool Exists() => System.IO.File.Exists(Path) || System.IO.Directory.Exists(Path);
 

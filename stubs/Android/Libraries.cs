@@ -1,5 +1,6 @@
 // Android stand-in: the small binding libraries the app imports (XamarinTextDrawable, Clans.Fab, Refractored.Controls, Babel.Licensing).
 using System;
+using System.Linq;
 using Android.Content;
 using Android.Graphics.Drawables;
 using Android.Util;
@@ -66,16 +67,13 @@ namespace XamarinTextDrawable.TextDrawable
 
 namespace XamarinTextDrawable.Util
 {
+    // Picks from a palette of soft colours spread evenly round the colour wheel.
     public class ColorGenerator
     {
-        static readonly int[] Material = { unchecked((int)0xffe57373), unchecked((int)0xfff06292), unchecked((int)0xffba68c8), unchecked((int)0xff9575cd),
-            unchecked((int)0xff7986cb), unchecked((int)0xff64b5f6), unchecked((int)0xff4fc3f7), unchecked((int)0xff4dd0e1), unchecked((int)0xff4db6ac),
-            unchecked((int)0xff81c784), unchecked((int)0xffaed581), unchecked((int)0xffff8a65), unchecked((int)0xffd4e157), unchecked((int)0xffffd54f),
-            unchecked((int)0xffffb74d), unchecked((int)0xffa1887f), unchecked((int)0xff90a4ae) };
         static readonly Random Random = new Random();
-        int[] colors = Material;
+        int[] colors;
 
-        public ColorGenerator GetMaterialColor() => new ColorGenerator { colors = Material };
+        public ColorGenerator GetMaterialColor() => new ColorGenerator { colors = Palette(16) };
 
         public int GetRandomColor()
         {
@@ -83,6 +81,19 @@ namespace XamarinTextDrawable.Util
             {
                 return colors[Random.Next(colors.Length)];
             }
+        }
+
+        static int[] Palette(int n)
+        {
+            var result = new int[n];
+            for (var i = 0; i < n; i++)
+            {
+                var h = 6.0 * i / n;
+                var x = 1 - Math.Abs(h % 2 - 1);
+                double[] rgb = h < 1 ? new[] { 1, x, 0 } : h < 2 ? new[] { x, 1, 0 } : h < 3 ? new[] { 0, 1, x } : h < 4 ? new[] { 0, x, 1 } : h < 5 ? new[] { x, 0, 1 } : new[] { 1, 0, x };
+                result[i] = unchecked((int)0xFF000000) | rgb.Aggregate(0, (c, v) => c << 8 | (int)(96 + 128 * v));
+            }
+            return result;
         }
     }
 }

@@ -537,13 +537,9 @@ namespace StandIn
 
         public int ItemId { get; }
 
-        public Java.Lang.ICharSequence TitleFormatted => new Java.Lang.String(Title);
-
         public bool IsChecked { get; private set; }
 
-        public bool IsEnabled { get; private set; } = true;
-
-        public bool IsVisible => Visible;
+        internal bool IsEnabled { get; private set; } = true;
 
         public Android.Views.ISubMenu SubMenu => Sub;
 
@@ -575,7 +571,7 @@ namespace StandIn
 
         public void SetShowAsAction(Android.Views.ShowAsAction actionEnum) => ShowAs = actionEnum;
 
-        public override string ToString() => Title + (IsChecked ? " [x]" : "") + (IsEnabled ? "" : " (disabled)") + (Sub != null ? " {" + Sub + "}" : "");
+        public override string ToString() => Title + (IsChecked ? " [x]" : "") + (IsEnabled ? "" : " (disabled)") + (Visible ? "" : " (hidden)") + (Sub != null ? " {" + Sub + "}" : "");
     }
 
     // The content of an alert dialog (title, message, choice list, buttons), made into views when it shows.

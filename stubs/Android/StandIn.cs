@@ -302,11 +302,12 @@ namespace StandIn
                     stack.Add(activity);
                 }
                 activity.PerformCreate();
-                if (!activity.Finishing)
+                if (activity.Finishing)
                 {
-                    activity.PerformStart();
-                    activity.PerformResume();
+                    return;
                 }
+                activity.PerformStart();
+                activity.PerformResume();
                 top?.PerformStop();
             });
         }
