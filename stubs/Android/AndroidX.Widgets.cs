@@ -1,5 +1,4 @@
-// Android stand-in: AndroidX.Core (compat helpers), AndroidX.CardView, AndroidX.CoordinatorLayout, AndroidX.DrawerLayout,
-// AndroidX.SwipeRefreshLayout and AndroidX.ViewPager widgets.
+// Android stand-in: AndroidX.Core (compat helpers) and the AndroidX CardView, CoordinatorLayout, DrawerLayout, SwipeRefreshLayout and ViewPager widgets.
 using System;
 using System.Collections.Generic;
 using System.Linq;
