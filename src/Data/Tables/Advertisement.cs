@@ -25,7 +25,7 @@ namespace AlsaTix.Data.Tables
             Header1 = r.Header1;
             Header2 = r.Header2;
             PrintHeaders = r.PrintHeaders;
-            Icon = r.Icon;
+            Icon = r.ICON;
             Icon_wcd = r.Icon_wcd;
         }
 

@@ -53,8 +53,7 @@ namespace AlsaTix.Data.Tables
         }
 
         /// <summary>
-        /// Copies an appointment downloaded from the server with the status given; the service,
-        /// keeping and month the driver picks on the device start from the settings.
+        /// Copies an appointment downloaded from the server with the status given.
         /// </summary>
         public Appointment(Deliveries.Appointment r, AppStatus status)
         {
@@ -84,10 +83,13 @@ namespace AlsaTix.Data.Tables
             Tasks = r.Tasks;
             Created = r.Created;
             Updated = r.Updated;
+            MainService = r.MainService;
+            Keeping = r.Keeping;
+            Advance = r.Advance;
+            Discount = r.Discount;
+            Month = r.Month;
+            Counter = r.Counter;
             Status = (int)status;
-            MainService = Settings.DefaultService;
-            Keeping = Settings.KeepAllways;
-            Month = Settings.DefaultMonth;
         }
 
     }

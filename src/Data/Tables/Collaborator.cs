@@ -21,7 +21,7 @@ namespace AlsaTix.Data.Tables
             : base(r)
         {
             COLOR = r.COLOR;
-            Icon = r.Icon;
+            Icon = r.ICON;
             Icon_wcd = r.Icon_wcd;
         }
 

@@ -37,7 +37,7 @@ namespace AlsaTix.Data.Tables
             proffession = r.proffession;
             page_prices = r.page_prices;
             page_terms = r.page_terms;
-            Icon = r.Icon;
+            Icon = r.ICON;
             Icon_wcd = r.Icon_wcd;
         }
 
