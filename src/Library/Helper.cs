@@ -63,7 +63,7 @@ namespace AlsaTix.Library
 
         public static bool IsConnected
         {
-            get { return Connectivity.NetworkAccess == NetworkAccess.Internet; }
+            get { return Connectivity.NetworkAccess == Xamarin.Essentials.NetworkAccess.Internet; }
         }
         #endregion
 

@@ -9,6 +9,7 @@ namespace Android.Bluetooth
 {
     public sealed class BluetoothAdapter : Java.Lang.Object
     {
+        public static BluetoothAdapter DefaultAdapter { get; } = new BluetoothAdapter();
         public ICollection<BluetoothDevice> BondedDevices { get; } = new List<BluetoothDevice>();
     }
 

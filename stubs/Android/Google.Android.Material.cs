@@ -146,6 +146,7 @@ namespace Google.Android.Material.Snackbar
 {
     public abstract class BaseTransientBottomBar : Java.Lang.Object
     {
+        public const int LengthShort = -1;
         public const int LengthIndefinite = -2;
         public const int LengthLong = 0;
 

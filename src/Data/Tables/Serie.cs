@@ -1,8 +1,6 @@
 using AlsaTix.Deliveries;
 using AlsaTix.Data.Attributes;
-using AlsaTix.Data.Class;
 using AlsaTix.Data.Templates;
-using AlsaTix.EntityFramework;
 
 namespace AlsaTix.Data.Tables
 {

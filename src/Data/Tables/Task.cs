@@ -1,6 +1,5 @@
 using SQLite;
 using AlsaTix.Data.Templates;
-using AlsaTix.EntityFramework;
 
 namespace AlsaTix.Data.Tables
 {

@@ -1,9 +1,7 @@
 using System;
 using AlsaTix.Deliveries;
 using AlsaTix.Data.Attributes;
-using AlsaTix.Data.Class;
 using AlsaTix.Data.Templates;
-using AlsaTix.EntityFramework;
 
 namespace AlsaTix.Data.Tables
 {

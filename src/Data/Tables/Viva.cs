@@ -1,7 +1,6 @@
 using System;
 using AlsaTix.Data.Attributes;
 using AlsaTix.Data.Templates;
-using AlsaTix.EntityFramework;
 
 namespace AlsaTix.Data.Tables
 {

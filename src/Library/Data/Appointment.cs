@@ -112,7 +112,7 @@ namespace AlsaTix.Library.Data
                 try
                 {
                     this._RemoteObject = (AlsaTix.Deliveries.Appointment)
-                        Deliveries.GetObject("Appointment", OID.ToString(), Helper.DID);
+                        Library.Helper.Deliveries.GetObject("Appointment", OID.ToString(), Library.Helper.DID);
                 }
                 catch (Exception)
                 {

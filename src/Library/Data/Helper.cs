@@ -106,11 +106,11 @@ namespace AlsaTix.Library.Data
                 _ = db.CreateTable<Shelf>();
                 _ = db.CreateTable<Size>();
                 _ = db.CreateTable<TaxOffice>();
-                _ = db.CreateTable<Truck>();
+                _ = db.CreateTable<AlsaTix.Data.Tables.Truck>();
                 _ = db.CreateTable<Route>();
-                _ = db.CreateTable<Appointment>();
-                _ = db.CreateTable<Address>();
-                _ = db.CreateTable<Customer>();
+                _ = db.CreateTable<AlsaTix.Data.Tables.Appointment>();
+                _ = db.CreateTable<AlsaTix.Data.Tables.Address>();
+                _ = db.CreateTable<AlsaTix.Data.Tables.Customer>();
                 _ = db.CreateTable<Incoming>();
                 _ = db.CreateTable<Roll>();
                 _ = db.CreateTable<Backup>();
@@ -237,9 +237,9 @@ namespace AlsaTix.Library.Data
                 };
                 db.Insert(r);
             }
-            if (object.Equals(db.Find<Truck>(Guid.Empty), null))
+            if (object.Equals(db.Find<AlsaTix.Data.Tables.Truck>(Guid.Empty), null))
             {
-                Truck r = new Truck()
+                AlsaTix.Data.Tables.Truck r = new AlsaTix.Data.Tables.Truck()
                 {
                     OID = Guid.Empty,
                     DESCRIPTION = "--",
@@ -391,11 +391,11 @@ namespace AlsaTix.Library.Data
                 };
                 db.Insert(p);
             }
-            if (object.Equals(db.Find<Address>(Guid.Empty), null))
+            if (object.Equals(db.Find<AlsaTix.Data.Tables.Address>(Guid.Empty), null))
             {
                 // This row has no Created or Updated value, so it keeps the DateTime default and
                 // does not raise the maximum that InfraChange reads from Address.
-                Address a = new Address() { OID = Guid.Empty, Customer = Guid.Empty, DESCRIPTION = "ΕΔΡΑ ΠΕΛΑΤΗ", Name = "", Region = Guid.Empty, AreaCode = "00000", Lat = "0", Lon = "0", Floor = Guid.Empty };
+                AlsaTix.Data.Tables.Address a = new AlsaTix.Data.Tables.Address() { OID = Guid.Empty, Customer = Guid.Empty, DESCRIPTION = "ΕΔΡΑ ΠΕΛΑΤΗ", Name = "", Region = Guid.Empty, AreaCode = "00000", Lat = "0", Lon = "0", Floor = Guid.Empty };
                 db.Insert(a);
             }
             if (object.Equals(db.Find<Serie>(Guid.Empty), null))
@@ -475,7 +475,7 @@ namespace AlsaTix.Library.Data
                 db.Table<Profession>().Delete(x => x.OID != Guid.Empty);
                 db.Table<Roll>().Delete(x => x.OID != Guid.Empty);
                 db.Table<Route>().Delete(x => x.OID != Guid.Empty);
-                db.Table<Truck>().Delete(x => x.OID != Guid.Empty);
+                db.Table<AlsaTix.Data.Tables.Truck>().Delete(x => x.OID != Guid.Empty);
                 db.Table<Shelf>().Delete(x => x.OID != Guid.Empty);
                 db.Table<Region>().Delete(x => x.OID != Guid.Empty);
                 db.Table<TaxOffice>().Delete(x => x.OID != Guid.Empty);
@@ -523,9 +523,9 @@ namespace AlsaTix.Library.Data
             try
             {
                 db.Table<Incoming>().Delete(x => x.OID != Guid.Empty);
-                db.Table<Appointment>().Delete(x => x.OID != Guid.Empty);
-                db.Table<Address>().Delete(x => x.OID != Guid.Empty);
-                db.Table<Customer>().Delete(x => x.OID != Guid.Empty);
+                db.Table<AlsaTix.Data.Tables.Appointment>().Delete(x => x.OID != Guid.Empty);
+                db.Table<AlsaTix.Data.Tables.Address>().Delete(x => x.OID != Guid.Empty);
+                db.Table<AlsaTix.Data.Tables.Customer>().Delete(x => x.OID != Guid.Empty);
                 return true;
             }
             catch (Exception)
@@ -544,15 +544,15 @@ namespace AlsaTix.Library.Data
 
                 switch (c)
                 {
-                    case dbCleaning.Dayly: db.Table<Appointment>().Delete(x => x.DoDate < DateTime.Today); break;
+                    case dbCleaning.Dayly: db.Table<AlsaTix.Data.Tables.Appointment>().Delete(x => x.DoDate < DateTime.Today); break;
                     // Purges only on Mondays. On any other day the call still goes on to the
                     // orphan cleanup and the roll download.
-                    case dbCleaning.Weekly: if (DateTime.Today.DayOfWeek == DayOfWeek.Monday) db.Table<Appointment>().Delete(x => x.DoDate < DateTime.Today); break;
+                    case dbCleaning.Weekly: if (DateTime.Today.DayOfWeek == DayOfWeek.Monday) db.Table<AlsaTix.Data.Tables.Appointment>().Delete(x => x.DoDate < DateTime.Today); break;
                     // Compares month numbers only, without the year. In March this removes
                     // appointments dated January or February of any year and keeps every March
                     // through December date.
-                    case dbCleaning.Monthly: db.Table<Appointment>().Delete(x => x.DoDate.Month < DateTime.Today.Month); break;
-                    case dbCleaning.Yearly: db.Table<Appointment>().Delete(x => x.DoDate.Year < DateTime.Today.Year); break;
+                    case dbCleaning.Monthly: db.Table<AlsaTix.Data.Tables.Appointment>().Delete(x => x.DoDate.Month < DateTime.Today.Month); break;
+                    case dbCleaning.Yearly: db.Table<AlsaTix.Data.Tables.Appointment>().Delete(x => x.DoDate.Year < DateTime.Today.Year); break;
                     default: return false;
                 }
 
@@ -614,7 +614,7 @@ namespace AlsaTix.Library.Data
                 // table still holding at least its seed row.
                 var cCompanyCreated = (from x in db.Table<Company>() select x.Created).Union(from x in db.Table<Company>() select x.Updated).Max();
                 var cBranchCreated = (from x in db.Table<Branch>() select x.Created).Union(from x in db.Table<Branch>() select x.Updated).Max();
-                var cAddressCreated = (from x in db.Table<Address>() select x.Created).Union(from x in db.Table<Address>() select x.Updated).Max();
+                var cAddressCreated = (from x in db.Table<AlsaTix.Data.Tables.Address>() select x.Created).Union(from x in db.Table<AlsaTix.Data.Tables.Address>() select x.Updated).Max();
                 var cAdvertCreated = (from x in db.Table<Advertisement>() select x.Created).Union(from x in db.Table<Advertisement>() select x.Updated).Max();
                 var cCarpetRemarkCreated = (from x in db.Table<CarpetRemark>() select x.Created).Union(from x in db.Table<CarpetRemark>() select x.Updated).Max();
                 var cCategoryCreated = (from x in db.Table<Categorie>() select x.Created).Union(from x in db.Table<Categorie>() select x.Updated).Max();
@@ -628,7 +628,7 @@ namespace AlsaTix.Library.Data
                 var cRegionCreated = (from x in db.Table<Region>() select x.Created).Union(from x in db.Table<Region>() select x.Updated).Max();
                 var cSizeCreated = (from x in db.Table<Size>() select x.Created).Union(from x in db.Table<Size>() select x.Updated).Max();
                 var cTaxCreated = (from x in db.Table<TaxOffice>() select x.Created).Union(from x in db.Table<TaxOffice>() select x.Updated).Max();
-                var cTruckCreated = (from x in db.Table<Truck>() select x.Created).Union(from x in db.Table<Truck>() select x.Updated).Max();
+                var cTruckCreated = (from x in db.Table<AlsaTix.Data.Tables.Truck>() select x.Created).Union(from x in db.Table<AlsaTix.Data.Tables.Truck>() select x.Updated).Max();
                 var cWarehouseCreated = (from x in db.Table<Warehouse>() select x.Created).Union(from x in db.Table<Warehouse>() select x.Updated).Max();
                 var cPriceCreated = (from x in db.Table<Price>() select x.Created).Union(from x in db.Table<Price>() select x.Updated).Max();
                 list.Add(cCompanyCreated);
@@ -677,7 +677,7 @@ namespace AlsaTix.Library.Data
         /// </summary>
         public bool isDirty()
         {
-            return db.Table<Appointment>().Where(a => a.DoDate < DateTime.Today).ToList().Count > 0;
+            return db.Table<AlsaTix.Data.Tables.Appointment>().Where(a => a.DoDate < DateTime.Today).ToList().Count > 0;
         }
 
         /// <summary>
@@ -693,10 +693,10 @@ namespace AlsaTix.Library.Data
 
                 switch (c)
                 {
-                    case dbCleaning.Dayly: return db.Table<Appointment>().Where(x => x.DoDate < DateTime.Today).Count() > 0;
-                    case dbCleaning.Weekly: if (DateTime.Today.DayOfWeek == DayOfWeek.Monday) return db.Table<Appointment>().Where(x => x.DoDate < DateTime.Today).Count() > 0; return false;
-                    case dbCleaning.Monthly: return db.Table<Appointment>().Where(x => x.DoDate.Month < DateTime.Today.Month).Count() > 0;
-                    case dbCleaning.Yearly: return db.Table<Appointment>().Where(x => x.DoDate.Year < DateTime.Today.Year).Count() > 0;
+                    case dbCleaning.Dayly: return db.Table<AlsaTix.Data.Tables.Appointment>().Where(x => x.DoDate < DateTime.Today).Count() > 0;
+                    case dbCleaning.Weekly: if (DateTime.Today.DayOfWeek == DayOfWeek.Monday) return db.Table<AlsaTix.Data.Tables.Appointment>().Where(x => x.DoDate < DateTime.Today).Count() > 0; return false;
+                    case dbCleaning.Monthly: return db.Table<AlsaTix.Data.Tables.Appointment>().Where(x => x.DoDate.Month < DateTime.Today.Month).Count() > 0;
+                    case dbCleaning.Yearly: return db.Table<AlsaTix.Data.Tables.Appointment>().Where(x => x.DoDate.Year < DateTime.Today.Year).Count() > 0;
                     default: return false;
                 }
             }

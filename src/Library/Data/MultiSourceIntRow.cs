@@ -204,7 +204,7 @@ namespace AlsaTix.Library.Data
                 case Source.Web:
                     try
                     {
-                        var userRecord = Helper.Deliveries.GetObject("Address", OID.ToString(), AlsaTix.Library.Helper.DID);
+                        var userRecord = Library.Helper.Deliveries.GetObject("Address", OID.ToString(), AlsaTix.Library.Helper.DID);
                         if (userRecord != null)
                         {
                             CreatedFromField = Source.Web;
@@ -327,7 +327,7 @@ namespace AlsaTix.Library.Data
             {
                 if (_LocalObject == null)
                 {
-                    _LocalObject = Helper.dbHelper.db.Find<global::AlsaTix.Data.Tables.Address>(this.OID);
+                    _LocalObject = Library.Helper.dbHelper.db.Find<global::AlsaTix.Data.Tables.Address>(this.OID);
                     return _LocalObject;
                 }
                 else
@@ -348,7 +348,7 @@ namespace AlsaTix.Library.Data
                 {
                     try
                     {
-                        _RemoteObject = (global::AlsaTix.Deliveries.Address)Deliveries.GetObject("Address", this.OID.ToString(), AlsaTix.Library.Helper.DID);
+                        _RemoteObject = (global::AlsaTix.Deliveries.Address)Library.Helper.Deliveries.GetObject("Address", this.OID.ToString(), AlsaTix.Library.Helper.DID);
                     }
                     catch (Exception)
                     {
@@ -419,7 +419,7 @@ namespace AlsaTix.Library.Data
                 case Source.LocalDB:
                     try
                     {
-                        var truckRecord = Helper.dbHelper.db.Table<global::AlsaTix.Data.Tables.Truck>().Where(a => a.OID == OID).FirstOrDefault();
+                        var truckRecord = Library.Helper.dbHelper.db.Table<global::AlsaTix.Data.Tables.Truck>().Where(a => a.OID == OID).FirstOrDefault();
                         if (truckRecord != null)
                         {
                             CreatedFromField = Source.LocalDB;
@@ -434,7 +434,7 @@ namespace AlsaTix.Library.Data
                 case Source.Web:
                     try
                     {
-                        var truckRecord = Helper.Deliveries.GetObject("Truck", OID.ToString(), Helper.DID);
+                        var truckRecord = Library.Helper.Deliveries.GetObject("Truck", OID.ToString(), Library.Helper.DID);
                         if (truckRecord != null)
                         {
                             CreatedFromField = Source.Web;
