@@ -1,0 +1,74 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using AlsaTix.Library;
+using Xunit;
+
+namespace AlsaTix.Tests
+{
+    /// <summary>
+    /// One device and one server replacement for the whole run: the server on a free port of
+    /// 127.0.0.1 with a data folder of its own, the device in the documents folder (HOME) that
+    /// test.sh gives the run, and the app's settings pointing at the server.
+    /// </summary>
+    public sealed class AppFixture : IDisposable
+    {
+        readonly Process server;
+
+        public int Port { get; }
+
+        public AppFixture()
+        {
+            string home = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
+            string root = Path.GetDirectoryName(typeof(AppFixture).Assembly.Location);
+            while (!File.Exists(Path.Combine(root, "AlsaTix.sln")))
+            {
+                root = Path.GetDirectoryName(root);
+            }
+            Port = FreePort();
+            server = Process.Start(new ProcessStartInfo("mono")
+            {
+                Arguments = $"\"{Path.Combine(root, "stubs/Server/bin/Debug/net48/Server.exe")}\" {Port} \"{Path.Combine(home, "server")}\"",
+                UseShellExecute = false,
+                RedirectStandardOutput = true
+            });
+            while (!(server.StandardOutput.ReadLine() ?? throw new InvalidOperationException("The server did not start.")).StartsWith("listening"))
+            {
+            }
+            StandIn.Device.Start(typeof(Helper).Assembly, Path.Combine(home, "device"));
+            UseServer(Port);
+        }
+
+        /// <summary>
+        /// Points the app at the server replacement on this port, as the communication settings do.
+        /// </summary>
+        public static void UseServer(int port)
+        {
+            Settings.UseLocalConnection = true;
+            Settings.LocalServer = "127.0.0.1";
+            Settings.ServerPort = port.ToString();
+            Helper.ResetApi();
+        }
+
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        public void Dispose()
+        {
+            server.Kill();
+        }
+    }
+
+    [CollectionDefinition("App")]
+    public class AppCollection : ICollectionFixture<AppFixture>
+    {
+    }
+}
