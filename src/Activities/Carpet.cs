@@ -27,6 +27,7 @@ using File = Java.IO.File;
 using Globalization = System.Globalization;
 using Service = AlsaTix.Data.Tables.Service;
 using SparseBooleanArray = Android.Util.SparseBooleanArray;
+using Task = System.Threading.Tasks.Task;
 using Toolbar = AndroidX.AppCompat.Widget.Toolbar;
 
 namespace AlsaTix.Activities
@@ -41,7 +42,7 @@ namespace AlsaTix.Activities
     public class Carpet : AppCompatActivity
     {
         public const string EXTRA_NAME = "OID";
-        protected internal Appointment App;
+        protected internal Data.Tables.Appointment App;
         protected internal Incoming Item;
         private TextView YEAR;
         private TextView COLLABORATOR;
@@ -75,7 +76,7 @@ namespace AlsaTix.Activities
             // changes these in-memory rows, and nothing is written to the database until Save,
             // Delete or a long click on the code.
             Item = Library.Helper.dbHelper.db.Find<Incoming>(oid);
-            App = Library.Helper.dbHelper.db.Find<Appointment>(Item.Appointment);
+            App = Library.Helper.dbHelper.db.Find<Data.Tables.Appointment>(Item.Appointment);
 
             // Αντιστοιχηση των στοιχειων
             YEAR = FindViewById<TextView>(Resource.Id.YEAR);

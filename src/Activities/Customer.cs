@@ -14,6 +14,7 @@ using AlsaTix.Library;
 using Xamarin.Essentials;
 using static AlsaTix.Library.Helper;
 using Location = Xamarin.Essentials.Location;
+using Task = System.Threading.Tasks.Task;
 
 namespace AlsaTix.Activities
 {

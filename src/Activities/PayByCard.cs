@@ -68,7 +68,7 @@ namespace AlsaTix.Activities
                         break;
                     case "SUCCESS":
                         var serializedString = JsonConvert.SerializeObject(t);
-                        Deliveries.PrintAsync(OID, Settings.Truck, (short)PrintType.RECEIPT_VIVA, serializedString, DID);
+                        Helper.Deliveries.PrintAsync(OID, Settings.Truck, (short)PrintType.RECEIPT_VIVA, serializedString, DID);
                         ShowMessage("Viva wallet", "Η είσπραξη με κάρτα ολοκληρώθηκε επιτυχώς");
                         break;
                 }

@@ -20,6 +20,7 @@ using Android.Widget;
 using Java.Util;
 using AlsaTix.Library;
 using AlsaTix.Library.Data;
+using Helper = AlsaTix.Library.Helper;
 using AndroidX.AppCompat.Widget;
 
 namespace AlsaTix.Fragments

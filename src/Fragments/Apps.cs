@@ -304,6 +304,20 @@ namespace AlsaTix.Fragments
 
         }
         #endregion
+        /// <summary>
+        /// A number the dialer can call: at least one digit, and nothing but digits, spaces, dashes
+        /// and a leading +.
+        /// </summary>
+        bool IsValidPhone(string phone)
+        {
+            if (string.IsNullOrWhiteSpace(phone))
+            {
+                return false;
+            }
+            var digits = phone.Trim().TrimStart('+').Replace(" ", "").Replace("-", "");
+            return digits.Length > 0 && digits.All(char.IsDigit);
+        }
+
         public async Task SendSms(string messageText, string recipient)
         {
             try

@@ -12,6 +12,8 @@ using AlsaTix.Library;
 using AlsaTix.Library.Adapters;
 using AlsaTix.Library.Adapters.Utils;
 using Xamarin.Essentials;
+using Appointment = AlsaTix.Data.Tables.Appointment;
+using Customer = AlsaTix.Data.Tables.Customer;
 
 namespace AlsaTix.Fragments
 {
@@ -74,7 +76,7 @@ namespace AlsaTix.Fragments
 
             // The caller must supply APPDAY as a date string; if it cannot be parsed as a date,
             // Convert.ToDateTime throws.
-            var date = Convert.ToDateTime(((Customers)(Activity)).Intent.GetStringExtra("APPDAY"));
+            var date = Convert.ToDateTime(((Activities.Customers)(Activity)).Intent.GetStringExtra("APPDAY"));
             // If the configured truck is missing locally, truck is null and reading ReceiptType
             // throws.
             var truck = Library.Helper.dbHelper.db.Find<Truck>(Settings.Truck);

@@ -16,6 +16,7 @@ using Fragment = AndroidX.Fragment.App.Fragment;
 using System.Threading.Tasks;
 using LinearLayoutManager = AndroidX.RecyclerView.Widget.LinearLayoutManager;
 using SQLite;
+using Task = System.Threading.Tasks.Task;
 
 namespace AlsaTix.Fragments
 {

@@ -13,6 +13,7 @@ using AlsaTix.Activities;
 using AlsaTix.Data.Tables;
 using AlsaTix.Deliveries;
 using AlsaTix.Library;
+using Collaborator = AlsaTix.Data.Tables.Collaborator;
 
 namespace AlsaTix.Fragments.Customers {
     /// <summary>

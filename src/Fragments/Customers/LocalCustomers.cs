@@ -19,6 +19,7 @@ using AlsaTix.Library.Adapters;
 using Xamarin.Essentials;
 
 using Customer = AlsaTix.Data.Tables.Customer;
+using Collaborator = AlsaTix.Data.Tables.Collaborator;
 
 namespace AlsaTix.Fragments.Customers {
     /// <summary>

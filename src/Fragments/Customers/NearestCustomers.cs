@@ -6,6 +6,7 @@ using AlsaTix.Library.Adapters;
 using AlsaTix.Library;
 using System;
 using System.Linq;
+using Customer = AlsaTix.Data.Tables.Customer;
 
 namespace AlsaTix.Fragments.Customers
 {

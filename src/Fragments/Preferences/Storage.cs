@@ -148,7 +148,7 @@ namespace AlsaTix.Fragments.Preferences
 
                 // selected becomes -1 when the stored service is not in the list, and the dialog
                 // then opens with nothing checked.
-                int selected = Values.ToList().IndexOf(Values.Cast<string>().Where(v => v == Settings.DefaultService.ToString()).FirstOrDefault());
+                int selected = Values.ToList().IndexOf(Values.Cast<string>().Where(v => v == Library.Settings.DefaultService.ToString()).FirstOrDefault());
 
                 // One handler serves both buttons; args.Which tells the positive button apart from
                 // the negative one.
@@ -164,7 +164,7 @@ namespace AlsaTix.Fragments.Preferences
                                 // Stores the service as a Guid parsed from its OID text, then
                                 // refreshes the summary at once rather than waiting for a
                                 // preference change event.
-                                Settings.DefaultService = Guid.Parse(Values[sel]);
+                                Library.Settings.DefaultService = Guid.Parse(Values[sel]);
                                 SetDefaultService();
                                 break;
                             }
@@ -193,7 +193,7 @@ namespace AlsaTix.Fragments.Preferences
             try
             {
                 Preference Pref = FindPreference("DefaultService");
-                var ss = Settings.DefaultService;
+                var ss = Library.Settings.DefaultService;
                 // Find returns null for an unknown OID, so reading DESCRIPTION throws and the
                 // error is shown instead of a summary.
                 string LocalValue = AlsaTix.Library.Helper.dbHelper.Services.Find(x => x.OID == ss).DESCRIPTION;
@@ -209,7 +209,7 @@ namespace AlsaTix.Fragments.Preferences
             try
             {
                 ListPreference Pref = (ListPreference)FindPreference("DefaultMonth");
-                var ss = Settings.DefaultMonth;
+                var ss = Library.Settings.DefaultMonth;
                 // DefaultMonth is used directly as an index into Months, so it has to be in range
                 // for that list.
                 string LocalValue = Library.Data.Helper.Months[ss];
@@ -225,7 +225,7 @@ namespace AlsaTix.Fragments.Preferences
             try
             {
                 ListPreference Pref = (ListPreference)FindPreference("DaysBack");
-                long ss = Settings.DaysBack;
+                long ss = Library.Settings.DaysBack;
                 // When the stored count is not in the list, FirstOrDefault returns null and
                 // ToString throws, which goes to the error handler.
                 string LocalValue = Library.Data.Helper.DaysBack.Where(o => o == ss.ToString()).FirstOrDefault().ToString();
@@ -241,7 +241,7 @@ namespace AlsaTix.Fragments.Preferences
             var B = (ListPreference)FindPreference("BarCodeType");
             // Only these five formats set a summary; any other stored number leaves the previous
             // text in place.
-            switch ((BarcodeFormat)Settings.BarCodeType)
+            switch ((BarcodeFormat)Library.Settings.BarCodeType)
             {
                 case BarcodeFormat.Unknown:
                     B.SetSummary(Resource.String.barcode_unknown);
@@ -265,7 +265,7 @@ namespace AlsaTix.Fragments.Preferences
             var S = (ListPreference)FindPreference("BarCodeScenario");
             // Scenario numbers 0 to 4 map to their summary strings; other values leave the summary
             // unchanged.
-            switch (Settings.BarCodeSchenario)
+            switch (Library.Settings.BarCodeSchenario)
             {
                 case 0:
                     S.SetSummary(Resource.String.barcodescenario_onlycode);
@@ -288,7 +288,7 @@ namespace AlsaTix.Fragments.Preferences
         {
             var M = (ListPreference)FindPreference("AutoCodesMethod");
             // Only codes 0 to 2 have a summary string.
-            switch (Settings.AutoCodesMethod)
+            switch (Library.Settings.AutoCodesMethod)
             {
                 case 0:
                     M.SetSummary(Resource.String.autocodes_zero);

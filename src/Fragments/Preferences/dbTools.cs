@@ -215,7 +215,7 @@ namespace AlsaTix.Fragments.Preferences
             var list = (ListPreference)FindPreference("dbCleaning");
             try
             {
-                switch ((dbCleaning)Settings.dbCleaning)
+                switch ((dbCleaning)Library.Settings.dbCleaning)
                 {
                     case dbCleaning.Dayly:
                         list.SetSummary(Resource.String.pref_dbCleaning_1);

@@ -175,13 +175,14 @@ namespace AlsaTix.Fragments.Receipt
 		{
 			base.OnDestroy();
 			// The scanner handler is removed only under the same condition that added it. Size
-			// buttons are cleared because the menu belongs to the activity and outlives this
-			// fragment.
+			// buttons are cleared and the one-size handler dropped because these buttons belong
+			// to the activity and outlive this fragment.
 			if (Helper.DeviceInfo.InternalScanner)
 			{
 				ScanMenu.Click -= ScanMenu_Click;
 			}
 			SizeMenu.RemoveAllMenuButtons();
+			OneSize.Click -= OneSize_Click;
 		}
 
 		/// <summary>

@@ -10,7 +10,6 @@ using Android.Views;
 using Android.Widget;
 using AlsaTix.Activities;
 using AlsaTix.Data.Tables;
-using AlsaTix.Data.Types;
 using AlsaTix.Library;
 
 
