@@ -109,6 +109,31 @@ namespace AlsaTix.Library
             }
         }
 
+        /// <summary>
+        /// The row layouts the adapters inflate through Helper.
+        /// </summary>
+        public static readonly Rows Layouts = new Rows();
+
+        public class Rows
+        {
+            /// <summary>
+            /// One carpet: its code in three parts, its number and its category, quality, size,
+            /// service and repairs.
+            /// </summary>
+            public int AppoMainName
+            {
+                get { return Resource.Layout.carpet_row; }
+            }
+
+            /// <summary>
+            /// One category with its pieces and the add and scan buttons.
+            /// </summary>
+            public int CategoryName
+            {
+                get { return Resource.Layout.category_row; }
+            }
+        }
+
         public static byte[] FileToByteArray(string path)
         {
             return System.IO.File.ReadAllBytes(path);

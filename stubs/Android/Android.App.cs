@@ -309,7 +309,13 @@ namespace Android.App
             StandIn.Device.Shown(this, false);
         }
 
-        public void Dismiss() => Hide();
+        public event EventHandler DismissEvent;
+
+        public void Dismiss()
+        {
+            Hide();
+            DismissEvent?.Invoke(this, EventArgs.Empty);
+        }
 
         public override string ToString() => Title;
     }
@@ -399,6 +405,41 @@ namespace Android.App
                 d.Show();
                 return d;
             }
+        }
+    }
+
+    public class DatePickerDialog : AlertDialog
+    {
+        DateTime date;
+
+        // As on Android, the month counts from 0.
+        public DatePickerDialog(Context context, EventHandler<DateSetEventArgs> callBack, int year, int month, int dayOfMonth) : base(context, new StandIn.Alert())
+        {
+            date = new DateTime(year, month + 1, dayOfMonth);
+            Alert.SetButton(DialogButtonType.Positive, "OK", (s, e) => callBack?.Invoke(this, new DateSetEventArgs(date)));
+            Alert.SetButton(DialogButtonType.Negative, "Cancel", null);
+        }
+
+        public void UpdateDate(int year, int month, int dayOfMonth)
+        {
+            date = new DateTime(year, month + 1, dayOfMonth);
+            Alert.SetMessage(date.ToString("dd/MM/yyyy"));
+        }
+
+        public override void Show()
+        {
+            Alert.Message = date.ToString("dd/MM/yyyy");
+            base.Show();
+        }
+
+        public class DateSetEventArgs : EventArgs
+        {
+            public DateSetEventArgs(DateTime date)
+            {
+                Date = date;
+            }
+
+            public DateTime Date { get; }
         }
     }
 

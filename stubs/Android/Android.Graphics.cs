@@ -65,9 +65,79 @@ namespace Android.Graphics
             Source = source;
         }
 
-        internal string Source { get; }
+        internal string Source { get; set; }
+
+        public static Android.OS.IParcelableCreator Creator { get; } = new ParcelCreator();
+
+        public Bitmap Copy(Config config, bool isMutable) => new Bitmap(Source);
+
+        public void WriteToParcel(Android.OS.Parcel dest, Android.OS.ParcelableWriteFlags flags) => dest.Write(this);
 
         public override string ToString() => "bitmap " + Source;
+
+        public enum Config
+        {
+            Argb8888 = 5,
+        }
+
+        sealed class ParcelCreator : Java.Lang.Object, Android.OS.IParcelableCreator
+        {
+            public Java.Lang.Object CreateFromParcel(Android.OS.Parcel source) => source.Read<Bitmap>();
+        }
+    }
+
+    public static class BitmapFactory
+    {
+        public static Bitmap DecodeByteArray(byte[] data, int offset, int length) => length > 0 ? new Bitmap("of " + length + " bytes") : null;
+    }
+
+    // Draws on a bitmap: what a bitmap is drawn through changes what the target shows.
+    public sealed class Canvas : Java.Lang.Object
+    {
+        readonly Bitmap target;
+
+        public Canvas(Bitmap bitmap)
+        {
+            target = bitmap;
+        }
+
+        public void DrawBitmap(Bitmap bitmap, float left, float top, Paint paint) => target.Source = bitmap.Source + (paint?.Filter != null ? " through " + paint.Filter : "");
+    }
+
+    public class Paint : Java.Lang.Object
+    {
+        internal ColorFilter Filter;
+
+        public ColorFilter SetColorFilter(ColorFilter filter) => Filter = filter;
+    }
+
+    public class ColorFilter : Java.Lang.Object
+    {
+    }
+
+    public class ColorMatrixColorFilter : ColorFilter
+    {
+        readonly float[] matrix;
+
+        public ColorMatrixColorFilter(float[] array)
+        {
+            matrix = array;
+        }
+
+        public override string ToString() => "colour matrix [" + string.Join(" ", matrix) + "]";
+    }
+
+    public sealed class Rect : Java.Lang.Object
+    {
+        public int Left, Top, Right, Bottom;
+
+        public void Set(int left, int top, int right, int bottom)
+        {
+            Left = left;
+            Top = top;
+            Right = right;
+            Bottom = bottom;
+        }
     }
 }
 
@@ -75,6 +145,33 @@ namespace Android.Graphics.Drawables
 {
     public abstract class Drawable : Java.Lang.Object
     {
+        public virtual int IntrinsicWidth => -1;
+
+        public virtual int IntrinsicHeight => -1;
+
+        public Rect Bounds { get; } = new Rect();
+
+        public void SetBounds(int left, int top, int right, int bottom) => Bounds.Set(left, top, right, bottom);
+
+        public virtual void Draw(Canvas canvas)
+        {
+        }
+    }
+
+    public class LayerDrawable : Drawable
+    {
+        readonly Drawable[] layers;
+
+        public LayerDrawable(Drawable[] layers)
+        {
+            this.layers = layers;
+        }
+
+        public void SetLayerInset(int index, int l, int t, int r, int b)
+        {
+        }
+
+        public override string ToString() => string.Join(" under ", (object[])layers);
     }
 
     public class ColorDrawable : Drawable

@@ -134,6 +134,26 @@ namespace Android.OS
 
         public byte[] CreateByteArray() => Read<byte[]>();
 
+        public void WriteLong(long val) => Write(val);
+
+        public long ReadLong() => Read<long>();
+
+        public void WriteFloat(float val) => Write(val);
+
+        public float ReadFloat() => Read<float>();
+
+        public void WriteStringArray(string[] val) => Write(val);
+
+        public string[] CreateStringArray() => Read<string[]>();
+
+        public void WriteIntArray(int[] val) => Write(val);
+
+        public int[] CreateIntArray() => Read<int[]>();
+
+        public void WriteStrongBinder(IBinder val) => Write(val);
+
+        public IBinder ReadStrongBinder() => Read<IBinder>();
+
         public void WriteInterfaceToken(string interfaceName) => Write(interfaceName);
 
         public void EnforceInterface(string interfaceName)

@@ -95,6 +95,8 @@ namespace Android.Views
 
         public int Width { get; internal set; }
 
+        public int Bottom { get; internal set; }
+
         public Drawable Background { get; internal set; }
 
         public void SetBackgroundColor(Color color) => Background = new ColorDrawable(color);
@@ -322,7 +324,11 @@ namespace Android.Views
 
         IMenuItem SetEnabled(bool enabled);
 
+        Android.Graphics.Drawables.Drawable Icon { get; }
+
         IMenuItem SetIcon(int iconRes);
+
+        IMenuItem SetIcon(Android.Graphics.Drawables.Drawable icon);
 
         IMenuItem SetTitle(int titleRes);
 

@@ -40,6 +40,8 @@ namespace AndroidX.RecyclerView.Widget
 
         public ViewHolder FindViewHolderForAdapterPosition(int position) => holders.FirstOrDefault(h => h.AdapterPosition == position);
 
+        public int GetChildAdapterPosition(View child) => holders.FirstOrDefault(h => h.ItemView == child)?.AdapterPosition ?? -1;
+
         // Rows are laid out on a later turn of the UI queue, as after requestLayout().
         internal void RequestFill()
         {
@@ -126,6 +128,17 @@ namespace AndroidX.RecyclerView.Widget
         }
 
         public abstract class ItemDecoration : Java.Lang.Object
+        {
+            public virtual void GetItemOffsets(Android.Graphics.Rect outRect, View view, RecyclerView parent, State state)
+            {
+            }
+
+            public virtual void OnDraw(Android.Graphics.Canvas c, RecyclerView parent, State state)
+            {
+            }
+        }
+
+        public class State : Java.Lang.Object
         {
         }
     }

@@ -16,6 +16,8 @@ namespace XamarinTextDrawable.TextDrawable
 
     public interface IConfigBuilder
     {
+        IConfigBuilder TextColor(int color);
+
         IConfigBuilder WithBorder(int thickness);
 
         IShapeBuilder EndConfig();
@@ -29,12 +31,15 @@ namespace XamarinTextDrawable.TextDrawable
     // A round or square badge with a text on a colour.
     public class TextDrawable : Drawable
     {
-        internal TextDrawable(string text, int color, bool round)
+        internal TextDrawable(string text, int color, bool round, int? textColor = null)
         {
             Text = text;
             Color = color;
             Round = round;
+            TextColor = textColor;
         }
+
+        internal int? TextColor { get; }
 
         internal string Text { get; }
 
@@ -42,14 +47,21 @@ namespace XamarinTextDrawable.TextDrawable
 
         internal bool Round { get; }
 
-        public override string ToString() => "text \"" + Text + "\" on #" + Color.ToString("X8");
+        public override string ToString() => "text \"" + Text + "\"" + (TextColor.HasValue ? " in #" + TextColor.Value.ToString("X8") : "") + " on #" + Color.ToString("X8");
     }
 
     public class Builder : IConfigBuilder, IShapeBuilder, IBuilder
     {
         bool round;
+        int? textColor;
 
         public IConfigBuilder BeginConfig() => this;
+
+        public IConfigBuilder TextColor(int color)
+        {
+            textColor = color;
+            return this;
+        }
 
         public IConfigBuilder WithBorder(int thickness) => this;
 
@@ -61,7 +73,7 @@ namespace XamarinTextDrawable.TextDrawable
             return this;
         }
 
-        public TextDrawable Build(string text, int color) => new TextDrawable(text, color, round);
+        public TextDrawable Build(string text, int color) => new TextDrawable(text, color, round, textColor);
     }
 }
 

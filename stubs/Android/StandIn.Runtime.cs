@@ -506,7 +506,7 @@ namespace StandIn
                 var item = Add(a.Id("id"), int.TryParse(a["orderInCategory"], out var order) ? order : 0, a.Text("title"));
                 item.SetEnabled(a["enabled"] != "false").SetChecked(a["checked"] == "true");
                 item.Visible = a["visible"] != "false";
-                item.Icon = a["icon"] == null ? 0 : Res.Id(a["icon"]);
+                item.Icon = a["icon"] == null ? null : new Android.Graphics.Drawables.ResourceDrawable(Res.Id(a["icon"]));
                 var sub = e.Element("menu");
                 if (sub != null)
                 {
@@ -524,7 +524,7 @@ namespace StandIn
         internal readonly int Order;
         internal string Title;
         internal Menu Sub;
-        internal int Icon;
+        public Android.Graphics.Drawables.Drawable Icon { get; internal set; }
         internal bool Visible = true;
         internal Android.Views.ShowAsAction ShowAs;
 
@@ -557,9 +557,11 @@ namespace StandIn
             return this;
         }
 
-        public Android.Views.IMenuItem SetIcon(int iconRes)
+        public Android.Views.IMenuItem SetIcon(int iconRes) => SetIcon(new Android.Graphics.Drawables.ResourceDrawable(iconRes));
+
+        public Android.Views.IMenuItem SetIcon(Android.Graphics.Drawables.Drawable icon)
         {
-            Icon = iconRes;
+            Icon = icon;
             return this;
         }
 

@@ -25,13 +25,13 @@ namespace AlsaTix.Library.Adapters
 
         int selectedItemPosition;
         Util.ColorGenerator mColorGenerator = new Util.ColorGenerator().GetMaterialColor();
-        TextDrawable.IBuilder mDrawableBuilder;
+        XamarinTextDrawable.TextDrawable.IBuilder mDrawableBuilder;
 
         public AppSumsAdapter(Context context, List<AppSum> data)
         {
             this.context = context;
             items = data.OrderByDescending(x => x.Day).ThenBy(x => x.Day).ToList();
-            mDrawableBuilder = new TextDrawable.Builder().BeginConfig().WithBorder(0).EndConfig().Round();
+            mDrawableBuilder = new XamarinTextDrawable.TextDrawable.Builder().BeginConfig().WithBorder(0).EndConfig().Round();
         }
 
         public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)

@@ -11,8 +11,6 @@ using EDMTDev.SmoothProgressView;
 using Java.IO;
 using Refractored.Controls;
 using SQLite;
-using AlsaTix.Customers;
-using AlsaTix.Data.Infrastructure;
 using AlsaTix.Data.Tables;
 using AlsaTix.Library;
 

@@ -10,7 +10,6 @@ using Java.IO;
 using AlsaTix.Data.Tables;
 using XamarinTextDrawable.Util;
 using XamarinTextDrawable.TextDrawable;
-using AlsaTix.Deliveries;
 using Android.Graphics.Drawables;
 
 namespace AlsaTix.Library.Adapters {

@@ -8,7 +8,6 @@ using AlsaTix.Data.Tables;
 using XamarinTextDrawable.Util;
 using XamarinTextDrawable.TextDrawable;
 using Xamarin.Essentials;
-using AlsaTix.Deliveries;
 
 namespace AlsaTix.Library.Adapters {
     /// <summary>

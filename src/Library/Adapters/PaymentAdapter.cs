@@ -54,7 +54,7 @@ namespace AlsaTix.Library.Adapters {
         decimal Sum(Servicers s) {
             // context must be a Delivery activity, or this cast throws; a null data object gives
             // zero for every method.
-            if (Object.Equals(((Delivery)context).data, null)) { 
+            if (Object.Equals(((Activities.Delivery)context).data, null)) { 
                 return decimal.Zero; 
             }
 
@@ -62,11 +62,11 @@ namespace AlsaTix.Library.Adapters {
                 case Servicers.Cash:
                 // Each Servicers value maps to its own paymentMethod value; an unmapped one sums
                 // to zero.
-                return ((Delivery)context).data.Payments.Where(x=>x.Method.Method==paymentMethod.paymentMethod_3).Sum(y=>y.Value);
+                return ((Activities.Delivery)context).data.Payments.Where(x=>x.Method.Method==paymentMethod.paymentMethod_3).Sum(y=>y.Value);
                 case Servicers.Viva:
-                return ((Delivery)context).data.Payments.Where(x=>x.Method.Method==paymentMethod.paymentMethod_7).Sum(y => y.Value);
+                return ((Activities.Delivery)context).data.Payments.Where(x=>x.Method.Method==paymentMethod.paymentMethod_7).Sum(y => y.Value);
                 case Servicers.Credit:
-                return ((Delivery)context).data.Payments.Where(x=>x.Method.Method==paymentMethod.paymentMethod_5).Sum(y => y.Value);
+                return ((Activities.Delivery)context).data.Payments.Where(x=>x.Method.Method==paymentMethod.paymentMethod_5).Sum(y => y.Value);
                 default :
                 return Decimal.Zero;
             }
@@ -131,7 +131,7 @@ namespace AlsaTix.Library.Adapters {
             // The background is only ever set, never reset; a recycled view that was greyed keeps
             // that colour when reused for an enabled row.
             if(!row.Enabled) {
-                view.SetBackgroundColor(Color.WhiteSmoke);
+                view.SetBackgroundColor(Android.Graphics.Color.WhiteSmoke);
             }
 
             if(!Object.Equals(myicon,null)) { 

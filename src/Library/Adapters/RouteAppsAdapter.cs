@@ -15,15 +15,13 @@ using AlsaTix.Fragments;
 using AlsaTix.HelperClasses;
 using AlsaTix.Library.Data;
 using AlsaTix.Library.Touch;
-using AlsaTix.Maps;
-using AlsaTix.Texts;
-using AlsaTix.Utilities;
 using Xamarin.Essentials;
 using XamarinTextDrawable;
 using XamarinTextDrawable.Util;
 using Address = AlsaTix.Data.Tables.Address;
 using Region = AlsaTix.Data.Tables.Region;
 using Customer = AlsaTix.Library.Data.Customer;
+using Appointment = AlsaTix.Library.Data.Appointment;
 
 namespace AlsaTix.Library.Adapters
 {
@@ -51,7 +49,7 @@ namespace AlsaTix.Library.Adapters
             // differently (by FinalSort), so the order shown can change after the first refresh.
             items = data.OrderByDescending(x => x.Status).ThenBy(x => x.Sort).ToList();
             _mDragStartListener = mDragStartListener;
-            mDrawableBuilder = new TextDrawable.Builder().BeginConfig().WithBorder(0).EndConfig().Round();
+            mDrawableBuilder = new XamarinTextDrawable.TextDrawable.Builder().BeginConfig().WithBorder(0).EndConfig().Round();
         }
 
         public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)

@@ -523,8 +523,8 @@ namespace AlsaTix.Library.Printing
                     Service.PrintTextWithFont("Φύλαξη      : " + keepingFlag + "\r\n", "", 26, callback);
                     if (Settings.PrintMonth)
                     {
-                        // App.Month must be a valid index into Helper.Months.
-                        Service.PrintTextWithFont("Παράδοση    : " + Helper.Months[App.Month] + "\r\n", "", 26, callback);
+                        // App.Month must be a valid index into Data.Helper.Months.
+                        Service.PrintTextWithFont("Παράδοση    : " + Data.Helper.Months[App.Month] + "\r\n", "", 26, callback);
                     }
                     PrintLine(Service, callback);
                 }

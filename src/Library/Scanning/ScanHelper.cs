@@ -166,7 +166,7 @@ namespace AlsaTix.Library.Scanning
                         hd = string.Format("{0}{1}{2:00000}", min, technicos, code.Substring(2, 5));
                     }
                 }
-                else if (frmt == BarcodeFormat.None)
+                else if (frmt == BarcodeFormat.Unknown)
                 {
                     // Typed codes: 5, 7 and 9 characters follow the Code128 layouts, 12 is kept as
                     // is, and 13 loses its last character.
@@ -235,7 +235,7 @@ namespace AlsaTix.Library.Scanning
         {
             string result = null;
             KeyValuePair<BarcodeFormat, string[]> kvpair = WitchOf(code);
-            if (kvpair.Key != BarcodeFormat.None)
+            if (kvpair.Key != BarcodeFormat.Unknown)
             {
                 for (int i = 0; i < kvpair.Value.Length; i++)
                 {

@@ -2,7 +2,6 @@ using System;
 using AndroidX.RecyclerView.Widget;
 using Android.Views;
 using System.Collections.Generic;
-using AlsaTix.Activities;
 using Android.Widget;
 using System.Linq;
 using AndroidX.AppCompat.App;
