@@ -68,6 +68,57 @@ namespace Android.Content
         public void UnbindService(IServiceConnection conn)
         {
         }
+
+        public Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter)
+        {
+            lock (Receivers)
+            {
+                Receivers.Add(new KeyValuePair<BroadcastReceiver, KeyValuePair<Context, IntentFilter>>(receiver, new KeyValuePair<Context, IntentFilter>(this, filter)));
+            }
+            return null;
+        }
+
+        public void UnregisterReceiver(BroadcastReceiver receiver)
+        {
+            lock (Receivers)
+            {
+                if (Receivers.RemoveAll(r => r.Key == receiver) == 0)
+                {
+                    throw new ArgumentException("Receiver not registered: " + receiver);
+                }
+            }
+        }
+
+        // Every receiver whose filter has the intent's action gets it on the UI thread.
+        public void SendBroadcast(Intent intent)
+        {
+            KeyValuePair<BroadcastReceiver, KeyValuePair<Context, IntentFilter>>[] targets;
+            lock (Receivers)
+            {
+                targets = Receivers.Where(r => r.Value.Value.Actions.Contains(intent.Action)).ToArray();
+            }
+            StandIn.Device.RunOrPost(() =>
+            {
+                foreach (var r in targets)
+                {
+                    r.Key.OnReceive(r.Value.Key, intent);
+                }
+            });
+        }
+
+        static readonly List<KeyValuePair<BroadcastReceiver, KeyValuePair<Context, IntentFilter>>> Receivers = new List<KeyValuePair<BroadcastReceiver, KeyValuePair<Context, IntentFilter>>>();
+    }
+
+    public class IntentFilter : Java.Lang.Object
+    {
+        internal readonly List<string> Actions = new List<string>();
+
+        public IntentFilter(string action)
+        {
+            Actions.Add(action);
+        }
+
+        public void AddAction(string action) => Actions.Add(action);
     }
 
     public class ContextWrapper : Context

@@ -64,21 +64,35 @@ namespace Android.Locations
 
     public class Address : Java.Lang.Object
     {
-        readonly List<string> lines = new List<string>();
+        readonly List<string> lines;
+
+        internal Address(params string[] lines)
+        {
+            this.lines = new List<string>(lines);
+        }
 
         public int MaxAddressLineIndex => lines.Count - 1;
 
         public string GetAddressLine(int index) => index >= 0 && index < lines.Count ? lines[index] : null;
     }
 
-    // No geocoding service runs here: every look-up finds no address.
+    // The device's geocoder (Xamarin.Essentials.Geocoding's table): street and number, then postal code and town.
     public class Geocoder : Java.Lang.Object
     {
         public Geocoder(Context context)
         {
         }
 
-        public Task<IList<Address>> GetFromLocationAsync(double latitude, double longitude, int maxResults) => Task.FromResult<IList<Address>>(new List<Address>());
+        public Task<IList<Address>> GetFromLocationAsync(double latitude, double longitude, int maxResults)
+        {
+            var p = Xamarin.Essentials.Geocoding.Nearest(latitude, longitude);
+            var found = new List<Address>();
+            if (p != null && maxResults > 0)
+            {
+                found.Add(new Address(p.Thoroughfare + " " + p.SubThoroughfare, p.PostalCode + " " + p.Locality));
+            }
+            return Task.FromResult<IList<Address>>(found);
+        }
     }
 }
 

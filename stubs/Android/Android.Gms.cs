@@ -42,7 +42,7 @@ namespace Android.Gms.Maps
 
     public class MapView : FrameLayout
     {
-        readonly GoogleMap map = new GoogleMap();
+        internal readonly GoogleMap Map = new GoogleMap();
 
         public MapView(Context c) : base(c)
         {
@@ -60,7 +60,7 @@ namespace Android.Gms.Maps
         {
         }
 
-        public void GetMapAsync(IOnMapReadyCallback callback) => StandIn.Device.Post(() => callback.OnMapReady(map));
+        public void GetMapAsync(IOnMapReadyCallback callback) => StandIn.Device.Post(() => callback.OnMapReady(Map));
     }
 
     public class UiSettings : Java.Lang.Object

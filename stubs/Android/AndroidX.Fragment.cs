@@ -288,6 +288,8 @@ namespace AndroidX.Fragment.App
             }
         }
 
+        internal override View PageView(int position) => pages.TryGetValue(position, out var f) ? f.View : null;
+
         internal override void DropPages()
         {
             foreach (var f in pages.Values)

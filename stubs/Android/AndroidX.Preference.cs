@@ -54,6 +54,8 @@ namespace AndroidX.Preference
 
     public class Preference : Java.Lang.Object
     {
+        internal PreferenceFragmentCompat Fragment;
+
         public string Key { get; set; }
 
         public string Title { get; set; }
@@ -62,13 +64,61 @@ namespace AndroidX.Preference
 
         public void SetSummary(int summaryResId) => Summary = StandIn.Res.String(summaryResId);
 
-        public override string ToString() => Title + (Summary != null ? " (" + Summary + ")" : "");
+        internal static ISharedPreferences Prefs => StandIn.Device.DefaultPreferences;
+
+        // A tap on the row: the widget first (toggle, dialog), then the screen's OnPreferenceTreeClick, as AndroidX does.
+        internal void PerformClick()
+        {
+            OnClick();
+            Fragment?.OnPreferenceTreeClick(this);
+        }
+
+        internal virtual void OnClick()
+        {
+        }
+
+        // The value the row's widget shows, if it has one.
+        internal virtual string Shown => null;
+
+        // A preference dialog shows on the next turn of the queue, after the tree click, as a dialog fragment would.
+        internal void ShowDialog(Action<StandIn.Alert> prepare) => StandIn.Device.Post(() =>
+        {
+            var alert = new StandIn.Alert { Title = Title };
+            prepare(alert);
+            alert.SetButton(DialogButtonType.Negative, "Άκυρο", null);
+            new Android.App.AlertDialog(Fragment.Activity, alert).Show();
+        });
+
+        public override string ToString() => Title + (Summary != null ? " (" + Summary + ")" : "") + Shown;
+    }
+
+    // SwitchPreferenceCompat and CheckBoxPreference: a tap toggles the stored boolean.
+    internal sealed class TwoStatePreference : Preference
+    {
+        internal bool Default;
+
+        internal bool Checked => Prefs.GetBoolean(Key, Default);
+
+        internal override void OnClick() => Prefs.Edit().PutBoolean(Key, !Checked).Commit();
+
+        internal override string Shown => Checked ? " [x]" : " [ ]";
+    }
+
+    // SeekBarPreference: the stored int, kept between its min and max.
+    internal sealed class SeekBarPreference : Preference
+    {
+        internal int Min, Max = 100, Default;
+
+        internal void Set(int value) => Prefs.Edit().PutInt(Key, Math.Max(Min, Math.Min(Max, value))).Commit();
+
+        internal override string Shown => " = " + Prefs.GetInt(Key, Default);
     }
 
     public class DialogPreference : Preference
     {
     }
 
+    // A tap opens a single-choice dialog of the entries; picking one stores its entry value as a string.
     public class ListPreference : DialogPreference
     {
         string[] entries = new string[0], entryValues = new string[0];
@@ -79,8 +129,8 @@ namespace AndroidX.Preference
 
         public string Value
         {
-            get => StandIn.Device.DefaultPreferences.GetString(Key, null);
-            set => StandIn.Device.DefaultPreferences.Edit().PutString(Key, value).Commit();
+            get => Prefs.GetString(Key, null);
+            set => Prefs.Edit().PutString(Key, value).Commit();
         }
 
         public string Entry
@@ -91,11 +141,33 @@ namespace AndroidX.Preference
                 return i >= 0 && i < entries.Length ? entries[i] : null;
             }
         }
+
+        internal override void OnClick() => ShowDialog(alert => alert.SetItems(entries, AbsListView.ChoiceSingle, i => i == Array.IndexOf(entryValues, Value), (d, i, c) =>
+        {
+            ((IDialogInterface)d).Dismiss();
+            if (i < entryValues.Length)
+            {
+                Value = entryValues[i];
+            }
+        }));
+
+        internal override string Shown => " = " + Entry;
     }
 
+    // A tap opens a dialog with the stored string in an edit field (android:id/edit); OK stores the text.
     public class EditTextPreference : DialogPreference
     {
         public event EventHandler<BindEditTextEventArgs> BindEditText;
+
+        internal override void OnClick() => ShowDialog(alert =>
+        {
+            var edit = new AndroidX.AppCompat.Widget.AppCompatEditText(Fragment.Activity) { Id = StandIn.Res.EditId, Text = Prefs.GetString(Key, "") };
+            alert.View = edit;
+            BindEditText?.Invoke(this, new BindEditTextEventArgs(edit));
+            alert.SetButton(DialogButtonType.Positive, "OK", (s, e) => Prefs.Edit().PutString(Key, edit.Text).Commit());
+        });
+
+        internal override string Shown => " = " + Prefs.GetString(Key, "");
 
         public class BindEditTextEventArgs : EventArgs
         {
@@ -108,6 +180,7 @@ namespace AndroidX.Preference
         }
     }
 
+    // The screen lists its preferences as rows, one view per preference, in the order of the XML.
     public abstract class PreferenceFragmentCompat : AndroidX.Fragment.App.Fragment
     {
         readonly List<Preference> preferences = new List<Preference>();
@@ -124,15 +197,28 @@ namespace AndroidX.Preference
             OnCreatePreferences(savedInstanceState, null);
         }
 
-        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => new LinearLayout(Context) { Orientation = Orientation.Vertical };
+        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
+        {
+            var list = new LinearLayout(Context) { Orientation = Orientation.Vertical };
+            foreach (var p in preferences)
+            {
+                list.AddView(new StandIn.PreferenceView(Context, p));
+            }
+            return list;
+        }
 
         public void AddPreferencesFromResource(int preferencesResId)
         {
             foreach (var e in PreferenceManager.Screen(preferencesResId).Descendants().Where(e => e.Attribute(PreferenceManager.AndroidNs + "key") != null))
             {
-                var p = e.Name.LocalName == "ListPreference" ? new ListPreference()
-                    : e.Name.LocalName == "EditTextPreference" ? new EditTextPreference()
+                var kind = e.Name.LocalName;
+                int Int(string name, int otherwise) => int.TryParse((string)e.Attributes().FirstOrDefault(a => a.Name.LocalName == name), out var v) ? v : otherwise;
+                var p = kind == "ListPreference" ? new ListPreference()
+                    : kind == "EditTextPreference" ? new EditTextPreference()
+                    : PreferenceManager.IsBoolean(e) ? new TwoStatePreference { Default = (string)e.Attribute(PreferenceManager.AndroidNs + "defaultValue") == "true" }
+                    : kind == "SeekBarPreference" ? new SeekBarPreference { Min = Int("min", 0), Max = Int("max", 100), Default = Int("defaultValue", 0) }
                     : new Preference();
+                p.Fragment = this;
                 p.Key = (string)e.Attribute(PreferenceManager.AndroidNs + "key");
                 p.Title = StandIn.Res.Text((string)e.Attribute(PreferenceManager.AndroidNs + "title"));
                 p.Summary = StandIn.Res.Text((string)e.Attribute(PreferenceManager.AndroidNs + "summary"));
@@ -152,5 +238,22 @@ namespace AndroidX.Preference
         }
 
         public Preference FindPreference(string key) => preferences.FirstOrDefault(p => p.Key == key);
+    }
+}
+
+namespace StandIn
+{
+    // The row of one preference on its screen: title, summary and the widget's value; a tap goes to the preference.
+    internal sealed class PreferenceView : Android.Views.View
+    {
+        internal readonly AndroidX.Preference.Preference Preference;
+
+        internal PreferenceView(Android.Content.Context context, AndroidX.Preference.Preference preference) : base(context)
+        {
+            Preference = preference;
+            Click += (s, e) => preference.PerformClick();
+        }
+
+        public override string ToString() => "Preference " + Preference.Key + ": " + Preference;
     }
 }

@@ -15,6 +15,7 @@ namespace AndroidX.RecyclerView.Widget
         Adapter adapter;
         LayoutManager layout;
         bool fillPending;
+        internal ItemTouchHelper TouchHelper;
 
         public RecyclerView(Context c) : base(c)
         {
@@ -164,7 +165,36 @@ namespace AndroidX.RecyclerView.Widget
             this.callback = callback;
         }
 
-        public void AttachToRecyclerView(RecyclerView recyclerView) => recycler = recyclerView;
+        public void AttachToRecyclerView(RecyclerView recyclerView)
+        {
+            recycler = recyclerView;
+            recyclerView.TouchHelper = this;
+        }
+
+        // The user drags row from onto row to: the callback is asked for drag flags, then moves the row one place
+        // at a time (OnMove, OnMoved), then the row is dropped.
+        internal void Drag(int from, int to)
+        {
+            var holder = recycler.FindViewHolderForAdapterPosition(from) ?? throw new ArgumentException("No row " + from);
+            var flags = callback.GetMovementFlags(recycler, holder) >> 16;
+            if ((flags & (from < to ? Down : Up)) == 0)
+            {
+                throw new InvalidOperationException("Row " + from + " cannot be dragged that way");
+            }
+            callback.OnSelectedChanged(holder, ActionStateDrag);
+            for (var at = from; at != to; at += Math.Sign(to - from))
+            {
+                var target = recycler.FindViewHolderForAdapterPosition(at + Math.Sign(to - from));
+                if (target == null || !callback.OnMove(recycler, holder, target))
+                {
+                    break;
+                }
+                target.Position = at;
+                holder.Position = at + Math.Sign(to - from);
+                callback.OnMoved(recycler, holder, at, target, holder.Position, 0, 0);
+            }
+            callback.OnSelectedChanged(null, ActionStateIdle);
+        }
 
         public void StartDrag(RecyclerView.ViewHolder viewHolder) => callback.OnSelectedChanged(viewHolder, ActionStateDrag);
 

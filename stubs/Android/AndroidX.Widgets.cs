@@ -199,6 +199,8 @@ namespace AndroidX.ViewPager.Widget
         internal virtual void DropPages()
         {
         }
+
+        internal virtual View PageView(int position) => null;
     }
 
     // The pager keeps the current page and its neighbours instantiated, as with an offscreen page limit of 1.

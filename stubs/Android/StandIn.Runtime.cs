@@ -149,6 +149,7 @@ namespace StandIn
         static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
         static readonly Dictionary<string, object> values = new Dictionary<string, object>();
         internal static string AppDir;
+        internal const int EditId = 16908291;
 
         internal static void Load(Assembly app)
         {
@@ -156,6 +157,8 @@ namespace StandIn
             var generated = app.GetTypes().FirstOrDefault(t => t.Name == "Resource" && t.GetNestedType("Id") != null);
             AddIds(generated, "", n => n);
             AddIds(typeof(Android.Resource), "android:", Snake);
+            names[EditId] = new KeyValuePair<string, string>("id", "edit");
+            ids["android:id/edit"] = EditId;
             var libDir = Path.Combine(Path.GetDirectoryName(typeof(Res).Assembly.Location), "AndroidLib", "values");
             foreach (var dir in new[] { libDir, Path.Combine(AppDir, "Resources", "values") }.Where(Directory.Exists))
             {
@@ -578,6 +581,7 @@ namespace StandIn
     internal sealed class Alert
     {
         internal string Title, Message;
+        internal Android.Views.View View;
         readonly SortedDictionary<int, KeyValuePair<string, EventHandler<Android.Content.DialogClickEventArgs>>> buttons =
             new SortedDictionary<int, KeyValuePair<string, EventHandler<Android.Content.DialogClickEventArgs>>>();
         readonly Dictionary<int, Android.Widget.Button> buttonViews = new Dictionary<int, Android.Widget.Button>();
@@ -653,6 +657,10 @@ namespace StandIn
             if (Message != null)
             {
                 body.AddView(messageView = new Android.Widget.TextView(context) { Text = Message });
+            }
+            if (View != null)
+            {
+                body.AddView(View);
             }
             if (List != null)
             {

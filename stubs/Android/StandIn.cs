@@ -11,6 +11,8 @@ using Android.OS;
 using Android.Views;
 using Google.Android.Material.Snackbar;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Host")]
+
 namespace StandIn
 {
     /// <summary>
@@ -32,6 +34,9 @@ namespace StandIn
 
         /// <summary>Every toast shown, oldest first; the host may clear it.</summary>
         public static List<string> Toasts { get; } = new List<string>();
+
+        // What the app asked of other apps (dialler, maps, messages, camera), oldest first.
+        internal static readonly List<string> Outside = new List<string>();
 
         /// <summary>Bound services offered to the app, by the action of the intent that binds them.</summary>
         public static Dictionary<string, IBinder> Services { get; } = new Dictionary<string, IBinder>();

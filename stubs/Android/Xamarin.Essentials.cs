@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using Android.App;
 using Android.OS;
@@ -148,14 +149,38 @@ namespace Xamarin.Essentials
         public string Thoroughfare { get; set; }
     }
 
+    // The device's geocoder: the place of its table nearest to the position, within 2 km, else none.
     public static class Geocoding
     {
-        public static Task<IEnumerable<Placemark>> GetPlacemarksAsync(double latitude, double longitude) => Task.FromResult<IEnumerable<Placemark>>(new Placemark[0]);
+        internal static readonly List<KeyValuePair<Location, Placemark>> Places = new List<KeyValuePair<Location, Placemark>>();
+
+        public static Task<IEnumerable<Placemark>> GetPlacemarksAsync(double latitude, double longitude) =>
+            Task.FromResult<IEnumerable<Placemark>>(Nearest(latitude, longitude) is Placemark p ? new[] { p } : new Placemark[0]);
+
+        internal static Placemark Nearest(double latitude, double longitude)
+        {
+            lock (Places)
+            {
+                return Places.Select(p => new { p.Value, Km = Distance(p.Key, latitude, longitude) }).Where(p => p.Km <= 2).OrderBy(p => p.Km).FirstOrDefault()?.Value;
+            }
+        }
+
+        static double Distance(Location a, double latitude, double longitude)
+        {
+            double Rad(double d) => d * Math.PI / 180;
+            var h = Math.Pow(Math.Sin(Rad(latitude - a.Latitude) / 2), 2) + Math.Cos(Rad(a.Latitude)) * Math.Cos(Rad(latitude)) * Math.Pow(Math.Sin(Rad(longitude - a.Longitude) / 2), 2);
+            return 2 * 6371 * Math.Asin(Math.Sqrt(h));
+        }
     }
 
+    // The maps app: the place asked for is recorded.
     public static class Map
     {
-        public static Task OpenAsync(Location location) => Task.CompletedTask;
+        public static Task OpenAsync(Location location)
+        {
+            StandIn.Device.Record(StandIn.Device.Outside, "map " + location.Latitude + "," + location.Longitude);
+            return Task.CompletedTask;
+        }
     }
 
     public class FileBase
@@ -182,17 +207,31 @@ namespace Xamarin.Essentials
         public string Title { get; set; }
     }
 
-    // No camera answers here: a capture is cancelled.
+    // The camera takes a blank white picture, saved as a JPEG in the app's cache folder.
     public static class MediaPicker
     {
-        public static Task<FileResult> CapturePhotoAsync(MediaPickerOptions options = null) => Task.FromResult<FileResult>(null);
+        public static Task<FileResult> CapturePhotoAsync(MediaPickerOptions options = null)
+        {
+            var dir = Path.Combine(StandIn.Device.DataDir, "cache");
+            Directory.CreateDirectory(dir);
+            var file = Path.Combine(dir, "IMG_" + DateTime.Now.ToString("yyyyMMdd_HHmmssfff") + ".jpg");
+            using (var picture = new System.Drawing.Bitmap(640, 480))
+            {
+                using (var g = System.Drawing.Graphics.FromImage(picture))
+                {
+                    g.Clear(System.Drawing.Color.White);
+                }
+                picture.Save(file, System.Drawing.Imaging.ImageFormat.Jpeg);
+            }
+            StandIn.Device.Record(StandIn.Device.Outside, "camera " + Path.GetFileName(file));
+            return Task.FromResult(new FileResult(file));
+        }
     }
 
+    // The phone app: the number dialled is recorded.
     public static class PhoneDialer
     {
-        public static void Open(string number)
-        {
-        }
+        public static void Open(string number) => StandIn.Device.Record(StandIn.Device.Outside, "dial " + number);
     }
 
     public class SmsMessage
@@ -208,9 +247,14 @@ namespace Xamarin.Essentials
         public List<string> Recipients { get; }
     }
 
+    // The messages app: the message composed is recorded.
     public static class Sms
     {
-        public static Task ComposeAsync(SmsMessage message) => Task.CompletedTask;
+        public static Task ComposeAsync(SmsMessage message)
+        {
+            StandIn.Device.Record(StandIn.Device.Outside, "sms to " + string.Join(",", message.Recipients) + ": " + message.Body);
+            return Task.CompletedTask;
+        }
     }
 
     public static class Vibration
