@@ -150,9 +150,20 @@ namespace Google.Android.Material.Snackbar
         public const int LengthIndefinite = -2;
         public const int LengthLong = 0;
 
+        System.Threading.Timer timer;
+        internal int Duration;
+
         public View View { get; protected set; }
 
-        public void Show() => StandIn.Device.Shown(this, true);
+        // A timed bar goes away by itself: 1.5 s short, 2.75 s long.
+        public void Show()
+        {
+            StandIn.Device.Shown(this, true);
+            if (Duration != LengthIndefinite)
+            {
+                timer = new System.Threading.Timer(_ => StandIn.Device.Post(Dismiss), null, Duration == LengthShort ? 1500 : 2750, System.Threading.Timeout.Infinite);
+            }
+        }
 
         public void Dismiss() => StandIn.Device.Shown(this, false);
     }
@@ -170,7 +181,7 @@ namespace Google.Android.Material.Snackbar
             View = layout;
         }
 
-        public static Snackbar Make(View view, string text, int duration) => new Snackbar(view ?? throw new ArgumentException("No suitable parent found from the given view."), text);
+        public static Snackbar Make(View view, string text, int duration) => new Snackbar(view ?? throw new ArgumentException("No suitable parent found from the given view."), text) { Duration = duration };
 
         public static Snackbar Make(View view, ICharSequence text, int duration) => Make(view, text?.ToString(), duration);
 

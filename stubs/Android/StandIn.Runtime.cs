@@ -229,7 +229,9 @@ namespace StandIn
             throw new Android.Content.Res.Resources.NotFoundException(kind + " resource ID #0x" + id.ToString("x"));
         }
 
-        internal static string String(int id) => Text((string)Value(id, "string"));
+        // An id read as a string is coerced as Android does: an id item of values/*.xml holds "", a layout's @+id false.
+        internal static string String(int id) => Kind(id) != "id" ? Text((string)Value(id, "string"))
+            : values.TryGetValue("id/" + Name(id), out var v) ? (string)v : "false";
 
         internal static string[] Array(int id) => ((string[])Value(id, "array")).Select(Text).ToArray();
 

@@ -37,9 +37,11 @@ namespace AlsaTix.Tests
             while (!(server.StandardOutput.ReadLine() ?? throw new InvalidOperationException("The server did not start.")).StartsWith("listening"))
             {
             }
-            StandIn.Device.Start(typeof(Helper).Assembly, Path.Combine(home, "device"));
-            UseServer(Port);
+            Session = new Host.Session(Path.Combine(home, "device"), Port);
         }
+
+        /// <summary>The device with the app, as the host runs it.</summary>
+        public Host.Session Session { get; }
 
         /// <summary>
         /// Points the app at the server replacement on this port, as the communication settings do.
