@@ -60,7 +60,7 @@ namespace AlsaTix.Fragments
                     act.mCurrentFragment = new login();
                     act.SupportFragmentManager.BeginTransaction()
                              .SetCustomAnimations(Resource.Animation.abc_fade_in, Resource.Animation.abc_fade_out, Resource.Animation.abc_slide_in_bottom, Resource.Animation.abc_slide_out_bottom)
-                            .Replace(Resource.Id.content_frame, act.mCurrentFragment, "login")
+                            .Replace(Resource.Id.fragment_container, act.mCurrentFragment, "login")
                             .Commit();
                     // These drawer menu indexes are positional and depend on the order of items in
                     // the menu resource.
@@ -95,12 +95,12 @@ namespace AlsaTix.Fragments
 
                             root.SupportFragmentManager.BeginTransaction()
                                      .SetCustomAnimations(Resource.Animation.abc_fade_in, Resource.Animation.abc_fade_out, Resource.Animation.abc_slide_in_bottom, Resource.Animation.abc_slide_out_bottom)
-                                    .Replace(Resource.Id.content_frame, new Appointments.Calendar(), "Dashboard")
+                                    .Replace(Resource.Id.fragment_container, new Appointments.Calendar(), "Dashboard")
                                     .Commit();
                         };
                         act.SupportFragmentManager.BeginTransaction()
                                  .SetCustomAnimations(Resource.Animation.abc_fade_in, Resource.Animation.abc_fade_out, Resource.Animation.abc_slide_in_bottom, Resource.Animation.abc_slide_out_bottom)
-                                .Replace(Resource.Id.content_frame, truck, "Επιλογή οχήματος")
+                                .Replace(Resource.Id.fragment_container, truck, "Επιλογή οχήματος")
                                 .Commit();
                     }
                     else
