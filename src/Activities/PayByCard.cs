@@ -40,6 +40,7 @@ namespace AlsaTix.Activities
                     message = data.GetQueryParameter("message"),
                     action = data.GetQueryParameter("action"),
                     clientTransactionId = data.GetQueryParameter("clientTransactionId"),
+                    Delivery = gOID,
                     amount = System.Convert.ToInt32(data.GetQueryParameter("amount")),
                     rrn = data.GetQueryParameter("rrn"),
                     verificationMethod = data.GetQueryParameter("verificationMethod"),
