@@ -213,8 +213,8 @@ namespace Server
         }
 
         /// <summary>
-        /// Stores a print under the truck's next document number; a card payment for an appointment
-        /// with a delivery document becomes a payment of that delivery.
+        /// Stores a print under the truck's next document number; a card payment for a delivery
+        /// document (or an appointment with one) becomes a payment of that delivery.
         /// </summary>
         public void AddPrint(string oid, string truck, short type, string data)
         {
@@ -239,7 +239,7 @@ namespace Server
         {
             prints.Add(p);
             Appointment a = Appointments.FirstOrDefault(x => x.OID == ToGuid(p.OID));
-            Delivery d = a == null ? null : Deliveries.FirstOrDefault(x => x.OID == a.Delivery);
+            Delivery d = Deliveries.FirstOrDefault(x => x.OID == (a == null ? ToGuid(p.OID) : a.Delivery));
             PaymentMethod card = PaymentMethods.FirstOrDefault(m => m.Method == paymentMethod.paymentMethod_7);
             decimal amount = 0;
             try
