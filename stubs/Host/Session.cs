@@ -93,6 +93,7 @@ namespace Host
                     case "dialog": Dialog(Rest(1)); break;
                     case "refresh": Refresh(w[1]); break;
                     case "drag": Drag(w[1], Row(2).Value, Row(3).Value); break;
+                    case "swipe": Swipe(w[1], w[2] == "left" ? 1 : w[2] == "right" ? -1 : throw new FormatException()); break;
                     case "scan": Scanner.Read(w[1]); break;
                     case "gps": Gps(Number(1), Number(2)); break;
                     case "net": Net(w[1] != "none"); break;
@@ -345,6 +346,18 @@ namespace Host
         {
             var list = Find<RecyclerView>(name);
             Device.Run(() => (list.TouchHelper ?? throw new UsageException(name + " has no drag and drop")).Drag(from, to));
+            Device.WaitIdle();
+        }
+
+        /// <summary>Swipes the pager so named (or holding the view so named) a page on: left to the next page, right back.</summary>
+        public void Swipe(string name, int by)
+        {
+            var v = Find(name);
+            while (!(v is ViewPager))
+            {
+                v = v.Parent as View ?? throw new UsageException(name + " cannot be swiped");
+            }
+            Device.Run(() => ((ViewPager)v).CurrentItem += by);
             Device.WaitIdle();
         }
 
