@@ -128,7 +128,6 @@ namespace AlsaTix.Fragments
 
 		public void Initializemap(View view)
 		{
-			mapView.GetMapAsync(this);
 			if(mapView != null)
 			{
 				mapView.OnCreate(null);

@@ -330,7 +330,7 @@ namespace AlsaTix.Library.Adapters
             VH.EstHour.Text = items[position].Arrival.ToString("HH:mm");
 
             VH.Serie.Text = items[position].Serie.ToString();
-            VH.Number.Text = items[position].Serie.ToString();
+            VH.Number.Text = items[position].LocalObject.Number.ToString();
 
             // The status decides the colour of the round badge that shows the stop's Sort number.
             // A status outside these four cases keeps whatever drawable the recycled row last had.
