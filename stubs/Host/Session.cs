@@ -36,6 +36,8 @@ namespace Host
         /// </summary>
         public Session(string dataDir, int serverPort)
         {
+            // A Greek terminal: dates, numbers and money in the device's locale (el-GR).
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo("el-GR");
             Device.Start(typeof(AlsaTix.Library.Helper).Assembly, dataDir);
             AlsaTix.Library.Settings.UseLocalConnection = true;
             AlsaTix.Library.Settings.LocalServer = "127.0.0.1";
@@ -93,6 +95,7 @@ namespace Host
                     case "dialog": Dialog(Rest(1)); break;
                     case "refresh": Refresh(w[1]); break;
                     case "drag": Drag(w[1], Row(2).Value, Row(3).Value); break;
+                    case "swipe": Swipe(w[1], Row(2).Value); break;
                     case "scan": Scanner.Read(w[1]); break;
                     case "gps": Gps(Number(1), Number(2)); break;
                     case "net": Net(w[1] != "none"); break;
@@ -345,6 +348,14 @@ namespace Host
         {
             var list = Find<RecyclerView>(name);
             Device.Run(() => (list.TouchHelper ?? throw new UsageException(name + " has no drag and drop")).Drag(from, to));
+            Device.WaitIdle();
+        }
+
+        /// <summary>Swipes the pager so named to that page.</summary>
+        public void Swipe(string name, int page)
+        {
+            var pager = Find<ViewPager>(name);
+            Device.Run(() => pager.CurrentItem = page);
             Device.WaitIdle();
         }
 
