@@ -36,6 +36,8 @@ namespace Host
         /// </summary>
         public Session(string dataDir, int serverPort)
         {
+            // A Greek terminal: dates, numbers and money in the device's locale (el-GR).
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo("el-GR");
             Device.Start(typeof(AlsaTix.Library.Helper).Assembly, dataDir);
             AlsaTix.Library.Settings.UseLocalConnection = true;
             AlsaTix.Library.Settings.LocalServer = "127.0.0.1";
@@ -93,7 +95,7 @@ namespace Host
                     case "dialog": Dialog(Rest(1)); break;
                     case "refresh": Refresh(w[1]); break;
                     case "drag": Drag(w[1], Row(2).Value, Row(3).Value); break;
-                    case "swipe": Swipe(w[1], w[2] == "left" ? 1 : w[2] == "right" ? -1 : throw new FormatException()); break;
+                    case "swipe": Swipe(w[1], Row(2).Value); break;
                     case "scan": Scanner.Read(w[1]); break;
                     case "gps": Gps(Number(1), Number(2)); break;
                     case "net": Net(w[1] != "none"); break;
@@ -349,15 +351,11 @@ namespace Host
             Device.WaitIdle();
         }
 
-        /// <summary>Swipes the pager so named (or holding the view so named) a page on: left to the next page, right back.</summary>
-        public void Swipe(string name, int by)
+        /// <summary>Swipes the pager so named to that page.</summary>
+        public void Swipe(string name, int page)
         {
-            var v = Find(name);
-            while (!(v is ViewPager))
-            {
-                v = v.Parent as View ?? throw new UsageException(name + " cannot be swiped");
-            }
-            Device.Run(() => ((ViewPager)v).CurrentItem += by);
+            var pager = Find<ViewPager>(name);
+            Device.Run(() => pager.CurrentItem = page);
             Device.WaitIdle();
         }
 

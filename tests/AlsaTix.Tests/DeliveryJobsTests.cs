@@ -259,7 +259,7 @@ namespace AlsaTix.Tests
             string Row(int i) => session.Find<TextView>("vivaAmount", i).Text + " " + session.Find<TextView>("vivaStatus", i).Text;
             Assert.Equal(withTid, session.Find<RecyclerView>("receiptApp").ChildCount);
             Assert.Equal("310 success", Row(0));
-            session.Execute("swipe viewpager left");
+            session.Execute("swipe viewpager 1");
             Assert.Contains("page 1 of 2 \"Ολοκληρωμένες\"", session.Screen());
             Assert.Equal(withTid, session.Find<RecyclerView>("receiptApp").ChildCount);
             Assert.Equal("310 success", Row(0));
