@@ -105,13 +105,14 @@ namespace AlsaTix.Fragments
 
         public async void PrintOutgoings()
         {
+            // The carpets of the tab on screen.
+            var shown = adapter.frags[pager.CurrentItem].da;
+            var carpets = Enumerable.Range(0, shown.ItemCount).Select(shown.item).ToList();
             // Printing runs on a worker thread so the UI thread is not blocked while the printer
             // works.
             await Tasks.Task.Run(() =>
             {
-                // Adapter is created lazily and empty here, so this prints whatever items this
-                // fragment's own adapter holds.
-                Sunmi.getInstance().PrintOutgoings(Adapter.items);
+                Sunmi.getInstance().PrintOutgoings(carpets);
             });
         }
 
