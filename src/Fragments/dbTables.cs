@@ -1147,28 +1147,30 @@ namespace AlsaTix.Fragments
             {
                 try
                 {
-                    Helper.Deliveries.CompaniesAsync(Helper.DID);
-                    Helper.Deliveries.BranchesAsync(Helper.DID);
-                    Helper.Deliveries.WarehousesAsync(Helper.DID);
-                    Helper.Deliveries.AdvertisementAsync(Helper.DID);
-                    Helper.Deliveries.TrucksAsync(Helper.DID);
-                    Helper.Deliveries.CategoriesAsync(Helper.DID);
-                    Helper.Deliveries.QualitiesAsync(Helper.DID);
-                    Helper.Deliveries.ColorsAsync(Helper.DID);
-                    Helper.Deliveries.SizesAsync(Helper.DID);
-                    Helper.Deliveries.ServicesAsync(Helper.DID);
-                    Helper.Deliveries.CarpetRemarksAsync(Helper.DID);
-                    Helper.Deliveries.CollaboratorsAsync(Helper.DID);
-                    Helper.Deliveries.RegionAsync(Helper.DID);
-                    Helper.Deliveries.TaxOfficesAsync(Helper.DID);
-                    Helper.Deliveries.ProffesionsAsync(Helper.DID);
-                    Helper.Deliveries.FloorAsync(Helper.DID);
-                    Helper.Deliveries.PricelistAsync(Helper.DID);
-                    Helper.Deliveries.PriceAsync(Helper.DID);
-                    Helper.Deliveries.PaymentMethodAsync(Helper.DID);
+                    // Each call gets its own state object: the client answers a second outstanding
+                    // call with the same (or no) state with an error instead of the rows.
+                    Helper.Deliveries.CompaniesAsync(Helper.DID, new object());
+                    Helper.Deliveries.BranchesAsync(Helper.DID, new object());
+                    Helper.Deliveries.WarehousesAsync(Helper.DID, new object());
+                    Helper.Deliveries.AdvertisementAsync(Helper.DID, new object());
+                    Helper.Deliveries.TrucksAsync(Helper.DID, new object());
+                    Helper.Deliveries.CategoriesAsync(Helper.DID, new object());
+                    Helper.Deliveries.QualitiesAsync(Helper.DID, new object());
+                    Helper.Deliveries.ColorsAsync(Helper.DID, new object());
+                    Helper.Deliveries.SizesAsync(Helper.DID, new object());
+                    Helper.Deliveries.ServicesAsync(Helper.DID, new object());
+                    Helper.Deliveries.CarpetRemarksAsync(Helper.DID, new object());
+                    Helper.Deliveries.CollaboratorsAsync(Helper.DID, new object());
+                    Helper.Deliveries.RegionAsync(Helper.DID, new object());
+                    Helper.Deliveries.TaxOfficesAsync(Helper.DID, new object());
+                    Helper.Deliveries.ProffesionsAsync(Helper.DID, new object());
+                    Helper.Deliveries.FloorAsync(Helper.DID, new object());
+                    Helper.Deliveries.PricelistAsync(Helper.DID, new object());
+                    Helper.Deliveries.PriceAsync(Helper.DID, new object());
+                    Helper.Deliveries.PaymentMethodAsync(Helper.DID, new object());
                     // This call alone also takes the truck setting in addition to the device id.
-                    Helper.Deliveries.DocumentTypesAsync(Settings.Truck, Helper.DID);
-                    Helper.Deliveries.DocumentSeriesAsync(Helper.DID);
+                    Helper.Deliveries.DocumentTypesAsync(Settings.Truck, Helper.DID, new object());
+                    Helper.Deliveries.DocumentSeriesAsync(Helper.DID, new object());
 
 
 
