@@ -396,8 +396,55 @@ namespace AlsaTix.Activities
             }
         }
 
+        /// <summary>
+        /// Downloads the truck's rolls and the reference tables into the local database through the
+        /// handlers of Data.Helper.OnComplete. Each call gets its own state object, as the client
+        /// refuses a second outstanding call with the same (or no) state.
+        /// </summary>
         private async void Download()
         {
+            Library.Helper.Deliveries.GetRollsCompleted += Library.Data.Helper.OnComplete.Deliveries_GetRollsCompleted;
+            Library.Helper.Deliveries.GetRollsAsync(Library.Settings.Truck, Library.Helper.DID, new object());
+            Library.Helper.Deliveries.CompaniesCompleted += Library.Data.Helper.OnComplete.Deliveries_CompaniesCompleted;
+            Library.Helper.Deliveries.CompaniesAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.BranchesCompleted += Library.Data.Helper.OnComplete.Deliveries_BranchesCompleted;
+            Library.Helper.Deliveries.BranchesAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.WarehousesCompleted += Library.Data.Helper.OnComplete.Deliveries_WarehousessCompleted;
+            Library.Helper.Deliveries.WarehousesAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.AdvertisementCompleted += Library.Data.Helper.OnComplete.Deliveries_AdvertisementCompleted;
+            Library.Helper.Deliveries.AdvertisementAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.CategoriesCompleted += Library.Data.Helper.OnComplete.Deliveries_CategoriesCompleted;
+            Library.Helper.Deliveries.CategoriesAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.QualitiesCompleted += Library.Data.Helper.OnComplete.Deliveries_QualitiesCompleted;
+            Library.Helper.Deliveries.QualitiesAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.ColorsCompleted += Library.Data.Helper.OnComplete.Deliveries_ColorsCompleted;
+            Library.Helper.Deliveries.ColorsAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.SizesCompleted += Library.Data.Helper.OnComplete.Deliveries_SizesCompleted;
+            Library.Helper.Deliveries.SizesAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.ServicesCompleted += Library.Data.Helper.OnComplete.Deliveries_ServicesCompleted;
+            Library.Helper.Deliveries.ServicesAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.CarpetRemarksCompleted += Library.Data.Helper.OnComplete.Deliveries_CarpetRemarksCompleted;
+            Library.Helper.Deliveries.CarpetRemarksAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.CollaboratorsCompleted += Library.Data.Helper.OnComplete.Deliveries_CollaboratorsCompleted;
+            Library.Helper.Deliveries.CollaboratorsAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.RegionCompleted += Library.Data.Helper.OnComplete.Deliveries_RegionsCompleted;
+            Library.Helper.Deliveries.RegionAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.TaxOfficesCompleted += Library.Data.Helper.OnComplete.Deliveries_TaxOfficesCompleted;
+            Library.Helper.Deliveries.TaxOfficesAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.ProffesionsCompleted += Library.Data.Helper.OnComplete.Deliveries_ProffesionsCompleted;
+            Library.Helper.Deliveries.ProffesionsAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.FloorCompleted += Library.Data.Helper.OnComplete.Deliveries_FloorsCompleted;
+            Library.Helper.Deliveries.FloorAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.PricelistCompleted += Library.Data.Helper.OnComplete.Deliveries_PricelistCompleted;
+            Library.Helper.Deliveries.PricelistAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.PriceCompleted += Library.Data.Helper.OnComplete.Deliveries_PricesCompleted;
+            Library.Helper.Deliveries.PriceAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.TrucksCompleted += Library.Data.Helper.OnComplete.Deliveries_TrucksCompleted;
+            Library.Helper.Deliveries.TrucksAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.DocumentTypesCompleted += Library.Data.Helper.OnComplete.Deliveries_TypesCompleted;
+            Library.Helper.Deliveries.DocumentTypesAsync(Library.Settings.Truck, Library.Helper.DID, new object());
+            Library.Helper.Deliveries.DocumentSeriesCompleted += Library.Data.Helper.OnComplete.Deliveries_SeriesCompleted;
+            Library.Helper.Deliveries.DocumentSeriesAsync(Library.Helper.DID, new object());
         }
 
         /// <summary>
@@ -633,11 +680,12 @@ namespace AlsaTix.Activities
 
         /// <summary>
         /// Starts periodic position sends. The first Elapsed event fires one interval after this
-        /// call.
+        /// call. The handler is removed before it is added, so a second enable adds no second one.
         /// </summary>
         public void EnableTracking()
         {
             Timer.Enabled = true;
+            Timer.Elapsed -= Timer_Elapsed;
             Timer.Elapsed += Timer_Elapsed;
         }
         /// <summary>
@@ -692,7 +740,7 @@ namespace AlsaTix.Activities
                         // Coordinates use "n6" with current-culture separators, e.g. 37.98381
                         // becomes 37.983810. Speed and Course are nullable and are sent as empty
                         // strings when the device gives none.
-                        AlsaTix.Library.Helper.Deliveries.MyLocationAsync(AlsaTix.Library.Settings.Truck, ll.Latitude.ToString("n6"), ll.Longitude.ToString("n6"), ll.Speed.ToString(), ll.Course.ToString(), ll.Timestamp.ToString("MM/dd/yyyy HH:mm:ss"), AlsaTix.Library.Helper.DID);
+                        AlsaTix.Library.Helper.Deliveries.MyLocationAsync(AlsaTix.Library.Settings.Truck, ll.Latitude.ToString("n6"), ll.Longitude.ToString("n6"), ll.Speed.ToString(), ll.Course.ToString(), ll.Timestamp.ToString("MM/dd/yyyy HH:mm:ss"), AlsaTix.Library.Helper.DID, new object());
                     }
                 }
                 catch (FeatureNotSupportedException fnsEx)

@@ -567,11 +567,11 @@ namespace AlsaTix.Library.Data
                 db.Execute(Q0);
                 db.Execute(Q1);
 
-                // The handler is detached in both the success path and the error path, so repeated
-                // calls do not stack subscriptions on the shared Deliveries client.
-                AlsaTix.Library.Helper.Deliveries.GetRollsCompleted += OnComplete.Deliveries_GetRollsCompleted;
-                AlsaTix.Library.Helper.Deliveries.GetRollsAsync(Settings.Truck, AlsaTix.Library.Helper.DID);
+                // The handler is detached before it is attached, so repeated calls do not stack
+                // subscriptions on the shared Deliveries client; it stays to receive the rolls.
                 AlsaTix.Library.Helper.Deliveries.GetRollsCompleted -= OnComplete.Deliveries_GetRollsCompleted;
+                AlsaTix.Library.Helper.Deliveries.GetRollsCompleted += OnComplete.Deliveries_GetRollsCompleted;
+                AlsaTix.Library.Helper.Deliveries.GetRollsAsync(Settings.Truck, AlsaTix.Library.Helper.DID, new object());
 
                 return true;
             }
