@@ -152,7 +152,7 @@ namespace Server
             S.AddPrint(OID, Truck, Type, Data);
         }
 
-        /// <summary>Keeps the truck's database as backups/TRUCK/yyyyMMddHHmmssfff.db3.</summary>
+        /// <summary>Keeps the truck's database as backups/TRUCK/yyyyMMddHHmmssfff.db3; false when it cannot be stored.</summary>
         [WebMethod]
         public bool UploadFile(byte[] Data, string Truck)
         {
@@ -160,7 +160,14 @@ namespace Server
             {
                 return false;
             }
-            File.WriteAllBytes(Store.DataFile("backups", Store.SafeName(Truck), DateTime.Now.ToString("yyyyMMddHHmmssfff") + ".db3"), Data);
+            try
+            {
+                File.WriteAllBytes(Store.DataFile("backups", Store.SafeName(Truck), DateTime.Now.ToString("yyyyMMddHHmmssfff") + ".db3"), Data);
+            }
+            catch (IOException)
+            {
+                return false;
+            }
             return true;
         }
 

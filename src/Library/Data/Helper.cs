@@ -550,9 +550,10 @@ namespace AlsaTix.Library.Data
                     case dbCleaning.Weekly: if (DateTime.Today.DayOfWeek == DayOfWeek.Monday) db.Table<AlsaTix.Data.Tables.Appointment>().Delete(x => x.DoDate < DateTime.Today); break;
                     // Compares month numbers only, without the year. In March this removes
                     // appointments dated January or February of any year and keeps every March
-                    // through December date.
-                    case dbCleaning.Monthly: db.Table<AlsaTix.Data.Tables.Appointment>().Delete(x => x.DoDate.Month < DateTime.Today.Month); break;
-                    case dbCleaning.Yearly: db.Table<AlsaTix.Data.Tables.Appointment>().Delete(x => x.DoDate.Year < DateTime.Today.Year); break;
+                    // through December date. SQLite-net cannot translate .Month or .Year, so this
+                    // and the yearly case filter the rows after reading them.
+                    case dbCleaning.Monthly: db.Table<AlsaTix.Data.Tables.Appointment>().ToList().Where(x => x.DoDate.Month < DateTime.Today.Month).ToList().ForEach(x => db.Delete(x)); break;
+                    case dbCleaning.Yearly: db.Table<AlsaTix.Data.Tables.Appointment>().ToList().Where(x => x.DoDate.Year < DateTime.Today.Year).ToList().ForEach(x => db.Delete(x)); break;
                     default: return false;
                 }
 
@@ -695,8 +696,8 @@ namespace AlsaTix.Library.Data
                 {
                     case dbCleaning.Dayly: return db.Table<AlsaTix.Data.Tables.Appointment>().Where(x => x.DoDate < DateTime.Today).Count() > 0;
                     case dbCleaning.Weekly: if (DateTime.Today.DayOfWeek == DayOfWeek.Monday) return db.Table<AlsaTix.Data.Tables.Appointment>().Where(x => x.DoDate < DateTime.Today).Count() > 0; return false;
-                    case dbCleaning.Monthly: return db.Table<AlsaTix.Data.Tables.Appointment>().Where(x => x.DoDate.Month < DateTime.Today.Month).Count() > 0;
-                    case dbCleaning.Yearly: return db.Table<AlsaTix.Data.Tables.Appointment>().Where(x => x.DoDate.Year < DateTime.Today.Year).Count() > 0;
+                    case dbCleaning.Monthly: return db.Table<AlsaTix.Data.Tables.Appointment>().ToList().Where(x => x.DoDate.Month < DateTime.Today.Month).Count() > 0;
+                    case dbCleaning.Yearly: return db.Table<AlsaTix.Data.Tables.Appointment>().ToList().Where(x => x.DoDate.Year < DateTime.Today.Year).Count() > 0;
                     default: return false;
                 }
             }
