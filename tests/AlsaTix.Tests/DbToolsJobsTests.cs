@@ -340,7 +340,7 @@ namespace AlsaTix.Tests
             int interval = Settings.SendLocationInterval;
             bool on = Settings.SendLocation;
             var positions = Path.Combine(server, "positions.txt");
-            int Sent() => File.Exists(positions) ? File.ReadAllLines(positions).Count(l => l.Contains("38.654321")) : 0;
+            int Sent() => File.Exists(positions) ? File.ReadAllLines(positions).Count(l => l.Contains(38.654321.ToString("n6"))) : 0;
             Drawer("left_drawer_settings");
             session.Tap("button_document_setting_key_general");
             try
