@@ -123,10 +123,10 @@ namespace AlsaTix.Activities
             if (!object.Equals(itemOID, null))
             {
                 var GID = new System.Guid(itemOID);
-                // SingleOrDefault yields null when no row matches. In that case the next line
-                // dereferences null, so edit mode requires the row to already exist locally.
+                // SingleOrDefault yields null when no row matches. In that case Item fetches the
+                // customer from the server and stores it locally.
                 _Item = dbHelper.db.Table<AlsaTix.Data.Tables.Customer>().Where(c => c.OID == GID).SingleOrDefault();
-                location = new Location(Convert.ToDouble(_Item.Lat), Convert.ToDouble(_Item.Lon));
+                location = new Location(Convert.ToDouble(Item.Lat), Convert.ToDouble(Item.Lon));
             }
             else
             {

@@ -54,8 +54,19 @@ namespace AlsaTix.Fragments
             da = new CustomersAdapter(new List<Customer>());
             rv.SetAdapter(da);
             da.ItemClick += Adapter_ItemClick;
+            da.ItemLongClick += Adapter_ItemLongClick;
             
             return view;
+        }
+
+        /// <summary>
+        /// A long press opens the customer's card.
+        /// </summary>
+        private void Adapter_ItemLongClick(object sender, CustomersAdapterClickEventArgs e)
+        {
+            var intent = new Android.Content.Intent(Activity, typeof(Activities.Customer));
+            intent.PutExtra(Activities.Customer.EXTRA_OID, da.item(e.Position).OID.ToString());
+            Activity.StartActivity(intent);
         }
 
         private void Adapter_ItemClick(object sender, CustomersAdapterClickEventArgs e)

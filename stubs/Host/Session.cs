@@ -93,6 +93,7 @@ namespace Host
                     case "dialog": Dialog(Rest(1)); break;
                     case "refresh": Refresh(w[1]); break;
                     case "drag": Drag(w[1], Row(2).Value, Row(3).Value); break;
+                    case "swipe": Swipe(w[1], Row(2).Value); break;
                     case "scan": Scanner.Read(w[1]); break;
                     case "gps": Gps(Number(1), Number(2)); break;
                     case "net": Net(w[1] != "none"); break;
@@ -345,6 +346,20 @@ namespace Host
         {
             var list = Find<RecyclerView>(name);
             Device.Run(() => (list.TouchHelper ?? throw new UsageException(name + " has no drag and drop")).Drag(from, to));
+            Device.WaitIdle();
+        }
+
+        /// <summary>Swipes the pager so named to that page, as the user's finger moves it from page to page.</summary>
+        public void Swipe(string name, int page)
+        {
+            var pager = Find<ViewPager>(name);
+            Device.Run(() =>
+            {
+                while (pager.CurrentItem != page && page >= 0 && page < pager.Adapter.Count)
+                {
+                    pager.CurrentItem += Math.Sign(page - pager.CurrentItem);
+                }
+            });
             Device.WaitIdle();
         }
 

@@ -21,12 +21,16 @@ namespace AlsaTix.Fragments.Customers {
     /// with no text normalising.
     /// </summary>
     public class FindCustomers : CustomersFragment {
+        EditText search;
+
         public override void OnCreate(Android.OS.Bundle savedInstanceState) {
             base.OnCreate(savedInstanceState);
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) {
             View view = base.OnCreateView(inflater, container, savedInstanceState);
+            search = view.FindViewById<EditText>(Resource.Id.txtSearch);
+            search.Visibility = ViewStates.Visible;
             refresher.Refresh += HandleRefresh;
             return view;
         }
@@ -118,8 +122,8 @@ namespace AlsaTix.Fragments.Customers {
         }
 
         /// <summary>
-        /// Clears the list and asks the activity for the current location; the results come back
-        /// later through FindContactCompleted.
+        /// Clears the list, asks the activity for the current location and searches the server for
+        /// the typed text; the results come back later through FindContactCompleted.
         /// </summary>
         private async void HandleRefresh(object sender, EventArgs e) {
             if ( Helper.IsConnected ) {
@@ -130,6 +134,7 @@ namespace AlsaTix.Fragments.Customers {
                     // The spinner is stopped once the location call returns, which may be before
                     // the search results arrive.
                     await ((Activities.Customers)Activity).GetCurrentLocation();
+                    Helper.Deliveries.FindContactAsync(search.Text, Helper.DID);
                     refresher.Refreshing = false;
                 } catch (Exception) {
                     refresher.Refreshing = false;

@@ -180,10 +180,9 @@ namespace AlsaTix.Fragments.Customers {
                             string sktitle = $"Φόρτωση επαφών";
                             string skmsg = $"Θέλετε να αποθηκευτούν τοπικά";
 
-                            // The button wiring is inverted from the labels: this button wipes the
-                            // Customer table and stores the fetched list, replacing existing rows
-                            // on key clash, then reloads from disk.
-                            no.Click += (s, v) => {
+                            // Yes wipes the Customer table and stores the fetched list, replacing
+                            // existing rows on key clash, then reloads from disk.
+                            yes.Click += (s, v) => {
                                 snakbar.Dismiss();
                                 Helper.dbHelper.db.DeleteAll<AlsaTix.Data.Tables.Customer>();
                                 // true wraps the insert in one transaction, so a failure does not
@@ -193,7 +192,7 @@ namespace AlsaTix.Fragments.Customers {
                                 refresher.Refreshing = false;
                             };
                             // Shows the fetched list only; the stored table is left unchanged.
-                            yes.Click += (s, v) => {
+                            no.Click += (s, v) => {
                                 snakbar.Dismiss();
                                 da.SetData(cust);
                                 refresher.Refreshing = false;

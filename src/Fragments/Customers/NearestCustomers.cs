@@ -55,7 +55,7 @@ namespace AlsaTix.Fragments.Customers
                     await act.GetCurrentLocation();
                     // Only starts the request; the list is filled later by
                     // Deliveries_FindNearbyCustomersCompleted.
-                    Helper.Deliveries.FindNearbyCustomers(act.Location.Latitude, act.Location.Longitude,
+                    Helper.Deliveries.FindNearbyCustomersAsync(act.Location.Latitude, act.Location.Longitude,
                     Helper.DID);
                 }
                 catch (Exception)
