@@ -351,11 +351,17 @@ namespace Host
             Device.WaitIdle();
         }
 
-        /// <summary>Swipes the pager so named to that page.</summary>
+        /// <summary>Swipes the pager so named to that page, as the user's finger moves it from page to page.</summary>
         public void Swipe(string name, int page)
         {
             var pager = Find<ViewPager>(name);
-            Device.Run(() => pager.CurrentItem = page);
+            Device.Run(() =>
+            {
+                while (pager.CurrentItem != page && page >= 0 && page < pager.Adapter.Count)
+                {
+                    pager.CurrentItem += Math.Sign(page - pager.CurrentItem);
+                }
+            });
             Device.WaitIdle();
         }
 
