@@ -916,7 +916,7 @@ namespace AlsaTix.Activities
         }
 
         /// <summary>
-        /// The photo is captured through Xamarin.Essentials and copied into AppPhotoDir under the
+        /// The photo is captured through Xamarin.Essentials and copied into CarpetPhotoDir under the
         /// same file name as PhotoFile, which is the item's Carpet number.
         /// </summary>
         private async Task TakePhotoAsync()
@@ -925,7 +925,7 @@ namespace AlsaTix.Activities
             {
                 Title = $"{Item.OID}"
             });
-            var newFile = System.IO.Path.Combine(Library.Settings.AppPhotoDir.ToString(), PhotoFile.Name);
+            var newFile = System.IO.Path.Combine(Library.Settings.CarpetPhotoDir.ToString(), PhotoFile.Name);
 
             using (var stream = await photo.OpenReadAsync())
             using (var newStream = System.IO.File.OpenWrite(newFile))

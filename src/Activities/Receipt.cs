@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Android.App;
+using Android.Content;
 using Android.Content.PM;
 using Android.OS;
 using Android.Views;
@@ -11,6 +12,7 @@ using Clans.Fab;
 using AlsaTix.Data.Tables;
 using AlsaTix.Fragments.Receipt;
 using AlsaTix.Library;
+using AlsaTix.Library.BroadcastReceivers;
 using Fragment = AndroidX.Fragment.App.Fragment;
 using Toolbar = AndroidX.AppCompat.Widget.Toolbar;
 
@@ -40,6 +42,10 @@ namespace AlsaTix.Activities
         /// Bound only on devices with an internal scanner, the only ones that show a scan button.
         /// </summary>
         public Library.Scanning.Sunmi SunmiScanner;
+        /// <summary>
+        /// Gets the codes the scanner reads while this screen is in front.
+        /// </summary>
+        SunmiReceiver receiver;
         TextView toolbarTitle;
         #endregion
 
@@ -89,12 +95,73 @@ namespace AlsaTix.Activities
             SizeMenu = FindViewById<FloatingActionMenu>(Resource.Id.SizeMenu);
             OneSize = FindViewById<FloatingActionButton>(Resource.Id.OneSize);
 
+            // Binds the printer now, so that it is ready by the first print.
+            Library.Printing.Sunmi.getInstance();
             if (Helper.DeviceInfo.InternalScanner)
             {
                 SunmiScanner = new Library.Scanning.Sunmi(this);
+                receiver = new SunmiReceiver();
+                receiver.ScanReceived += Receiver_ScanReceived;
             }
 
             LoadFragment(new SumsPerType(), Resource.String.ic_receipt, "SumsPerType");
+        }
+
+        protected override void OnResume()
+        {
+            base.OnResume();
+            if (receiver != null)
+            {
+                RegisterReceiver(receiver, new IntentFilter(SunmiReceiver.ACTION_DATA_CODE_RECEIVED));
+            }
+        }
+
+        protected override void OnPause()
+        {
+            if (receiver != null)
+            {
+                UnregisterReceiver(receiver);
+            }
+            base.OnPause();
+        }
+
+        /// <summary>
+        /// A code read by the scanner goes to the screen shown: a category's screen adds an item
+        /// with it, SerialNums opens the item that holds it.
+        /// </summary>
+        void Receiver_ScanReceived(object sender, ScanResultsEventArgs e)
+        {
+            if (!long.TryParse(e.res.Text, out long code))
+            {
+                return;
+            }
+            if (mCurrentFragment is ItemsPerCategory items)
+            {
+                items.Scanned(code);
+            }
+            else if (mCurrentFragment is SumsPerCategory categories)
+            {
+                categories.Scanned(code);
+            }
+            else if (mCurrentFragment is SerialNums nums)
+            {
+                nums.Scanned(code);
+            }
+        }
+
+        /// <summary>
+        /// Adds an item of the category with a scanned code, unless an item already holds that code.
+        /// </summary>
+        public bool AddScanned(Guid category, long code)
+        {
+            if (Helper.dbHelper.db.Table<Incoming>().Where(i => i.Carpet == code).Count() > 0)
+            {
+                Helper.ErrorMessage("Αναζήτηση είδους", $"Ο κωδικός υπάρχει ήδη ! {code}", true);
+                return false;
+            }
+            Helper.dbHelper.db.Insert(new Incoming { Appointment = OrderID, Carpet = code, Category = category, Service = Guid.Empty, Size = Guid.Empty, Color = Guid.Empty, Keeping = -1 });
+            RefreshSums();
+            return true;
         }
 
         protected override void OnDestroy()
@@ -133,10 +200,23 @@ namespace AlsaTix.Activities
         }
 
         /// <summary>
-        /// Prints this receipt on the built-in printer.
+        /// Prints this receipt on the built-in printer. An unnumbered receipt takes the number after
+        /// the last one (LastDocuNum) when AutoNumbering is on; each print is kept in PrintLog and
+        /// marks the appointment printed.
         /// </summary>
         public void PrintDocument(bool detailed)
         {
+            if (App.Number == 0 && Settings.AutoNumbering)
+            {
+                Settings.LastDocuNum = Settings.LastDocuNum + 1;
+                Settings.LastDay = DateTime.Today;
+                App.Number = (int)Settings.LastDocuNum;
+            }
+            App.Printed = true;
+            App.PrintDate = DateTime.Now;
+            Helper.dbHelper.db.Update(App);
+            var codes = Helper.dbHelper.db.Table<Incoming>().Where(i => i.Appointment == App.OID).ToList().Select(i => i.Carpet.ToString());
+            Helper.dbHelper.db.Insert(new PrintLog { AID = App.OID, DID = App.Receipt, CID = App.Customer, Day = DateTime.Today, Time = App.PrintDate, Truck = App.Truck, Type = App.Type, Serie = App.Serie, Num = App.Number, Carpets = string.Join(",", codes), UDATE = DateTime.Now });
             Library.Printing.Sunmi.getInstance().PrintDocument(OrderID, detailed);
         }
 
@@ -154,6 +234,18 @@ namespace AlsaTix.Activities
             {
                 base.OnBackPressed();
             }
+        }
+
+        /// <summary>
+        /// Adds the items' check (9999), which SumsPerType handles, while SumsPerType is shown.
+        /// </summary>
+        public override bool OnCreateOptionsMenu(IMenu menu)
+        {
+            if (mCurrentFragment is SumsPerType)
+            {
+                menu.Add(0, 9999, 0, Resource.String.label_carpets).SetShowAsAction(ShowAsAction.Never);
+            }
+            return base.OnCreateOptionsMenu(menu);
         }
 
         public override bool OnOptionsItemSelected(IMenuItem item)

@@ -168,9 +168,9 @@ namespace AlsaTix.Library
             {
                 // Queries the database on every read.
                 var _SZS = Helper.dbHelper.Sizes.Select(s => s.OID.ToString()).ToArray();
-                // False only when Sizes holds exactly one row and its OID is 0. An empty table, or
-                // any other contents, gives true.
-                if (_SZS.Count() == 1 && _SZS[0] == "0")
+                // False only when Sizes holds exactly one row, the empty placeholder. An empty
+                // table, or any other contents, gives true.
+                if (_SZS.Count() == 1 && _SZS[0] == Guid.Empty.ToString())
                     return false;
                 return true;
             }

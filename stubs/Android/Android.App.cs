@@ -208,6 +208,11 @@ namespace Android.App
             DispatchFragments(Stage.Destroyed);
             OnDestroy();
             Stage = Stage.Destroyed;
+            // Its windows go with it (Android logs them as leaked).
+            foreach (var dialog in StandIn.Device.Dialogs.Where(d => d.Context == this))
+            {
+                dialog.Hide();
+            }
         }
 
         internal void PerformNewIntent(Intent intent) => OnNewIntent(intent);

@@ -205,7 +205,7 @@ namespace Host
         });
 
         /// <summary>
-        /// The view on screen with this resource id name (a preference by its key, a button also by its text), newest
+        /// The view on screen with this resource id name (a preference by its key, a button also by its text or label), newest
         /// dialog first; with a row, the row of the list so named, or the view so named in that row of a list.
         /// </summary>
         public View Find(string name, int? row = null) => Device.Run(() =>
@@ -390,7 +390,8 @@ namespace Host
         static bool IsList(View v) => v is RecyclerView || v is AbsListView;
 
         static bool Named(View v, string name) => Res.Name(v.Id) == name || v is PreferenceView p && p.Preference.Key == name
-            || v is Button b && string.Equals(b.Text, name, StringComparison.OrdinalIgnoreCase);
+            || v is Button b && string.Equals(b.Text, name, StringComparison.OrdinalIgnoreCase)
+            || v is Clans.Fab.FloatingActionButton f && string.Equals(f.LabelText, name, StringComparison.OrdinalIgnoreCase);
 
         static bool IsDrawer(View v) => v.Parent is DrawerLayout && new[] { "start", "end", "left", "right" }.Contains(v.LayoutGravity);
 
@@ -469,7 +470,7 @@ namespace Host
             texts.Clear();
         }
 
-        static bool Readable(View v) => !(v is ViewGroup) && (v.Id != 0 || v is TextView t && t.Text.Length > 0 || v is PreferenceView);
+        static bool Readable(View v) => !(v is ViewGroup) && (v.Id != 0 || v is TextView t && t.Text.Length > 0 || v is PreferenceView || v is Clans.Fab.FloatingActionButton);
 
         static string Describe(View v) => Flat(v.ToString()) + (v is EditText e && e.Text.Length == 0 && e.Hint != null ? " hint \"" + Flat(e.Hint) + "\"" : "")
             + (v.Enabled ? "" : " (disabled)");

@@ -199,6 +199,17 @@ namespace AlsaTix.Fragments.Receipt
 			((Activities.Receipt)Activity).SunmiScanner.scan();
 		}
 
+		/// <summary>
+		/// A code the scanner read: a new item of this category with it.
+		/// </summary>
+		public void Scanned(long code)
+		{
+			if (((Activities.Receipt)Activity).AddScanned(category.OID, code))
+			{
+				adapter.Refresh();
+			}
+		}
+
 		void HandleRefresh(object sender, EventArgs e)
 		{
 			adapter.Refresh();

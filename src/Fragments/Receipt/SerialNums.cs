@@ -174,6 +174,20 @@ namespace AlsaTix.Fragments.Receipt
 			}
 		}
 
+		/// <summary>
+		/// A code the scanner read: the item of the order that holds it opens.
+		/// </summary>
+		public void Scanned(long code)
+		{
+			int position = Items.FindIndex(i => i.Carpet == code);
+			if (position < 0)
+			{
+				Helper.ErrorMessage("Αναζήτηση είδους", $"Δεν βρέθηκε είδος με κωδικό {code}", true);
+				return;
+			}
+			Adapter_ItemClick(this, new RecyclerViewClickEventArgs { Position = position });
+		}
+
 		public void Adapter_ItemClick(object sender, RecyclerViewClickEventArgs e)
 		{
 			var item = adapter.dataset[e.Position];

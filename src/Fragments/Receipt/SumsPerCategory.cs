@@ -64,6 +64,15 @@ namespace AlsaTix.Fragments.Receipt
             adapter.SetData(Rows());
         }
 
+        /// <summary>
+        /// A code the scanner read: a new item, with it, of the selected row's category (the row
+        /// whose scan button was tapped).
+        /// </summary>
+        public void Scanned(long code)
+        {
+            Parent.AddScanned(adapter.Data[adapter.selectedItemPosition].CODE, code);
+        }
+
         // Με το πάτημα μίας κατηγορίας ανοίγουμε τα είδη της
         void Adapter_ItemClick(object sender, SumsPerCategoryAdapterClickEventArgs e)
         {
@@ -78,6 +87,7 @@ namespace AlsaTix.Fragments.Receipt
         {
             if (e.id == Resource.Id.scanItem)
             {
+                adapter.selectedItemPosition = e.Position;
                 Vibration.Vibrate();
                 Parent.SunmiScanner.scan();
             }
