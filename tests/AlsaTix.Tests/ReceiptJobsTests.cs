@@ -274,7 +274,8 @@ namespace AlsaTix.Tests
         {
             var app = NewOrder();
             Open(app);
-            long used = Receipt.FreeNums[1];
+            var free = Receipt.FreeNums;
+            long used = free[1], next = free[2];
             NewItem(NewOrder(), Blanket, used);
             NewItem(app, Machine);
             session.Menu("Είδη");
@@ -283,11 +284,11 @@ namespace AlsaTix.Tests
             session.LongTap("recycler", 0);
             Assert.Equal("Αντιστοίχιση Κωδικού", Dialog);
             Assert.DoesNotContain(used.ToString(), session.Screen());
-            Assert.Contains((used + 1).ToString(), session.Screen());
-            session.Dialog((used + 1).ToString());
+            Assert.Contains(next.ToString(), session.Screen());
+            session.Dialog(next.ToString());
             session.Dialog("Εντάξει");
-            Assert.Equal(used + 1, Items(app)[0].Carpet);
-            Assert.Equal((used + 1).ToString().Substring(7), Text("textC_view", 0));
+            Assert.Equal(next, Items(app)[0].Carpet);
+            Assert.Equal(next.ToString().Substring(7), Text("textC_view", 0));
 
             session.LongTap("recycler", 0);
             Assert.Equal(0, Items(app)[0].Carpet);
@@ -309,7 +310,6 @@ namespace AlsaTix.Tests
             Assert.Equal(1201, Db.Find<Tables.Appointment>(app.OID).Number);
             Assert.True(Db.Find<Tables.Appointment>(app.OID).Printed);
             Assert.Equal(1201, Settings.LastDocuNum);
-            Assert.Contains("Σειρά:", page.Single(l => l.StartsWith("Σειρά:")));
             Assert.EndsWith("No : 00201", page.Single(l => l.StartsWith("Σειρά:")));
             Assert.Contains(page, l => l.StartsWith("ΠΑΠΑΔΟΠΟΥΛΟΣ"));
             Assert.Contains(page, l => l.StartsWith("00101 ΧΑΛΙ ΜΗΧΑΝΗΣ"));
