@@ -189,10 +189,14 @@ namespace AlsaTix.Tests
         {
             ToRoute(sync: false);
             Assert.Empty(Rows());
+            Db.Table<Tables.Roll>().Delete(r => r.Truck == Truck);
+            Settings.LastDay = new DateTime(2001, 1, 1);
 
             session.Refresh("my_recycler_view");
 
             Assert.Equal("Φόρτωση ραντεβού\nΠροστέθηκαν 3 εγγραφές", Snack);
+            Assert.NotEmpty(Db.Table<Tables.Roll>().Where(r => r.Truck == Truck).ToList());
+            Assert.NotEqual(new DateTime(2001, 1, 1), Settings.LastDay);
             var apps = Db.Table<Tables.Appointment>().Where(a => a.DoDate == DateTime.Today).ToList();
             Assert.Equal(3, apps.Count);
             Assert.All(apps, a => Assert.Equal((Truck, 0), (a.Truck, a.Status)));

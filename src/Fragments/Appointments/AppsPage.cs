@@ -347,7 +347,7 @@ namespace AlsaTix.Fragments.Appointments
                         try
                         {
                             Helper.Deliveries.GetRollsCompleted += Deliveries_GetRollsCompleted;
-                            Helper.Deliveries.GetRollsAsync(Settings.Truck, Helper.DID, null);
+                            Helper.Deliveries.GetRollsAsync(Settings.Truck, Helper.DID, new object());
                         }
                         catch (Exception exe)
                         {
@@ -358,7 +358,7 @@ namespace AlsaTix.Fragments.Appointments
                         try
                         {
                             Helper.Deliveries.GetLastDocuNumCompleted += Deliveries_DocuNumCompleted;
-                            Helper.Deliveries.GetLastDocuNumAsync(Settings.Truck, Helper.DID, null);
+                            Helper.Deliveries.GetLastDocuNumAsync(Settings.Truck, Helper.DID, new object());
                         }
                         catch (Exception exe)
                         {
