@@ -327,7 +327,7 @@ namespace AlsaTix.Tests
         public void TheItemsScreensPrintMenuPrintsTheReceipt()
         {
             var app = NewOrder();
-            app.Number = 4321;
+            app.Number = 21;
             Db.Update(app);
             NewItem(app, Machine);
             Open(app);
@@ -335,7 +335,7 @@ namespace AlsaTix.Tests
 
             var page = Print("Εκτύπωση ετικετών");
 
-            Assert.EndsWith("No : 00321", page.Single(l => l.StartsWith("Σειρά:")));
+            Assert.EndsWith("No : 00021", page.Single(l => l.StartsWith("Σειρά:")));
             Assert.True(Db.Find<Tables.Appointment>(app.OID).Printed);
         }
 

@@ -262,9 +262,8 @@ namespace AlsaTix.Library.Printing
                     else
                     {
                         // Only the last three digits, padded to five: 12345 becomes "345" and then
-                        // "00345". The number must have at least three digits, or Substring
-                        // throws.
-                        number = App.Number.ToString().Substring(App.Number.ToString().Length - 3, 3).PadLeft(5, '0');
+                        // "00345".
+                        number = (App.Number % 1000).ToString().PadLeft(5, '0');
                     }
                     // se is read before tr is checked for null, so a missing truck or series fails
                     // here first.
