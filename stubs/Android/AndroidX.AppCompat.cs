@@ -14,7 +14,15 @@ namespace AndroidX.AppCompat.App
     {
         public ActionBar SupportActionBar { get; private set; }
 
-        public void SetSupportActionBar(Toolbar toolbar) => SupportActionBar = toolbar == null ? null : new ActionBar(toolbar);
+        public void SetSupportActionBar(Toolbar toolbar)
+        {
+            SupportActionBar = toolbar == null ? null : new ActionBar(toolbar);
+            // As on Android, the bar starts with the activity's title, its label.
+            if (toolbar != null && string.IsNullOrEmpty(toolbar.Title))
+            {
+                toolbar.Title = System.Reflection.CustomAttributeExtensions.GetCustomAttribute<Android.App.ActivityAttribute>(GetType())?.Label;
+            }
+        }
     }
 
     // The action bar of an AppCompat activity writes what it shows into its toolbar.
