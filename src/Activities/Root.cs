@@ -326,7 +326,7 @@ namespace AlsaTix.Activities
                         mDrawerToggle.OnOptionsItemSelected(item);
                         LoadFragment(new dbTables(), Resource.String.menu_dbTools, "dbTables", Resource.Animation.Anim_fade_in, Resource.Animation.Anim_slide_out);
                     }
-                    else if (mCurrentFragment is AlsaTix.Fragments.Preferences.Viva)
+                    else if ((mCurrentFragment is AlsaTix.Fragments.Preferences.Viva) || (mCurrentFragment is MyPos))
                     {
                         mDrawerToggle.DrawerIndicatorEnabled = false;
                         mDrawerToggle.OnOptionsItemSelected(item);

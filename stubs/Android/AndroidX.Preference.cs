@@ -60,7 +60,18 @@ namespace AndroidX.Preference
 
         public string Title { get; set; }
 
-        public string Summary { get; set; }
+        string summary;
+
+        // With app:useSimpleSummaryProvider the summary is the value shown, as AndroidX's SimpleSummaryProvider gives it.
+        internal bool SimpleSummary;
+
+        public string Summary
+        {
+            get => SimpleSummary ? (string.IsNullOrEmpty(Simple) ? "Δεν έχει οριστεί" : Simple) : summary;
+            set => summary = value;
+        }
+
+        internal virtual string Simple => null;
 
         public void SetSummary(int summaryResId) => Summary = StandIn.Res.String(summaryResId);
 
@@ -118,10 +129,12 @@ namespace AndroidX.Preference
     {
     }
 
-    // A tap opens a single-choice dialog of the entries; picking one stores its entry value as a string.
+    // A tap opens a single-choice dialog of the entries; picking one stores its entry value as a string. The value is
+    // kept by the preference (read when it joins the screen, the default stored if there is none), as AndroidX does.
     public class ListPreference : DialogPreference
     {
         string[] entries = new string[0], entryValues = new string[0];
+        string value;
 
         public void SetEntries(string[] entries) => this.entries = entries ?? new string[0];
 
@@ -129,8 +142,20 @@ namespace AndroidX.Preference
 
         public string Value
         {
-            get => Prefs.GetString(Key, null);
-            set => Prefs.Edit().PutString(Key, value).Commit();
+            get => value;
+            set
+            {
+                this.value = value;
+                Prefs.Edit().PutString(Key, value).Commit();
+            }
+        }
+
+        internal void SetInitialValue(string defaultValue)
+        {
+            if (Prefs.Contains(Key) || defaultValue != null)
+            {
+                Value = Prefs.GetString(Key, defaultValue);
+            }
         }
 
         public string Entry
@@ -168,6 +193,8 @@ namespace AndroidX.Preference
         });
 
         internal override string Shown => " = " + Prefs.GetString(Key, "");
+
+        internal override string Simple => Prefs.GetString(Key, null);
 
         public class BindEditTextEventArgs : EventArgs
         {
@@ -222,10 +249,12 @@ namespace AndroidX.Preference
                 p.Key = (string)e.Attribute(PreferenceManager.AndroidNs + "key");
                 p.Title = StandIn.Res.Text((string)e.Attribute(PreferenceManager.AndroidNs + "title"));
                 p.Summary = StandIn.Res.Text((string)e.Attribute(PreferenceManager.AndroidNs + "summary"));
+                p.SimpleSummary = (string)e.Attributes().FirstOrDefault(a => a.Name.LocalName == "useSimpleSummaryProvider") == "true";
                 if (p is ListPreference list)
                 {
                     list.SetEntries(Strings(e, "entries"));
                     list.SetEntryValues(Strings(e, "entryValues"));
+                    list.SetInitialValue(StandIn.Res.Text((string)e.Attribute(PreferenceManager.AndroidNs + "defaultValue")));
                 }
                 preferences.Add(p);
             }

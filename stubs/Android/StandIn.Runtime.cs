@@ -654,9 +654,9 @@ namespace StandIn
             }
             var context = dialog.Context;
             body = new Android.Widget.LinearLayout(context) { Orientation = Android.Widget.Orientation.Vertical };
-            if (Title != null)
+            if (dialog.Title != null)
             {
-                body.AddView(new Android.Widget.TextView(context) { Text = Title });
+                body.AddView(new Android.Widget.TextView(context) { Text = dialog.Title });
             }
             if (Message != null)
             {
