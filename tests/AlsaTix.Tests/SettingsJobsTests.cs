@@ -72,10 +72,10 @@ namespace AlsaTix.Tests
                 Assert.False(string.IsNullOrEmpty(Summary("DeviceVersion")));
 
                 session.Tap("Theme");
-                session.Dialog("Φωτεινό");
+                session.Dialog("Σκούρο");
 
                 Assert.Equal("1", Settings.Theme);
-                Assert.Equal("Φωτεινό", Summary("Theme"));
+                Assert.Equal("Σκούρο", Summary("Theme"));
                 Assert.Equal(AppCompatDelegate.ModeNightYes, AppCompatDelegate.DefaultNightMode);
             }
             finally
