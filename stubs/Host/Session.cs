@@ -199,7 +199,8 @@ namespace Host
                 sb.AppendLine("-- dialog --");
                 Show(d.Window.DecorView, sb, "  ");
             }
-            if (Device.Snackbar != null)
+            // A snackbar shows over its own activity only, as another activity on top covers it.
+            if (Device.Snackbar != null && Device.Snackbar.View.Context == Device.CurrentActivity)
             {
                 sb.AppendLine("-- snackbar --");
                 Show(Device.Snackbar.View, sb, "  ");
@@ -394,7 +395,7 @@ namespace Host
             {
                 yield return d.Window.DecorView;
             }
-            if (Device.Snackbar != null)
+            if (Device.Snackbar != null && Device.Snackbar.View.Context == Device.CurrentActivity)
             {
                 yield return Device.Snackbar.View;
             }
