@@ -43,6 +43,7 @@ namespace AlsaTix.Fragments
 
         private void LoginButton_Click(object sender, EventArgs e)
         {
+            Library.Helper.IsLoged = true;
             ((Root)Activity).LoadFragment(new Appointments.Calendar(), Resource.Id.layFrame, "Dashboard", Resource.Animation.Animation_Fade_In, Resource.Animation.Animation_Fade_Out);
             return;
         }

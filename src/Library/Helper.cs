@@ -76,7 +76,14 @@ namespace AlsaTix.Library
             get { return Android.Provider.Settings.Secure.GetString(Application.Context.ContentResolver, Android.Provider.Settings.Secure.AndroidId); }
         }
 
-        public static bool IsLoged { get; set; }
+        /// <summary>
+        /// Kept in the settings, so a later start goes past the login.
+        /// </summary>
+        public static bool IsLoged
+        {
+            get { return Settings.IsLoged; }
+            set { Settings.IsLoged = value; }
+        }
 
         public static Android.Bluetooth.BluetoothAdapter BluetoothAdapter
         {

@@ -95,6 +95,11 @@ namespace AlsaTix.Library
             get { return prefs.GetString("Theme", "0"); }
             set { prefs.Edit().PutString("Theme", value).Commit(); }
         }
+        public static bool IsLoged
+        {
+            get { return prefs.GetBoolean("IsLoged", false); }
+            set { prefs.Edit().PutBoolean("IsLoged", value).Commit(); }
+        }
         public static bool ChooseTruck
         {
             get { return prefs.GetBoolean("ChooseTruck", false); }

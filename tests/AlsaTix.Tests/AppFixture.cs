@@ -1,9 +1,12 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using AlsaTix.Library;
+using Host;
+using StandIn;
 using Xunit;
 
 namespace AlsaTix.Tests
@@ -52,6 +55,25 @@ namespace AlsaTix.Tests
             Settings.LocalServer = "127.0.0.1";
             Settings.ServerPort = port.ToString();
             Helper.ResetApi();
+        }
+
+        /// <summary>
+        /// Starts the app from its icon as on a device where nobody has logged in yet (the login
+        /// kept by an earlier test cleared), past the splash to the login screen.
+        /// </summary>
+        public static void ToLogin(Session session)
+        {
+            Settings.IsLoged = false;
+            session.Launch();
+            Assert.True(Device.WaitFor(() => ((Activities.Root)Device.CurrentActivity).SupportFragmentManager.Fragments.Any(f => f is Fragments.login && f.View != null), 10000));
+            Assert.True(Device.WaitIdle());
+        }
+
+        /// <summary>Starts the app and logs in, which opens the calendar.</summary>
+        public static void LogIn(Session session)
+        {
+            ToLogin(session);
+            session.Tap("LoginButton");
         }
 
         public static int FreePort()

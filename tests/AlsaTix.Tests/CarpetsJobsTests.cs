@@ -54,10 +54,7 @@ namespace AlsaTix.Tests
         /// <summary>Past the splash and the login, then the drawer item.</summary>
         void Open(string drawer)
         {
-            session.Launch();
-            Assert.True(Device.WaitFor(() => Root.SupportFragmentManager.Fragments.Any(f => f is login && f.View != null), 10000));
-            Assert.True(Device.WaitIdle());
-            session.Tap("LoginButton");
+            AppFixture.LogIn(session);
             session.Drawer(drawer);
         }
 

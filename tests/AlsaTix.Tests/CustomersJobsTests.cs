@@ -93,9 +93,7 @@ namespace AlsaTix.Tests
         void ToPicker()
         {
             Infra();
-            session.Launch();
-            Assert.True(Device.WaitFor(() => session.Screen().Contains("LoginButton"), 10000));
-            session.Tap("LoginButton");
+            AppFixture.LogIn(session);
             session.Drawer("left_drawer_apps");
             session.Tap("appsFab");
             Assert.IsType<Customers>(Device.CurrentActivity);

@@ -54,9 +54,7 @@ namespace AlsaTix.Tests
         {
             if (Device.Run(() => !(Device.CurrentActivity is Root r) || r.mDrawerToggle == null || r.mCurrentFragment == null || Device.Dialogs.Count > 0))
             {
-                session.Launch();
-                Assert.True(Device.WaitFor(() => ((Root)Device.CurrentActivity).SupportFragmentManager.Fragments.Any(f => f is login && f.View != null), 10000));
-                session.Tap("LoginButton");
+                AppFixture.LogIn(session);
             }
             session.Drawer(item);
         }

@@ -65,10 +65,7 @@ namespace AlsaTix.Tests
         /// <summary>Logs in as truck 2 and opens today's route, downloaded from the server with the regions and floors it shows.</summary>
         void OpenRoute()
         {
-            session.Launch();
-            Assert.True(Device.WaitFor(() => Device.Run(() => ((Root)Device.CurrentActivity).SupportFragmentManager.Fragments.Any(f => f is login && f.View != null)), 10000));
-            Device.WaitIdle();
-            session.Tap("LoginButton");
+            AppFixture.LogIn(session);
             Settings.Truck = Truck;
             Call(() =>
             {
@@ -250,10 +247,7 @@ namespace AlsaTix.Tests
             session.Execute("up");
             session.Execute("tap deliveryPayments 1");
             var withTid = Db.Table<Tables.Viva>().ToList().Count(v => !string.IsNullOrEmpty(v.tid));
-            session.Launch();
-            Device.WaitFor(() => Device.Run(() => ((Root)Device.CurrentActivity).SupportFragmentManager.Fragments.Any(f => f is login && f.View != null)), 10000);
-            Device.WaitIdle();
-            session.Tap("LoginButton");
+            AppFixture.LogIn(session);
 
             session.Drawer("left_drawer_Viva");
             string Row(int i) => session.Find<TextView>("vivaAmount", i).Text + " " + session.Find<TextView>("vivaStatus", i).Text;

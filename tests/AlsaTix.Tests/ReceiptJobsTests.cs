@@ -120,9 +120,7 @@ namespace AlsaTix.Tests
         {
             var open = NewOrder();
             var locked = NewOrder(locked: true);
-            session.Launch();
-            Assert.True(Device.WaitFor(() => Device.Run(() => ((Activities.Root)Device.CurrentActivity).SupportFragmentManager.Fragments.Any(f => f is login && f.View != null)), 10000));
-            session.Tap("LoginButton");
+            AppFixture.LogIn(session);
             session.Drawer("left_drawer_apps");
             var route = (RouteAppsAdapter)Device.Run(() => session.Find<RecyclerView>("my_recycler_view").GetAdapter());
             int Row(Tables.Appointment app) => Device.Run(() => Enumerable.Range(0, route.ItemCount).First(i => route.item(i).OID == app.OID));

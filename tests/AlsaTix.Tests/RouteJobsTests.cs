@@ -81,9 +81,7 @@ namespace AlsaTix.Tests
         {
             if (!Device.Run(() => Device.CurrentActivity is Root r && r.mCurrentFragment != null && !(r.mCurrentFragment is Splash || r.mCurrentFragment is login) && Device.Dialogs.Count == 0))
             {
-                session.Launch();
-                Assert.True(Device.WaitFor(() => Device.Run(() => Root.SupportFragmentManager.Fragments.Any(f => f is login && f.View != null)), 10000));
-                session.Tap("LoginButton");
+                AppFixture.LogIn(session);
             }
             session.Drawer("left_drawer_apps");
             if (sync)

@@ -47,9 +47,7 @@ namespace AlsaTix.Tests
         {
             if (!(Device.CurrentActivity is Root) || Device.Dialogs.Count > 0 || Device.Run(() => Root.mDrawerToggle) == null)
             {
-                session.Launch();
-                Assert.True(Device.WaitFor(() => Root.SupportFragmentManager.Fragments.Any(f => f is Fragments.login && f.View != null), 10000));
-                session.Tap("LoginButton");
+                AppFixture.LogIn(session);
             }
             session.Drawer("left_drawer_settings");
             Assert.Equal(typeof(Fragments.Preferences.Settings), Current);

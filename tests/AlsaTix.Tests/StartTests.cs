@@ -18,7 +18,7 @@ using Settings = AlsaTix.Library.Settings;
 
 namespace AlsaTix.Tests
 {
-    /// <summary>Start-up, login and navigation (jobs A1-A4, J1-J4), through Root as the host starts it.</summary>
+    /// <summary>Start-up, login and navigation, through Root as the host starts it.</summary>
     [Collection("App")]
     public class StartTests
     {
@@ -35,42 +35,31 @@ namespace AlsaTix.Tests
 
         static bool Shows<T>() => Device.Run(() => Root.SupportFragmentManager.Fragments.Any(f => f is T && f.View != null));
 
-        /// <summary>The app started from its icon, past the splash to the login screen.</summary>
-        void ToLogin()
-        {
-            session.Launch();
-            Assert.True(Device.WaitFor(Shows<login>, 10000));
-            Assert.True(Device.WaitIdle());
-        }
-
         void ToCalendar()
         {
-            ToLogin();
-            session.Tap("LoginButton");
+            AppFixture.LogIn(session);
             Assert.IsType<Calendar>(Device.Run(() => Root.mCurrentFragment));
         }
 
         [Fact]
-        public void TheLauncherBuildsTheShellAndShowsTheSplash()
+        public void TheLauncherShowsTheSplashWithTheVersionOnTheShell()
         {
+            Settings.IsLoged = false;
             session.Launch();
 
-            Assert.IsType<Root>(Device.CurrentActivity);
             Assert.StartsWith("== Root (screen kept on) ==", session.Screen());
             Assert.True(Shows<Splash>());
+            Assert.Equal("1.0 - 1", session.Find<TextView>("version").Text);
             Assert.Equal(ViewStates.Invisible, Root.mToolbar.Visibility);
-            Assert.NotNull(Root.mDrawerToggle);
-            Assert.NotNull(Root.SupportActionBar);
+            Assert.IsNotType<ColorDrawable>(Root.mToolbar.Background);
         }
 
         [Fact]
-        public void TheSplashShowsTheVersionAndGoesToLoginAfterThreeSeconds()
+        public void TheSplashGoesToLoginAfterThreeSeconds()
         {
             var start = DateTime.UtcNow;
-            session.Launch();
-            Assert.Equal("1.0 - 1", session.Find<TextView>("version").Text);
+            AppFixture.ToLogin(session);
 
-            Assert.True(Device.WaitFor(Shows<login>, 10000));
             Assert.True(DateTime.UtcNow - start >= TimeSpan.FromSeconds(3));
             Assert.Equal("Αποσύνδεση", Device.Run(() => Root.mLeftDrawer.Menu.GetItem(2).SubMenu.GetItem(2).ToString()));
         }
@@ -87,29 +76,43 @@ namespace AlsaTix.Tests
         }
 
         [Fact]
-        public void TheTruckChosenAtStartUpIsStoredAndTheCalendarOpens()
+        public void TheLoginIsKeptSoTheNextStartOpensTheDashboard()
         {
-            Helper.IsLoged = true;
-            Settings.ChooseTruck = true;
+            AppFixture.LogIn(session);
+
+            session.Launch();
+
+            Assert.True(Device.WaitFor(Shows<Dashboard>, 10000));
+            Assert.False(Shows<login>());
+        }
+
+        [Fact]
+        public void WithTheTruckChoiceOnTheNextStartAsksForTheTruckAndThenOpensTheCalendar()
+        {
+            AppFixture.LogIn(session);
+            session.Drawer("left_drawer_settings");
+            session.Tap("button_document_setting_route");
+            session.Tap("ChooseTruck");
             try
             {
                 session.Launch();
                 Assert.True(Device.WaitFor(Shows<Table>, 10000));
-                Assert.Null(Root.mDrawerToggle);
                 session.Refresh("recyclerView");
-                var rows = session.Find<AndroidX.RecyclerView.Widget.RecyclerView>("recyclerView");
-                Assert.True(Device.Run(() => rows.ChildCount) > 1);
 
                 session.Tap("recyclerView", 1);
 
                 var truck = Helper.dbHelper.db.Table<AlsaTix.Data.Tables.Truck>().ToList().Single(t => t.OID.ToString() == Settings.Truck);
                 Assert.NotEqual(Guid.Empty, truck.OID);
                 Assert.True(Shows<Calendar>());
-                Assert.NotNull(Root.mDrawerToggle);
+                Assert.Contains("drawer: Πίνακας ελέγχου", session.Execute("up"));
+                session.Drawer("left_drawer_apps");
+                Assert.Equal(typeof(Apps), Current);
+                session.Net(false);
+                Assert.Equal(Color.Red.ToArgb(), ((ColorDrawable)Root.mToolbar.Background).Color.ToArgb());
             }
             finally
             {
-                Helper.IsLoged = false;
+                session.Net(true);
                 Settings.ChooseTruck = false;
             }
         }
@@ -156,7 +159,7 @@ namespace AlsaTix.Tests
         [Fact]
         public void BackAsksAndOnlyOkExits()
         {
-            ToLogin();
+            AppFixture.ToLogin(session);
 
             session.Execute("back");
             Assert.Contains("Θέλετε να τερματίσετε την εφαρμογή", session.Screen());
