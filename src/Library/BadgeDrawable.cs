@@ -1,9 +1,7 @@
-using Android.App;
 using Android.Content;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Views;
-using AlsaTix.Services;
 
 namespace AlsaTix.Library
 {
@@ -11,7 +9,7 @@ namespace AlsaTix.Library
     /// Puts a round badge with a short text (e.g. a count) over the top right corner of a menu
     /// item's icon.
     /// </summary>
-    public class BadgeDrawable : IToolbarItemBadgeService
+    public class BadgeDrawable
     {
         public static void SetBadgeText(Context context, IMenuItem item, string text, Color backgroundColor, Color textColor)
         {
@@ -21,11 +19,6 @@ namespace AlsaTix.Library
             int half = System.Math.Max(icon.IntrinsicWidth / 2, 0);
             layers.SetLayerInset(1, half, 0, 0, half);
             item.SetIcon(layers);
-        }
-
-        public void SetBadge(Activity page, IMenuItem item, string value, Color backgroundColor, Color textColor)
-        {
-            SetBadgeText(page, item, value, backgroundColor, textColor);
         }
     }
 }

@@ -16,13 +16,11 @@ namespace AlsaTix.Library.Adapters.Receipts
         public event EventHandler<RecyclerViewClickEventArgs> ItemClick;
         public event EventHandler<RecyclerViewClickEventArgs> ItemLongClick;
 
-        Activity context;
         Appointment app;
         public List<Incoming> dataset;
 
         public RecyclerViewAdapter(Activity context, Appointment app)
         {
-            this.context = context;
             this.app = app;
             dataset = Items();
         }
