@@ -347,104 +347,15 @@ namespace Android.App
             base.Show();
         }
 
-        public class Builder : Java.Lang.Object
+        public class Builder : StandIn.AlertBuilder<Builder, AlertDialog>
         {
-            readonly Context context;
-            readonly StandIn.Alert alert = new StandIn.Alert();
-
-            public Builder(Context context)
+            public Builder(Context context) : base(context)
             {
-                this.context = context;
             }
 
             public Builder SetTitle(int titleId) => SetTitle(context.GetString(titleId));
 
-            public Builder SetTitle(string title)
-            {
-                alert.Title = title;
-                return this;
-            }
-
-            public Builder SetMessage(string message)
-            {
-                alert.Message = message;
-                return this;
-            }
-
-            public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler)
-            {
-                alert.SetButton(DialogButtonType.Positive, text, handler);
-                return this;
-            }
-
-            public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler)
-            {
-                alert.SetButton(DialogButtonType.Negative, text, handler);
-                return this;
-            }
-
-            public Builder SetSingleChoiceItems(string[] items, int checkedItem, EventHandler<DialogClickEventArgs> handler)
-            {
-                alert.SetItems(items, AbsListView.ChoiceSingle, i => i == checkedItem, (d, i, c) => handler?.Invoke(d, new DialogClickEventArgs(i)));
-                return this;
-            }
-
-            public Builder SetMultiChoiceItems(string[] items, bool[] checkedItems, EventHandler<DialogMultiChoiceClickEventArgs> handler)
-            {
-                alert.SetItems(items, AbsListView.ChoiceMultiple, i => checkedItems != null && checkedItems[i], (d, i, c) =>
-                {
-                    if (checkedItems != null)
-                    {
-                        checkedItems[i] = c;
-                    }
-                    handler?.Invoke(d, new DialogMultiChoiceClickEventArgs(i, c));
-                });
-                return this;
-            }
-
-            public AlertDialog Create() => new AlertDialog(context, alert);
-
-            public AlertDialog Show()
-            {
-                var d = Create();
-                d.Show();
-                return d;
-            }
-        }
-    }
-
-    public class DatePickerDialog : AlertDialog
-    {
-        DateTime date;
-
-        // As on Android, the month counts from 0.
-        public DatePickerDialog(Context context, EventHandler<DateSetEventArgs> callBack, int year, int month, int dayOfMonth) : base(context, new StandIn.Alert())
-        {
-            date = new DateTime(year, month + 1, dayOfMonth);
-            Alert.SetButton(DialogButtonType.Positive, "OK", (s, e) => callBack?.Invoke(this, new DateSetEventArgs(date)));
-            Alert.SetButton(DialogButtonType.Negative, "Cancel", null);
-        }
-
-        public void UpdateDate(int year, int month, int dayOfMonth)
-        {
-            date = new DateTime(year, month + 1, dayOfMonth);
-            Alert.SetMessage(date.ToString("dd/MM/yyyy"));
-        }
-
-        public override void Show()
-        {
-            Alert.Message = date.ToString("dd/MM/yyyy");
-            base.Show();
-        }
-
-        public class DateSetEventArgs : EventArgs
-        {
-            public DateSetEventArgs(DateTime date)
-            {
-                Date = date;
-            }
-
-            public DateTime Date { get; }
+            public override AlertDialog Create() => new AlertDialog(context, alert);
         }
     }
 
@@ -458,13 +369,6 @@ namespace Android.App
             this.minute = minute;
             Alert.SetButton(DialogButtonType.Positive, "OK", (s, e) => callBack?.Invoke(this, new TimeSetEventArgs(hour, this.minute)));
             Alert.SetButton(DialogButtonType.Negative, "Cancel", null);
-        }
-
-        public void UpdateTime(int hourOfDay, int minuteOfHour)
-        {
-            hour = hourOfDay;
-            minute = minuteOfHour;
-            Alert.SetMessage(hour.ToString("00") + ":" + minute.ToString("00"));
         }
 
         public override void Show()

@@ -117,8 +117,6 @@ namespace Android.Content
         {
             Actions.Add(action);
         }
-
-        public void AddAction(string action) => Actions.Add(action);
     }
 
     public class ContextWrapper : Context

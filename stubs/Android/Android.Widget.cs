@@ -61,12 +61,6 @@ namespace Android.Widget
             }
         }
 
-        public ICharSequence TextFormatted
-        {
-            get => new Java.Lang.String(text);
-            set => Text = value?.ToString();
-        }
-
         public string Hint { get; set; }
 
         public InputTypes InputType { get; set; }

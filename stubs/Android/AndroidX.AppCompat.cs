@@ -130,50 +130,15 @@ namespace AndroidX.AppCompat.App
             base.Show();
         }
 
-        public class Builder : Java.Lang.Object
+        public class Builder : StandIn.AlertBuilder<Builder, AlertDialog>
         {
-            readonly Context context;
-            readonly StandIn.Alert alert = new StandIn.Alert();
-
-            public Builder(Context context)
+            public Builder(Context context) : base(context)
             {
-                this.context = context;
             }
 
             public Builder SetIconAttribute(int attrId) => this;
 
-            public Builder SetTitle(string title)
-            {
-                alert.Title = title;
-                return this;
-            }
-
-            public Builder SetMessage(string message)
-            {
-                alert.Message = message;
-                return this;
-            }
-
-            public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler)
-            {
-                alert.SetButton(DialogButtonType.Positive, text, handler);
-                return this;
-            }
-
-            public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler)
-            {
-                alert.SetButton(DialogButtonType.Negative, text, handler);
-                return this;
-            }
-
-            public AlertDialog Create() => new AlertDialog(context, alert);
-
-            public AlertDialog Show()
-            {
-                var d = Create();
-                d.Show();
-                return d;
-            }
+            public override AlertDialog Create() => new AlertDialog(context, alert);
         }
     }
 }

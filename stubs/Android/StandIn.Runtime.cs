@@ -686,4 +686,68 @@ namespace StandIn
             dialog.SetContentView(body);
         }
     }
+
+    // The body of both dialog builders (Android.App's and AppCompat's): each setter returns TBuilder, Create makes TDialog.
+    public abstract class AlertBuilder<TBuilder, TDialog> : Java.Lang.Object where TBuilder : AlertBuilder<TBuilder, TDialog> where TDialog : Android.App.Dialog
+    {
+        internal readonly Android.Content.Context context;
+        internal readonly Alert alert = new Alert();
+
+        protected AlertBuilder(Android.Content.Context context)
+        {
+            this.context = context;
+        }
+
+        public TBuilder SetTitle(string title)
+        {
+            alert.Title = title;
+            return (TBuilder)this;
+        }
+
+        public TBuilder SetMessage(string message)
+        {
+            alert.Message = message;
+            return (TBuilder)this;
+        }
+
+        public TBuilder SetPositiveButton(string text, EventHandler<Android.Content.DialogClickEventArgs> handler)
+        {
+            alert.SetButton(Android.Content.DialogButtonType.Positive, text, handler);
+            return (TBuilder)this;
+        }
+
+        public TBuilder SetNegativeButton(string text, EventHandler<Android.Content.DialogClickEventArgs> handler)
+        {
+            alert.SetButton(Android.Content.DialogButtonType.Negative, text, handler);
+            return (TBuilder)this;
+        }
+
+        public TBuilder SetSingleChoiceItems(string[] items, int checkedItem, EventHandler<Android.Content.DialogClickEventArgs> handler)
+        {
+            alert.SetItems(items, Android.Widget.AbsListView.ChoiceSingle, i => i == checkedItem, (d, i, c) => handler?.Invoke(d, new Android.Content.DialogClickEventArgs(i)));
+            return (TBuilder)this;
+        }
+
+        public TBuilder SetMultiChoiceItems(string[] items, bool[] checkedItems, EventHandler<Android.Content.DialogMultiChoiceClickEventArgs> handler)
+        {
+            alert.SetItems(items, Android.Widget.AbsListView.ChoiceMultiple, i => checkedItems != null && checkedItems[i], (d, i, c) =>
+            {
+                if (checkedItems != null)
+                {
+                    checkedItems[i] = c;
+                }
+                handler?.Invoke(d, new Android.Content.DialogMultiChoiceClickEventArgs(i, c));
+            });
+            return (TBuilder)this;
+        }
+
+        public abstract TDialog Create();
+
+        public TDialog Show()
+        {
+            var d = Create();
+            d.Show();
+            return d;
+        }
+    }
 }
