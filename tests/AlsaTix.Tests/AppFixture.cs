@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using AlsaTix.Library;
 using Host;
 using StandIn;
@@ -74,6 +75,43 @@ namespace AlsaTix.Tests
         {
             ToLogin(session);
             session.Tap("LoginButton");
+        }
+
+        /// <summary>
+        /// Runs a step on the UI thread, as the screens start their web-service calls, and waits until
+        /// the app is idle again (the call answered and its handlers run).
+        /// </summary>
+        public static void Call(Action start)
+        {
+            Device.Run(start);
+            Assert.True(Device.WaitIdle());
+        }
+
+        /// <summary>The number of rows of a table of the device's database.</summary>
+        public static int Count(string table) => Helper.dbHelper.db.ExecuteScalar<int>($"select count(*) from {table}");
+
+        /// <summary>
+        /// Downloads reference tables as the app's download does: each handler of
+        /// Helper.OnComplete is attached to the web service's event it answers (FloorCompleted for
+        /// its FloorCompletedEventArgs), the call is started on the UI thread for this device (and for
+        /// the chosen truck, the rolls), and when the answer is stored the handler is detached again.
+        /// </summary>
+        public static void Download(params Delegate[] handlers)
+        {
+            var ws = Helper.Deliveries;
+            foreach (var handler in handlers)
+            {
+                string call = Regex.Replace(handler.Method.GetParameters()[1].ParameterType.Name, "CompletedEventArgs$", "");
+                var completed = ws.GetType().GetEvent(call + "Completed");
+                var stored = Delegate.CreateDelegate(completed.EventHandlerType, handler.Method);
+                var start = ws.GetType().GetMethods().Single(m => m.Name == call + "Async" && m.GetParameters().All(p => p.ParameterType == typeof(string)));
+                Call(() =>
+                {
+                    completed.AddEventHandler(ws, stored);
+                    start.Invoke(ws, start.GetParameters().Select(p => (object)(p.Name == "Truck" ? Settings.Truck : Helper.DID)).ToArray());
+                });
+                Device.Run(() => completed.RemoveEventHandler(ws, stored));
+            }
         }
 
         public static int FreePort()

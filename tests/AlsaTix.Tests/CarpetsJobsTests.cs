@@ -16,7 +16,7 @@ using Tables = AlsaTix.Data.Tables;
 
 namespace AlsaTix.Tests
 {
-    /// <summary>Outgoing carpets, their printed summary and the rolls (jobs D1-D4, F8), reached as a user reaches them.</summary>
+    /// <summary>Outgoing carpets, their printed summary and the rolls, reached as a user reaches them.</summary>
     [Collection("App")]
     public class CarpetsJobsTests : IDisposable
     {
@@ -95,8 +95,7 @@ namespace AlsaTix.Tests
             Assert.DoesNotContain(customer, c => c.Contains(" | 002 | "));
 
             var pager = session.Find<ViewPager>("viewpager");
-            Device.Run(() => pager.CurrentItem = 1);
-            Assert.True(Device.WaitIdle());
+            AppFixture.Call(() => pager.CurrentItem = 1);
             Assert.Contains("page 1 of 2 \"Ράφι\"", session.Screen());
             Assert.Equal(customer.OrderBy(c => c), Carpets().OrderBy(c => c));
         }

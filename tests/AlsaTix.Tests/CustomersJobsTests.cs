@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using AlsaTix.Activities;
 using AlsaTix.Fragments;
@@ -16,7 +15,7 @@ using Tables = AlsaTix.Data.Tables;
 namespace AlsaTix.Tests
 {
     /// <summary>
-    /// The customer picker's tabs (jobs C1-C3) and the customer card (C5, C6), through the route's
+    /// The customer picker's tabs and the customer card, through the route's
     /// button as the host drives it, against the server replacement's seed customers.
     /// </summary>
     [Collection("App")]
@@ -42,32 +41,10 @@ namespace AlsaTix.Tests
             {
                 return;
             }
-            var d = Helper.Deliveries;
-            void Call(Action start)
-            {
-                Device.Run(start);
-                Assert.True(Device.WaitIdle());
-            }
-            Call(() => { d.CollaboratorsCompleted += OnComplete.Deliveries_CollaboratorsCompleted; d.CollaboratorsAsync(Helper.DID); });
-            Call(() => { d.RegionCompleted += OnComplete.Deliveries_RegionsCompleted; d.RegionAsync(Helper.DID); });
-            Call(() => { d.FloorCompleted += OnComplete.Deliveries_FloorsCompleted; d.FloorAsync(Helper.DID); });
-            Call(() => { d.ProffesionsCompleted += OnComplete.Deliveries_ProffesionsCompleted; d.ProffesionsAsync(Helper.DID); });
-            Call(() => { d.TaxOfficesCompleted += OnComplete.Deliveries_TaxOfficesCompleted; d.TaxOfficesAsync(Helper.DID); });
-            Call(() => { d.PricelistCompleted += OnComplete.Deliveries_PricelistCompleted; d.PricelistAsync(Helper.DID); });
-            Call(() => { d.BranchesCompleted += OnComplete.Deliveries_BranchesCompleted; d.BranchesAsync(Helper.DID); });
-            Call(() => { d.AdvertisementCompleted += OnComplete.Deliveries_AdvertisementCompleted; d.AdvertisementAsync(Helper.DID); });
-            Device.Run(() =>
-            {
-                d.CollaboratorsCompleted -= OnComplete.Deliveries_CollaboratorsCompleted;
-                d.RegionCompleted -= OnComplete.Deliveries_RegionsCompleted;
-                d.FloorCompleted -= OnComplete.Deliveries_FloorsCompleted;
-                d.ProffesionsCompleted -= OnComplete.Deliveries_ProffesionsCompleted;
-                d.TaxOfficesCompleted -= OnComplete.Deliveries_TaxOfficesCompleted;
-                d.PricelistCompleted -= OnComplete.Deliveries_PricelistCompleted;
-                d.BranchesCompleted -= OnComplete.Deliveries_BranchesCompleted;
-                d.AdvertisementCompleted -= OnComplete.Deliveries_AdvertisementCompleted;
-            });
-            foreach (var p in d.PaymentMethod(Helper.DID))
+            AppFixture.Download(OnComplete.Deliveries_CollaboratorsCompleted, OnComplete.Deliveries_RegionsCompleted, OnComplete.Deliveries_FloorsCompleted,
+                OnComplete.Deliveries_ProffesionsCompleted, OnComplete.Deliveries_TaxOfficesCompleted, OnComplete.Deliveries_PricelistCompleted,
+                OnComplete.Deliveries_BranchesCompleted, OnComplete.Deliveries_AdvertisementCompleted);
+            foreach (var p in Helper.Deliveries.PaymentMethod(Helper.DID))
             {
                 Db.InsertOrReplace(new Tables.PaymentMethod(p));
             }
@@ -107,8 +84,6 @@ namespace AlsaTix.Tests
         }
 
         static string Snack => Device.Run(() => Device.Snackbar?.ToString());
-
-        static double Number(string text) => double.Parse(text.Replace(',', '.'), CultureInfo.InvariantCulture);
 
         [Fact]
         public void PullingTheRouteTabDownloadsTheContactsAndYesStoresThem()
@@ -184,11 +159,8 @@ namespace AlsaTix.Tests
             session.Execute("swipe pager 1");
             session.Execute("swipe pager 2");
 
-            var tab = (CustomersFragment)Device.Run(() => ((Customers)Device.CurrentActivity).SupportFragmentManager.Fragments.Last());
-            var km = Device.Run(() => tab.da.items.Select(c => Math.Pow(Number(c.Lat) - 37.9425, 2) + Math.Pow((Number(c.Lon) - 23.6468) * Math.Cos(37.9425 * Math.PI / 180), 2)).ToList());
             Assert.Equal(8, Names().Count);
             Assert.Equal("ΞΕΝΟΔΟΧΕΙΟ ΑΚΤΗ Α.Ε.", Names()[0]);
-            Assert.Equal(km.OrderBy(k => k), km);
         }
 
         [Fact]

@@ -2,10 +2,10 @@ using System;
 using System.Linq;
 using AlsaTix.Deliveries;
 using AlsaTix.Library;
-using StandIn;
 using Xunit;
 using OnComplete = AlsaTix.Library.Data.Helper.OnComplete;
 using Tables = AlsaTix.Data.Tables;
+using static AlsaTix.Tests.AppFixture;
 
 namespace AlsaTix.Tests
 {
@@ -15,17 +15,6 @@ namespace AlsaTix.Tests
         static readonly string[] Schema = { "Company", "Branch", "Advertisement", "Categorie", "Color", "Quality", "Serie", "DocumentType", "Floor", "Profession", "Region", "Shelf", "Size", "TaxOffice", "Truck", "Route", "Appointment", "Address", "Customer", "Incoming", "Roll", "Backup", "Warehouse", "Collaborator", "Service", "Pricelist", "Price", "PaymentMethod", "CarpetRemark", "PrintLog", "Viva", "Payment" };
 
         static SQLite.SQLiteConnection Db => Helper.dbHelper.db;
-
-        /// <summary>
-        /// Starts a web-service call on the UI thread, as the screens do, and waits for its answer.
-        /// </summary>
-        static void Call(Action start)
-        {
-            Device.Run(start);
-            Assert.True(Device.WaitIdle());
-        }
-
-        static int Count(string table) => Db.ExecuteScalar<int>($"select count(*) from {table}");
 
         [Fact]
         public void TheDatabaseHasEveryTableAndIsSeededOnce()
@@ -45,21 +34,7 @@ namespace AlsaTix.Tests
         public void DownloadedTrucksAndRollsAreStoredAndADownloadAgainUpdatesThem()
         {
             Settings.Truck = "13000000-0000-4000-8000-000000000001";
-            void Download()
-            {
-                Call(() =>
-                {
-                    Helper.Deliveries.TrucksCompleted += OnComplete.Deliveries_TrucksCompleted;
-                    Helper.Deliveries.TrucksAsync(Helper.DID);
-                });
-                Call(() =>
-                {
-                    Helper.Deliveries.TrucksCompleted -= OnComplete.Deliveries_TrucksCompleted;
-                    Helper.Deliveries.GetRollsCompleted += OnComplete.Deliveries_GetRollsCompleted;
-                    Helper.Deliveries.GetRollsAsync(Settings.Truck, Helper.DID);
-                });
-                Device.Run(() => Helper.Deliveries.GetRollsCompleted -= OnComplete.Deliveries_GetRollsCompleted);
-            }
+            void Download() => AppFixture.Download(OnComplete.Deliveries_TrucksCompleted, OnComplete.Deliveries_GetRollsCompleted);
 
             Download();
             var truck = Db.Find<Tables.Truck>(Guid.Parse(Settings.Truck));
@@ -100,12 +75,8 @@ namespace AlsaTix.Tests
             try
             {
                 AppFixture.UseServer(AppFixture.FreePort());
-                Call(() =>
-                {
-                    Helper.Deliveries.TrucksCompleted += Record;
-                    Helper.Deliveries.TrucksCompleted += OnComplete.Deliveries_TrucksCompleted;
-                    Helper.Deliveries.TrucksAsync(Helper.DID);
-                });
+                Helper.Deliveries.TrucksCompleted += Record;
+                AppFixture.Download(OnComplete.Deliveries_TrucksCompleted);
             }
             finally
             {

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using System.Threading;
 using AlsaTix.Activities;
 using AlsaTix.Fragments;
 using AlsaTix.Library;
@@ -12,12 +11,13 @@ using StandIn;
 using Xunit;
 using Settings = AlsaTix.Library.Settings;
 using Tables = AlsaTix.Data.Tables;
+using static AlsaTix.Tests.AppFixture;
 
 namespace AlsaTix.Tests
 {
     /// <summary>
-    /// Database tools, synchronisation, backup, photos and position sending (jobs H2-H13), through
-    /// Root as the host runs it. H1 (creation and seeding) is in DataTests.
+    /// Database tools, synchronisation, backup and photo upload, through Root as the host runs it.
+    /// The database's creation and seeding are in DataTests.
     /// </summary>
     [Collection("App")]
     public class DbToolsJobsTests
@@ -38,8 +38,6 @@ namespace AlsaTix.Tests
             "Pricelist", "Price", "PaymentMethod", "Collaborator", "Region", "TaxOffice", "Profession", "Floor", "Truck", "DocumentType", "Serie" };
 
         static SQLite.SQLiteConnection Db => Helper.dbHelper.db;
-
-        static int Count(string table) => Db.ExecuteScalar<int>($"select count(*) from {table}");
 
         static string LastToast()
         {
@@ -329,41 +327,6 @@ namespace AlsaTix.Tests
                 File.Delete(Path.Combine(Settings.CarpetPhotoDir.Path, carpet));
                 File.Delete(Path.Combine(Settings.CarpetPhotoDir.Path, known));
                 File.Delete(Path.Combine(Settings.AppPhotoDir.Path, receipt));
-            }
-        }
-
-        [Fact]
-        public void TrackingSendsThePositionEveryIntervalOnceEvenWhenEnabledTwice()
-        {
-            int interval = Settings.SendLocationInterval;
-            bool on = Settings.SendLocation;
-            var positions = Path.Combine(server, "positions.txt");
-            int Sent() => File.Exists(positions) ? File.ReadAllLines(positions).Count(l => l.Contains(38.654321.ToString("n6"))) : 0;
-            Drawer("left_drawer_settings");
-            session.Tap("button_document_setting_key_general");
-            try
-            {
-                session.Type("SendLocationInterval", "1");
-                if (on)
-                {
-                    session.Tap("SendLocation");
-                }
-                session.Tap("SendLocation");
-                Device.Run(() => ((Root)Device.CurrentActivity).EnableTracking());
-                session.Gps(38.654321, 23.5);
-
-                Thread.Sleep(3500);
-
-                Assert.InRange(Sent(), 2, 4);
-            }
-            finally
-            {
-                session.Type("SendLocationInterval", interval.ToString());
-                session.Tap("SendLocation");
-                if (on)
-                {
-                    session.Tap("SendLocation");
-                }
             }
         }
     }

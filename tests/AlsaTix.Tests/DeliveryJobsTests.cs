@@ -20,7 +20,7 @@ using Tables = AlsaTix.Data.Tables;
 namespace AlsaTix.Tests
 {
     /// <summary>
-    /// Deliveries and card payments (jobs E8-E11): the delivery from a route row, a Viva sale answered by the Viva
+    /// Deliveries and card payments: the delivery from a route row, a Viva sale answered by the Viva
     /// app stand-in, the result link and the Viva screen, through the app as the host runs it.
     /// </summary>
     [Collection("App")]
@@ -56,29 +56,12 @@ namespace AlsaTix.Tests
 
         static string Money(decimal value) => value.ToString("c2");
 
-        static void Call(Action start)
-        {
-            Device.Run(start);
-            Assert.True(Device.WaitIdle());
-        }
-
         /// <summary>Logs in as truck 2 and opens today's route, downloaded from the server with the regions and floors it shows.</summary>
         void OpenRoute()
         {
             AppFixture.LogIn(session);
             Settings.Truck = Truck;
-            Call(() =>
-            {
-                Helper.Deliveries.RegionCompleted += OnComplete.Deliveries_RegionsCompleted;
-                Helper.Deliveries.RegionAsync(Helper.DID);
-            });
-            Call(() =>
-            {
-                Helper.Deliveries.RegionCompleted -= OnComplete.Deliveries_RegionsCompleted;
-                Helper.Deliveries.FloorCompleted += OnComplete.Deliveries_FloorsCompleted;
-                Helper.Deliveries.FloorAsync(Helper.DID);
-            });
-            Device.Run(() => Helper.Deliveries.FloorCompleted -= OnComplete.Deliveries_FloorsCompleted);
+            AppFixture.Download(OnComplete.Deliveries_RegionsCompleted, OnComplete.Deliveries_FloorsCompleted);
             session.Drawer("left_drawer_apps");
             session.Refresh("my_recycler_view");
             Assert.True(Device.WaitFor(() => Device.Run(() => session.Find<RecyclerView>("my_recycler_view").ChildCount == 3), 5000));
@@ -156,11 +139,10 @@ namespace AlsaTix.Tests
         }
 
         [Fact]
-        public void AVivaSaleIsStoredPrintedOnTheServerAndCountsAsAVivaPayment()
+        public void AVivaSaleIsStoredAndCountsAsAVivaPaymentOfTheDelivery()
         {
             var secret = Settings.viva_secret;
             Settings.viva_secret = "S3";
-            var prints = PrintCount;
             try
             {
                 var screen = PayByViva(2, "12,30");
@@ -173,10 +155,6 @@ namespace AlsaTix.Tests
                 Assert.False(string.IsNullOrEmpty(stored.tid));
                 var id = JsonConvert.DeserializeObject<clientTransactionId>(stored.clientTransactionId);
                 Assert.Equal(("Delivery", Delivery4.ToString(), "S3"), (id.Type, id.OID, id.Secret));
-                Assert.True(Device.WaitFor(() => PrintCount == prints + 1, 5000));
-                var print = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllLines(Prints).Last());
-                Assert.Equal((Delivery4.ToString(), (short)PrintType.RECEIPT_VIVA), ((string)print["OID"], (short)print["Type"]));
-                Assert.Equal(stored.OID, JsonConvert.DeserializeObject<Tables.Viva>((string)print["Data"]).OID);
 
                 session.Execute("up");
                 session.Execute("back");

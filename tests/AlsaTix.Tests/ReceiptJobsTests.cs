@@ -16,7 +16,7 @@ using Tables = AlsaTix.Data.Tables;
 namespace AlsaTix.Tests
 {
     /// <summary>
-    /// The pick-up receipt (jobs E1-E7, F1, F2, G1, G2): an order of the seed's first customer,
+    /// The pick-up receipt, its print and the scanner on it: an order of the seed's first customer,
     /// with the reference tables and the truck's rolls as the server gives them.
     /// </summary>
     [Collection("App")]

@@ -4,6 +4,7 @@ using System.Text.RegularExpressions;
 using AlsaTix.Activities;
 using AlsaTix.Fragments;
 using AlsaTix.Library;
+using AlsaTix.Library.Printing;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using Host;
@@ -15,7 +16,7 @@ using Tables = AlsaTix.Data.Tables;
 namespace AlsaTix.Tests
 {
     /// <summary>
-    /// The route and its appointments (jobs B1-B8, C4) and the Route menu's reports (F3-F7), through Root as
+    /// The dashboard, the route and its appointments and the Route menu's reports, through Root as
     /// the host starts it, on truck 1 of the server replacement's seed.
     /// </summary>
     [Collection("App")]
@@ -37,13 +38,8 @@ namespace AlsaTix.Tests
             Settings.Truck = Truck.ToString();
             if (!downloaded)
             {
-                var d = Helper.Deliveries;
-                Call(() => { d.FloorCompleted += OnComplete.Deliveries_FloorsCompleted; d.FloorAsync(Helper.DID); });
-                Call(() => { d.FloorCompleted -= OnComplete.Deliveries_FloorsCompleted; d.RegionCompleted += OnComplete.Deliveries_RegionsCompleted; d.RegionAsync(Helper.DID); });
-                Call(() => { d.RegionCompleted -= OnComplete.Deliveries_RegionsCompleted; d.ServicesCompleted += OnComplete.Deliveries_ServicesCompleted; d.ServicesAsync(Helper.DID); });
-                Call(() => { d.ServicesCompleted -= OnComplete.Deliveries_ServicesCompleted; d.CategoriesCompleted += OnComplete.Deliveries_CategoriesCompleted; d.CategoriesAsync(Helper.DID); });
-                Call(() => { d.CategoriesCompleted -= OnComplete.Deliveries_CategoriesCompleted; d.TrucksCompleted += OnComplete.Deliveries_TrucksCompleted; d.TrucksAsync(Helper.DID); });
-                Call(() => d.TrucksCompleted -= OnComplete.Deliveries_TrucksCompleted);
+                AppFixture.Download(OnComplete.Deliveries_FloorsCompleted, OnComplete.Deliveries_RegionsCompleted, OnComplete.Deliveries_ServicesCompleted,
+                    OnComplete.Deliveries_CategoriesCompleted, OnComplete.Deliveries_TrucksCompleted);
                 downloaded = true;
             }
             Helper.dbHelper.CleanApps();
@@ -66,12 +62,6 @@ namespace AlsaTix.Tests
         static Type Current => Device.Run(() => Root.mCurrentFragment?.GetType());
 
         static string Snack => Device.Run(() => Device.Snackbar?.ToString());
-
-        static void Call(Action start)
-        {
-            Device.Run(start);
-            Assert.True(Device.WaitIdle());
-        }
 
         /// <summary>
         /// The route's first tab of the app started from its icon and logged in (kept from an earlier test when it is
@@ -105,6 +95,8 @@ namespace AlsaTix.Tests
         /// <summary>The paper printed after the menu item is picked.</summary>
         string[] Print(string item)
         {
+            // The printer service binds on the UI thread after Sunmi is first used, as on the device.
+            AppFixture.Call(() => Sunmi.getInstance());
             int before = session.Printer.Paper.Count;
             session.Menu(item);
             Assert.True(Device.WaitIdle());
@@ -281,19 +273,25 @@ namespace AlsaTix.Tests
         }
 
         [Fact]
-        public void ShowPrintedShowsAndHidesCompletedAppointments()
+        public void ShowPrintedShowsAndHidesCompletedAndCanceledAppointmentsAndTheDelayedComeLast()
         {
             ToRoute();
-            Change(First, a => a.Status = (int)AppStatus.Completed);
+            Change(First, a => a.Status = (int)AppStatus.Delayed);
+            Change(Second, a => a.Status = (int)AppStatus.Completed);
+            var canceled = App(Second);
+            canceled.OID = Guid.NewGuid();
+            canceled.Status = (int)AppStatus.Canceled;
+            Db.Insert(canceled);
             session.Drawer("left_drawer_apps");
-            Assert.Equal(2, Rows().Length);
+            var open = new[] { "ΒΑΣΙΛΕΙΟΥ ΚΑΤΕΡΙΝΑ", "ΠΑΠΑΔΟΠΟΥΛΟΣ ΓΕΩΡΓΙΟΣ" };
+            Assert.Equal(open, Rows());
 
             session.Menu("Εμφάνιση εκτυπωμένων");
             Assert.True(Settings.ShowPrinted);
-            Assert.Equal(3, Rows().Length);
+            Assert.Equal(4, Rows().Length);
             session.Menu("Εμφάνιση εκτυπωμένων");
             Assert.False(Settings.ShowPrinted);
-            Assert.Equal(2, Rows().Length);
+            Assert.Equal(open, Rows());
         }
 
         [Fact]
@@ -361,16 +359,22 @@ namespace AlsaTix.Tests
         }
 
         [Fact]
-        public void TheDailyRouteReportPrintsEveryStopOfToday()
+        public void TheDailyRouteReportPrintsEveryStopOfTodayWithItsMarks()
         {
             ToRoute();
             Items();
+            Change(First, a => { a.Keeping = true; a.Additional = true; });
+            var tomorrow = App(Second);
+            tomorrow.OID = Guid.NewGuid();
+            tomorrow.DoDate = DateTime.Today.AddDays(1);
+            Db.Insert(tomorrow);
             var page = Print("Εκτύπωση");
             Assert.Contains("ΗΜΕΡΗΣΙΑ ΚΑΤΑΣΤΑΣΗ", page);
             Assert.Contains("ΙΚΥ-1234", page);
-            Assert.Equal(3, page.Count(l => l.StartsWith("00000 ")));
-            Assert.Single(page, l => l.StartsWith("00000   2 ") && l.Contains(" ΠΛ"));
+            Assert.Single(page, l => l.StartsWith("00000   2 ") && l.EndsWith(" ΠΛ * * +"));
+            Assert.Equal(2, page.Count(l => l.StartsWith("00000   0 ") && l.EndsWith(" ΠΛ")));
             Assert.Single(page, l => l.StartsWith("    3   2 "));
+            Assert.Equal("ΥΠΟΓΡΑΦΗ", page[page.Length - 6]);
         }
 
         [Fact]
