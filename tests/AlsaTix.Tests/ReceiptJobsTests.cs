@@ -400,5 +400,25 @@ namespace AlsaTix.Tests
             Assert.Contains("Δεν είναι αριθμός ! ΑΒΓ12", session.Screen());
             Assert.Empty(Items(app));
         }
+
+        /// <summary>
+        /// On the categories of a type, a row's add button adds one item of that row's category,
+        /// with the first free code when codes are automatic, and the row counts it.
+        /// </summary>
+        [Fact]
+        public void ACategoryRowsAddButtonAddsAnItemOfItsCategory()
+        {
+            var app = NewOrder();
+            Settings.AutoCodes = true;
+            Open(app);
+            session.Tap("lvGroups", 1);
+            long first = Receipt.FreeNums[0];
+
+            session.Tap("addItem", 2);
+
+            var item = Items(app).Single();
+            Assert.Equal(new object[] { first, "ΜΟΚΕΤΑ", Guid.Empty, (short)-1 }, new object[] { item.Carpet, Db.Find<Tables.Categorie>(item.Category).DESCRIPTION, item.Size, item.Keeping });
+            Assert.Equal("1", Text("textI_view", 2));
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Android.OS;
@@ -82,7 +83,8 @@ namespace AlsaTix.Fragments.Receipt
             Parent.mCurrentFragment = items;
         }
 
-        // Το κουμπί σάρωσης της γραμμής ξεκινά τον σαρωτή, όπως και το κουμπί της οθόνης ειδών
+        // Το κουμπί σάρωσης της γραμμής ξεκινά τον σαρωτή, όπως και το κουμπί της οθόνης ειδών·
+        // το κουμπί προσθήκης προσθέτει ένα είδος της κατηγορίας, όπως το κουμπί ενός μεγέθους
         void Adapter_ButtonClick(object sender, SumsPerCategoryButtonClickEventArgs e)
         {
             if (e.id == Resource.Id.scanItem)
@@ -90,6 +92,11 @@ namespace AlsaTix.Fragments.Receipt
                 adapter.selectedItemPosition = e.Position;
                 Vibration.Vibrate();
                 Parent.SunmiScanner.scan();
+            }
+            else if (e.id == Resource.Id.addItem)
+            {
+                Helper.dbHelper.db.Insert(new Incoming { Appointment = Parent.OrderID, Carpet = Settings.AutoCodes ? Parent.FreeNums[0] : 0, Category = adapter.Data[e.Position].CODE, Service = Guid.Empty, Size = Guid.Empty, Color = Guid.Empty, Keeping = -1 });
+                Refresh();
             }
         }
     }
