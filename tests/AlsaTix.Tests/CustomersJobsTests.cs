@@ -292,5 +292,25 @@ namespace AlsaTix.Tests
             Assert.Equal(39.5, Convert.ToDouble(saved.Lat), 6);
             Assert.Equal(21.5, Convert.ToDouble(saved.Lon), 6);
         }
+
+        /// <summary>
+        /// After a customer's card has been opened and left, a pull on the nearby tab searches
+        /// again at the device's new position and lists the customer nearest to it first.
+        /// </summary>
+        [Fact]
+        public void APullOnTheNearbyTabSearchesAgainAtTheNewPosition()
+        {
+            ToPicker();
+            session.Gps(37.9425, 23.6468);
+            session.Execute("swipe pager 1");
+            session.Execute("swipe pager 2");
+            session.LongTap("reyclerViewCustomers", 0);
+            session.Execute("up");
+
+            session.Gps(38.0739, 23.8108);
+            session.Refresh("reyclerViewCustomers");
+
+            Assert.Equal("ΓΕΩΡΓΙΟΥ ΝΙΚΟΛΑΟΣ", Names()[0]);
+        }
     }
 }

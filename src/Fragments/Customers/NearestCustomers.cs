@@ -26,11 +26,14 @@ namespace AlsaTix.Fragments.Customers
             View v = base.OnCreateView(inflater, container, savedInstanceState);
             // Now subscribe it: 
             refresher.Refresh += HandleRefresh;
-            // Subscribed on every view creation but removed only in OnStop, so a view recreated
-            // without a stop adds a second handler and results are applied twice.
-            Helper.Deliveries.FindNearbyCustomersCompleted += Deliveries_FindNearbyCustomersCompleted;
 
             return v;
+        }
+
+        public override void OnStart()
+        {
+            Helper.Deliveries.FindNearbyCustomersCompleted += Deliveries_FindNearbyCustomersCompleted;
+            base.OnStart();
         }
 
         /// <summary>
@@ -179,8 +182,8 @@ namespace AlsaTix.Fragments.Customers
         }
 
         /// <summary>
-        /// Pull-to-refresh only clears the list and reads the location; it does not call
-        /// FindNearbyCustomers, so new results arrive only from a later OnResume.
+        /// Pull-to-refresh clears the list and searches again at the location just read, as
+        /// OnResume does.
         /// </summary>
         async void HandleRefresh(object sender, EventArgs e)
         {
@@ -197,6 +200,7 @@ namespace AlsaTix.Fragments.Customers
                     // Get location
                     await act.GetCurrentLocation();
                     refresher.Refreshing = false;
+                    Helper.Deliveries.FindNearbyCustomersAsync(act.Location.Latitude, act.Location.Longitude, Helper.DID);
                 }
                 catch (Exception)
                 {
