@@ -14,7 +14,8 @@ namespace AlsaTix.Activities
     /// <summary>
     /// Picks the customer of an extra appointment for the day in the "APPDAY" extra, from three
     /// tabs: the route's customers, a search and the customers nearby. The chosen customer's new
-    /// appointment comes back in the "OID" extra (CustomersFragment).
+    /// appointment comes back in the "OID" extra (CustomersFragment). Its menu opens the card of a
+    /// new customer.
     /// </summary>
     [Activity(Label = "Πελάτες", Theme = "@style/UltraClean", ScreenOrientation = ScreenOrientation.Portrait)]
     public class Customers : AppCompatActivity
@@ -60,11 +61,22 @@ namespace AlsaTix.Activities
             return false;
         }
 
+        public override bool OnCreateOptionsMenu(IMenu menu)
+        {
+            menu.Add(0, 9000, 0, Resource.String.NewCustomer).SetShowAsAction(ShowAsAction.Never);
+            return base.OnCreateOptionsMenu(menu);
+        }
+
         public override bool OnOptionsItemSelected(IMenuItem item)
         {
             if (item.ItemId == Android.Resource.Id.Home)
             {
                 Finish();
+                return true;
+            }
+            if (item.ItemId == 9000)
+            {
+                StartActivity(new Android.Content.Intent(this, typeof(Customer)));
                 return true;
             }
             return base.OnOptionsItemSelected(item);
