@@ -397,54 +397,77 @@ namespace AlsaTix.Activities
         }
 
         /// <summary>
-        /// Downloads the truck's rolls and the reference tables into the local database through the
-        /// handlers of Data.Helper.OnComplete. Each call gets its own state object, as the client
-        /// refuses a second outstanding call with the same (or no) state.
+        /// Downloads the reference tables and then the truck's rolls (after the collaborators they
+        /// point to) into the local database through the handlers of Data.Helper.OnComplete. Each
+        /// handler is detached before it is attached, so a later download stores each answer once.
+        /// Each call gets its own state object, as the client refuses a second outstanding call
+        /// with the same (or no) state.
         /// </summary>
         private async void Download()
         {
-            Library.Helper.Deliveries.GetRollsCompleted += Library.Data.Helper.OnComplete.Deliveries_GetRollsCompleted;
-            Library.Helper.Deliveries.GetRollsAsync(Library.Settings.Truck, Library.Helper.DID, new object());
+            Library.Helper.Deliveries.CompaniesCompleted -= Library.Data.Helper.OnComplete.Deliveries_CompaniesCompleted;
             Library.Helper.Deliveries.CompaniesCompleted += Library.Data.Helper.OnComplete.Deliveries_CompaniesCompleted;
             Library.Helper.Deliveries.CompaniesAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.BranchesCompleted -= Library.Data.Helper.OnComplete.Deliveries_BranchesCompleted;
             Library.Helper.Deliveries.BranchesCompleted += Library.Data.Helper.OnComplete.Deliveries_BranchesCompleted;
             Library.Helper.Deliveries.BranchesAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.WarehousesCompleted -= Library.Data.Helper.OnComplete.Deliveries_WarehousessCompleted;
             Library.Helper.Deliveries.WarehousesCompleted += Library.Data.Helper.OnComplete.Deliveries_WarehousessCompleted;
             Library.Helper.Deliveries.WarehousesAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.AdvertisementCompleted -= Library.Data.Helper.OnComplete.Deliveries_AdvertisementCompleted;
             Library.Helper.Deliveries.AdvertisementCompleted += Library.Data.Helper.OnComplete.Deliveries_AdvertisementCompleted;
             Library.Helper.Deliveries.AdvertisementAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.CategoriesCompleted -= Library.Data.Helper.OnComplete.Deliveries_CategoriesCompleted;
             Library.Helper.Deliveries.CategoriesCompleted += Library.Data.Helper.OnComplete.Deliveries_CategoriesCompleted;
             Library.Helper.Deliveries.CategoriesAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.QualitiesCompleted -= Library.Data.Helper.OnComplete.Deliveries_QualitiesCompleted;
             Library.Helper.Deliveries.QualitiesCompleted += Library.Data.Helper.OnComplete.Deliveries_QualitiesCompleted;
             Library.Helper.Deliveries.QualitiesAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.ColorsCompleted -= Library.Data.Helper.OnComplete.Deliveries_ColorsCompleted;
             Library.Helper.Deliveries.ColorsCompleted += Library.Data.Helper.OnComplete.Deliveries_ColorsCompleted;
             Library.Helper.Deliveries.ColorsAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.SizesCompleted -= Library.Data.Helper.OnComplete.Deliveries_SizesCompleted;
             Library.Helper.Deliveries.SizesCompleted += Library.Data.Helper.OnComplete.Deliveries_SizesCompleted;
             Library.Helper.Deliveries.SizesAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.ServicesCompleted -= Library.Data.Helper.OnComplete.Deliveries_ServicesCompleted;
             Library.Helper.Deliveries.ServicesCompleted += Library.Data.Helper.OnComplete.Deliveries_ServicesCompleted;
             Library.Helper.Deliveries.ServicesAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.CarpetRemarksCompleted -= Library.Data.Helper.OnComplete.Deliveries_CarpetRemarksCompleted;
             Library.Helper.Deliveries.CarpetRemarksCompleted += Library.Data.Helper.OnComplete.Deliveries_CarpetRemarksCompleted;
             Library.Helper.Deliveries.CarpetRemarksAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.CollaboratorsCompleted -= Library.Data.Helper.OnComplete.Deliveries_CollaboratorsCompleted;
             Library.Helper.Deliveries.CollaboratorsCompleted += Library.Data.Helper.OnComplete.Deliveries_CollaboratorsCompleted;
             Library.Helper.Deliveries.CollaboratorsAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.RegionCompleted -= Library.Data.Helper.OnComplete.Deliveries_RegionsCompleted;
             Library.Helper.Deliveries.RegionCompleted += Library.Data.Helper.OnComplete.Deliveries_RegionsCompleted;
             Library.Helper.Deliveries.RegionAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.TaxOfficesCompleted -= Library.Data.Helper.OnComplete.Deliveries_TaxOfficesCompleted;
             Library.Helper.Deliveries.TaxOfficesCompleted += Library.Data.Helper.OnComplete.Deliveries_TaxOfficesCompleted;
             Library.Helper.Deliveries.TaxOfficesAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.ProffesionsCompleted -= Library.Data.Helper.OnComplete.Deliveries_ProffesionsCompleted;
             Library.Helper.Deliveries.ProffesionsCompleted += Library.Data.Helper.OnComplete.Deliveries_ProffesionsCompleted;
             Library.Helper.Deliveries.ProffesionsAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.FloorCompleted -= Library.Data.Helper.OnComplete.Deliveries_FloorsCompleted;
             Library.Helper.Deliveries.FloorCompleted += Library.Data.Helper.OnComplete.Deliveries_FloorsCompleted;
             Library.Helper.Deliveries.FloorAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.PricelistCompleted -= Library.Data.Helper.OnComplete.Deliveries_PricelistCompleted;
             Library.Helper.Deliveries.PricelistCompleted += Library.Data.Helper.OnComplete.Deliveries_PricelistCompleted;
             Library.Helper.Deliveries.PricelistAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.PriceCompleted -= Library.Data.Helper.OnComplete.Deliveries_PricesCompleted;
             Library.Helper.Deliveries.PriceCompleted += Library.Data.Helper.OnComplete.Deliveries_PricesCompleted;
             Library.Helper.Deliveries.PriceAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.TrucksCompleted -= Library.Data.Helper.OnComplete.Deliveries_TrucksCompleted;
             Library.Helper.Deliveries.TrucksCompleted += Library.Data.Helper.OnComplete.Deliveries_TrucksCompleted;
             Library.Helper.Deliveries.TrucksAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.DocumentTypesCompleted -= Library.Data.Helper.OnComplete.Deliveries_TypesCompleted;
             Library.Helper.Deliveries.DocumentTypesCompleted += Library.Data.Helper.OnComplete.Deliveries_TypesCompleted;
             Library.Helper.Deliveries.DocumentTypesAsync(Library.Settings.Truck, Library.Helper.DID, new object());
+            Library.Helper.Deliveries.DocumentSeriesCompleted -= Library.Data.Helper.OnComplete.Deliveries_SeriesCompleted;
             Library.Helper.Deliveries.DocumentSeriesCompleted += Library.Data.Helper.OnComplete.Deliveries_SeriesCompleted;
             Library.Helper.Deliveries.DocumentSeriesAsync(Library.Helper.DID, new object());
+            Library.Helper.Deliveries.GetRollsCompleted -= Library.Data.Helper.OnComplete.Deliveries_GetRollsCompleted;
+            Library.Helper.Deliveries.GetRollsCompleted += Library.Data.Helper.OnComplete.Deliveries_GetRollsCompleted;
+            Library.Helper.Deliveries.GetRollsAsync(Library.Settings.Truck, Library.Helper.DID, new object());
         }
 
         /// <summary>
