@@ -77,40 +77,45 @@ namespace Host
             {
                 return "";
             }
+            // The host's own reading of the line: a missing word or a number that is not one is a mistake in the
+            // command, found before the command runs; whatever the app throws is its crash.
+            var mistake = new UsageException("see the commands in README.md");
+            string Word(int at) => at < w.Length ? w[at] : throw mistake;
             string Rest(int from) => string.Join(" ", w.Skip(from));
-            int? Row(int at) => w.Length > at ? int.Parse(w[at], CultureInfo.InvariantCulture) : (int?)null;
-            double Number(int at) => double.Parse(w[at], CultureInfo.InvariantCulture);
+            int Count(int at) => int.TryParse(Word(at), NumberStyles.Integer, CultureInfo.InvariantCulture, out var n) ? n : throw mistake;
+            int? Row(int at) => w.Length > at ? Count(at) : (int?)null;
+            double Number(int at) => double.TryParse(Word(at), NumberStyles.Float, CultureInfo.InvariantCulture, out var x) ? x : throw mistake;
             try
             {
                 switch (w[0])
                 {
-                    case "tap": Tap(w[1], Row(2)); break;
-                    case "longtap": LongTap(w[1], Row(2)); break;
-                    case "type": Type(w[1], Rest(2)); break;
-                    case "check": Tap(w[1], null); break;
+                    case "tap": Tap(Word(1), Row(2)); break;
+                    case "longtap": LongTap(Word(1), Row(2)); break;
+                    case "type": Type(Word(1), Rest(2)); break;
+                    case "check": Tap(Word(1), null); break;
                     case "menu": Menu(Rest(1)); break;
                     case "drawer": Drawer(Rest(1)); break;
                     case "back": Device.Back(); break;
                     case "up": Device.SelectMenuItem(Android.Resource.Id.Home); break;
                     case "dialog": Dialog(Rest(1)); break;
-                    case "refresh": Refresh(w[1]); break;
-                    case "drag": Drag(w[1], Row(2).Value, Row(3).Value); break;
-                    case "swipe": Swipe(w[1], Row(2).Value); break;
-                    case "scan": Scanner.Read(w[1]); break;
+                    case "refresh": Refresh(Word(1)); break;
+                    case "drag": Drag(Word(1), Count(2), Count(3)); break;
+                    case "swipe": Swipe(Word(1), Count(2)); break;
+                    case "scan": Scanner.Read(Word(1)); break;
                     case "gps": Gps(Number(1), Number(2)); break;
-                    case "net": Net(w[1] != "none"); break;
-                    case "open": Device.OpenUri(w[1]); break;
+                    case "net": Net(Word(1) != "none"); break;
+                    case "open": Device.OpenUri(Word(1)); break;
                     case "say": Speech.Text = Rest(1); break;
-                    case "viva": Viva.Outcome = w[1]; break;
-                    case "bt": Android.Bluetooth.BluetoothAdapter.DefaultAdapter.BondedDevices.Add(new Android.Bluetooth.BluetoothDevice(w[2], w[1])); break;
+                    case "viva": Viva.Outcome = Word(1); break;
+                    case "bt": Android.Bluetooth.BluetoothAdapter.DefaultAdapter.BondedDevices.Add(new Android.Bluetooth.BluetoothDevice(Word(2), Word(1))); break;
                     case "wait": Thread.Sleep((int)(1000 * (w.Length > 1 ? Number(1) : 1))); break;
                     case "screen": break;
                     default: return "unknown command: " + w[0] + "\n";
                 }
             }
-            catch (Exception e) when (e is UsageException || e is FormatException || e is IndexOutOfRangeException)
+            catch (UsageException e)
             {
-                return "error: " + (e is UsageException ? e.Message : "see the commands in README.md") + "\n";
+                return "error: " + e.Message + "\n";
             }
             catch (AggregateException e)
             {
@@ -281,7 +286,7 @@ namespace Host
             {
                 if (preference is SeekBarPreference seek)
                 {
-                    seek.Set(int.Parse(text, CultureInfo.InvariantCulture));
+                    seek.Set(int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out var n) ? n : throw new UsageException(name + " takes a number"));
                 }
                 else
                 {
