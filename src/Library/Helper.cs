@@ -163,7 +163,7 @@ namespace AlsaTix.Library
                 new AlertDialog.Builder(activity)
                     .SetTitle(title)
                     .SetMessage(message)
-                    .SetPositiveButton("OK", (s, e) => { })
+                    .SetPositiveButton("Εντάξει", (s, e) => { })
                     .Show();
             });
         }

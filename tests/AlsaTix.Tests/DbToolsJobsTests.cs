@@ -70,7 +70,7 @@ namespace AlsaTix.Tests
         {
             session.Refresh("grid");
             var m = Regex.Matches(session.Screen(), @"Καταχωρήθηκαν (\d+) και\\n ενημερώθηκαν (\d+) εγγραφές").Cast<Match>().Last();
-            session.Dialog("OK");
+            session.Dialog("Εντάξει");
             return (int.Parse(m.Groups[1].Value), int.Parse(m.Groups[2].Value));
         }
 

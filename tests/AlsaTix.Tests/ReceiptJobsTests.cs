@@ -377,7 +377,7 @@ namespace AlsaTix.Tests
             session.Execute("scan 0100108");
             Assert.Single(Items(app));
             Assert.Contains("Ο κωδικός υπάρχει ήδη ! " + year + "00100108", session.Screen());
-            session.Dialog("OK");
+            session.Dialog("Εντάξει");
 
             session.Execute("back");
             session.Menu("Είδη");

@@ -275,7 +275,7 @@ namespace AlsaTix.Tests
             finally
             {
                 AppFixture.UseServer(port);
-                session.Dialog("OK");
+                session.Dialog("Εντάξει");
             }
             Assert.Equal(0, Db.Table<Tables.Appointment>().Count(a => a.DoDate == DateTime.Today));
         }
