@@ -366,5 +366,33 @@ namespace AlsaTix.Tests
                 }
             }
         }
+
+        /// <summary>
+        /// The monthly clean removes what is dated before the first day of this month, last
+        /// December among it, and keeps this month's appointments.
+        /// </summary>
+        [Fact]
+        public void TheMonthlyCleanRemovesLastYearsLaterMonthAndKeepsThisMonth()
+        {
+            int schedule = Settings.dbCleaning;
+            var today = DateTime.Today;
+            Guid lastDecember = Appointment(new DateTime(today.Year - 1, 12, 1)), thisMonth = Appointment(new DateTime(today.Year, today.Month, 1));
+            try
+            {
+                Settings.dbCleaning = (int)dbCleaning.Monthly;
+
+                Assert.True(Device.Run(() => Helper.dbHelper.HasPreviews() && Helper.dbHelper.CleanPreviews()));
+                Assert.True(Device.WaitIdle());
+
+                Assert.False(Kept(lastDecember));
+                Assert.True(Kept(thisMonth));
+            }
+            finally
+            {
+                Settings.dbCleaning = schedule;
+                // A past day left behind would make a later route pull ask to clean.
+                Db.Table<Tables.Appointment>().Delete(a => a.OID == lastDecember || a.OID == thisMonth);
+            }
+        }
     }
 }

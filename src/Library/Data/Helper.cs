@@ -541,6 +541,9 @@ namespace AlsaTix.Library.Data
                 // The stored setting is an integer cast to dbCleaning. A value that matches no
                 // case returns false before any row is deleted.
                 dbCleaning c = (dbCleaning)Settings.dbCleaning;
+                // The first days of this month and of this year, computed before the queries,
+                // which SQLite-net translates with the dates as parameters.
+                DateTime month = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1), year = new DateTime(DateTime.Today.Year, 1, 1);
 
                 switch (c)
                 {
@@ -548,12 +551,10 @@ namespace AlsaTix.Library.Data
                     // Purges only on Mondays. On any other day the call still goes on to the
                     // orphan cleanup and the roll download.
                     case dbCleaning.Weekly: if (DateTime.Today.DayOfWeek == DayOfWeek.Monday) db.Table<AlsaTix.Data.Tables.Appointment>().Delete(x => x.DoDate < DateTime.Today); break;
-                    // Compares month numbers only, without the year. In March this removes
-                    // appointments dated January or February of any year and keeps every March
-                    // through December date. SQLite-net cannot translate .Month or .Year, so this
-                    // and the yearly case filter the rows after reading them.
-                    case dbCleaning.Monthly: db.Table<AlsaTix.Data.Tables.Appointment>().ToList().Where(x => x.DoDate.Month < DateTime.Today.Month).ToList().ForEach(x => db.Delete(x)); break;
-                    case dbCleaning.Yearly: db.Table<AlsaTix.Data.Tables.Appointment>().ToList().Where(x => x.DoDate.Year < DateTime.Today.Year).ToList().ForEach(x => db.Delete(x)); break;
+                    // Monthly removes what is dated before the first day of this month, yearly
+                    // what is dated before 1 January of this year.
+                    case dbCleaning.Monthly: db.Table<AlsaTix.Data.Tables.Appointment>().Delete(x => x.DoDate < month); break;
+                    case dbCleaning.Yearly: db.Table<AlsaTix.Data.Tables.Appointment>().Delete(x => x.DoDate < year); break;
                     default: return false;
                 }
 
@@ -691,13 +692,14 @@ namespace AlsaTix.Library.Data
             try
             {
                 dbCleaning c = (dbCleaning)Settings.dbCleaning;
+                DateTime month = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1), year = new DateTime(DateTime.Today.Year, 1, 1);
 
                 switch (c)
                 {
                     case dbCleaning.Dayly: return db.Table<AlsaTix.Data.Tables.Appointment>().Where(x => x.DoDate < DateTime.Today).Count() > 0;
                     case dbCleaning.Weekly: if (DateTime.Today.DayOfWeek == DayOfWeek.Monday) return db.Table<AlsaTix.Data.Tables.Appointment>().Where(x => x.DoDate < DateTime.Today).Count() > 0; return false;
-                    case dbCleaning.Monthly: return db.Table<AlsaTix.Data.Tables.Appointment>().ToList().Where(x => x.DoDate.Month < DateTime.Today.Month).Count() > 0;
-                    case dbCleaning.Yearly: return db.Table<AlsaTix.Data.Tables.Appointment>().ToList().Where(x => x.DoDate.Year < DateTime.Today.Year).Count() > 0;
+                    case dbCleaning.Monthly: return db.Table<AlsaTix.Data.Tables.Appointment>().Where(x => x.DoDate < month).Count() > 0;
+                    case dbCleaning.Yearly: return db.Table<AlsaTix.Data.Tables.Appointment>().Where(x => x.DoDate < year).Count() > 0;
                     default: return false;
                 }
             }
