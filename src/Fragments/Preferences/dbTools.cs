@@ -12,7 +12,8 @@ namespace AlsaTix.Fragments.Preferences
 
     /// <summary>
     /// Settings screen for database maintenance: three destructive clean actions behind a
-    /// confirmation dialog, a table browser, and the cleaning schedule list.
+    /// confirmation dialog, a table browser, the cleaning schedule list, and the switches of the
+    /// route pull's clean and check.
     /// </summary>
     internal class dbTools : PreferenceFragmentCompat, ISharedPreferencesOnSharedPreferenceChangeListener
     {
