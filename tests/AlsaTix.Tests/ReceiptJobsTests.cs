@@ -321,6 +321,34 @@ namespace AlsaTix.Tests
             Assert.Equal(1201, Settings.LastDocuNum);
         }
 
+        /// <summary>
+        /// A customer whose advertisement is not on the device gets the receipt, with the company
+        /// block, whether advertising prints or not.
+        /// </summary>
+        [Fact]
+        public void AReceiptPrintsForACustomerWithoutAnAdvertisement()
+        {
+            var app = NewOrder();
+            Db.Execute("update Customer set Advertisement = ? where OID = ?", Guid.NewGuid(), app.Customer);
+            bool printLogo = Settings.PrintLogo, printAdv = Settings.PrintAdvertisement;
+            Settings.PrintLogo = false;
+            Open(app);
+            try
+            {
+                Settings.PrintAdvertisement = true;
+                Print("Εκτύπωση");
+                Settings.PrintAdvertisement = false;
+                var page = Print("Εκτύπωση");
+
+                Assert.Contains(page, l => l.StartsWith("ΑΦΜ:"));
+            }
+            finally
+            {
+                Settings.PrintLogo = printLogo;
+                Settings.PrintAdvertisement = printAdv;
+            }
+        }
+
         [Fact]
         public void TheItemsScreensPrintMenuPrintsTheReceipt()
         {
@@ -389,15 +417,17 @@ namespace AlsaTix.Tests
             Assert.Contains("Δεν βρέθηκε είδος με κωδικό " + year + "00100109", session.Screen());
         }
 
-        [Fact]
-        public void ACodeThatIsNotANumberAddsNoItem()
+        [Theory]
+        [InlineData("ΑΒΓ12", "Δεν είναι αριθμός ! ΑΒΓ12")]
+        [InlineData("123456", "Ο τύπος γραμμωτού κώδικα δεν αναγνωρίστηκε ! 123456")]
+        public void ACodeThatIsNotANumberOrOfNoKnownLengthAddsNoItem(string scanned, string message)
         {
             var app = NewOrder();
             OpenCarpets(app);
 
-            session.Execute("scan ΑΒΓ12");
+            session.Execute("scan " + scanned);
 
-            Assert.Contains("Δεν είναι αριθμός ! ΑΒΓ12", session.Screen());
+            Assert.Contains(message, session.Screen());
             Assert.Empty(Items(app));
         }
 

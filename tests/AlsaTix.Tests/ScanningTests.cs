@@ -19,11 +19,16 @@ namespace AlsaTix.Tests
             return code;
         }
 
-        // {0} is this year: a short code is the current year's, of collaborator 000.
+        // {0} is this year: a short code is the current year's, of collaborator 000. A code may
+        // come with the symbology prefix of the scanner (a V2s): Code39, Code128 of nine digits
+        // (year, collaborator, number), EAN-13.
         [Theory]
         [InlineData("123", "{0}00000123")]
         [InlineData("1234567", "{0}01234567")]
         [InlineData("2023001234565", "202300123456")]
+        [InlineData("]ZB123", "{0}00000123")]
+        [InlineData("]ZD240912345", "202400912345")]
+        [InlineData("]ZA2023001234565", "202300123456")]
         public void AScannedCodeBecomesTheTwelveDigitItemCode(string scanned, string code)
         {
             Assert.Equal(string.Format(code, DateTime.Today.Year), Scan(scanned));

@@ -62,7 +62,7 @@ namespace AlsaTix.Library.BroadcastReceivers
             if (data != null && !string.IsNullOrEmpty(data))
             {
                 long n;
-                long.TryParse(data, out n);
+                long.TryParse(data.Substring(Prefix(data)?.Length ?? 0), out n);
                 if (n == 0)
                 {
                     MessageErrorEmpty = $"Δεν είναι αριθμός ! {data}";
@@ -102,6 +102,10 @@ namespace AlsaTix.Library.BroadcastReceivers
                             case 13:
                                 gtin = data.Substring(0, 12);
                                 break;
+                            default:
+                                MessageErrorEmpty = $"Ο τύπος γραμμωτού κώδικα δεν αναγνωρίστηκε ! {data}";
+                                Helper.ErrorMessage(TitleError, MessageErrorEmpty, true);
+                                return;
                         }
                         break;
                     case BarcodeFormat.Code39:
@@ -132,7 +136,7 @@ namespace AlsaTix.Library.BroadcastReceivers
                                 gtin = $"{now.PadLeft(4, '0')}{gtin.Substring(0, 2).PadLeft(3, '0')}{gtin.Substring(2, 5).PadLeft(5, '0')}";
                                 break;
                             case 9:
-                                gtin = $"{gtin.Substring(0, 2).PadLeft(4, '0')}{gtin.Substring(2, 2).PadLeft(3, '0')}{gtin.Substring(4, 5).PadLeft(5, '0')}";
+                                gtin = $"20{gtin.Substring(0, 2)}{gtin.Substring(2, 2).PadLeft(3, '0')}{gtin.Substring(4, 5).PadLeft(5, '0')}";
                                 break;
                         }
                         break;
@@ -186,7 +190,8 @@ namespace AlsaTix.Library.BroadcastReceivers
         }
         KeyValuePair<BarcodeFormat, string[]> WitchOf(string code)
         {
-            return (from p in ScanPairs where p.Value.Any(code.Contains) select p).FirstOrDefault();
+            // Ean8 and Ean13 share "]ZA": a code too long for Ean8 is Ean13.
+            return (from p in ScanPairs where p.Value.Any(code.Contains) select p).FirstOrDefault(p => p.Key != BarcodeFormat.Ean8 || code.Length < 15);
         }
 
         string Prefix(string code)

@@ -198,9 +198,8 @@ namespace AlsaTix.Library.Printing
 
                     Service.PrintTextWithFont(comp.address + "\r\n", "", 28, callback);
                     // Phones print only when neither the advertisement header nor the advertiser's
-                    // own headers are in use. adv must exist here, even when advertising is turned
-                    // off.
-                    if (!Settings.PrintAdvertisement && !adv.PrintHeaders)
+                    // own headers are in use. A customer without an advertisement has no headers.
+                    if (!Settings.PrintAdvertisement && adv?.PrintHeaders != true)
                     {
                         Service.PrintTextWithFont(comp.phone1 + "\r\n", "", 28, callback);
                         Service.PrintTextWithFont(comp.phone2 + "\r\n", "", 24, callback);
@@ -221,7 +220,7 @@ namespace AlsaTix.Library.Printing
                 {
                     AlsaTix.Data.Tables.Customer cust = Helper.dbHelper.db.Find<AlsaTix.Data.Tables.Customer>(App.Customer);
                     AlsaTix.Data.Tables.Advertisement adv = Helper.dbHelper.db.Find<AlsaTix.Data.Tables.Advertisement>(cust.Advertisement);
-                    if (adv.PrintHeaders)
+                    if (adv?.PrintHeaders == true)
                     {
                         Service.SendRAWData(new byte[] { 0x1B, 0x45, 0x01 }, callback);
                         Service.PrintTextWithFont(adv.DESCRIPTION + "\r\n", "", 40, callback);
