@@ -126,10 +126,11 @@ namespace AlsaTix.Library
                         case BarcodeFormat.Code128: 
                         {
                             // Seven digits get the current year prepended, e.g. in 2024 "1212345"
-                            // becomes "202401212345". Lengths 8 and 10 leave FullID null.
-                            if (CleanData.Length == 7)   
+                            // becomes "202401212345". Lengths 8 and 10, and letters, leave FullID
+                            // null.
+                            if (CleanData.Length == 7 && int.TryParse(CleanData, out _))   
                                 FullID = string.Format("{0:0000}{1:000}{2:00000}", DateTime.Today.Year, Convert.ToInt32(CleanData.Substring(0, 2)), Convert.ToInt32(CleanData.Substring(2, 5)));
-                            else if (CleanData.Length == 9)
+                            else if (CleanData.Length == 9 && int.TryParse(CleanData, out _))
                                 FullID = string.Format("20{0:00}{1:000}{2:00000}", Convert.ToInt32(CleanData.Substring(0, 2)), Convert.ToInt32(CleanData.Substring(2, 2)), Convert.ToInt32(CleanData.Substring(4, 5)));
 
                             break;
@@ -137,8 +138,9 @@ namespace AlsaTix.Library
                         case BarcodeFormat.Ean8:
                          {
                             // The middle group is fixed at zero, e.g. "24123456" becomes
-                            // "202400012345"; the eighth digit is dropped.
-                            FullID = string.Format("20{0:00}{1:000}{2:00000}", Convert.ToInt32(CleanData.Substring(0, 2)), 0, Convert.ToInt32(CleanData.Substring(2, 5)));
+                            // "202400012345"; the eighth digit is dropped. Letters leave FullID null.
+                            if (int.TryParse(CleanData, out _))
+                                FullID = string.Format("20{0:00}{1:000}{2:00000}", Convert.ToInt32(CleanData.Substring(0, 2)), 0, Convert.ToInt32(CleanData.Substring(2, 5)));
                             break;
                          }
                         case BarcodeFormat.Ean13:
@@ -191,7 +193,7 @@ namespace AlsaTix.Library
         }
         public override void Run()
         {
-            // Reading stops only when an IOException is thrown.
+            // Reading stops at the end of the stream or when an IOException is thrown.
             base.Run();
             var buffer = new byte[1024];
 
@@ -201,6 +203,8 @@ namespace AlsaTix.Library
                 {
                     // Blocks until data arrives; at most 1024 bytes are decoded per event.
                     int bytes = this.input.Read(buffer, 0, buffer.Length);
+                    if (bytes == 0)
+                        break;
 
                     string read_data = System.Text.Encoding.UTF8.GetString(buffer, 0, bytes); 
                     // Single-letter chunks are dropped here, so the matching check in the
@@ -238,7 +242,7 @@ namespace AlsaTix.Library
         }
 
         /// <summary>
-        /// Only input that parses as an int yields a result; otherwise null. The default keeps the
+        /// Only input that parses as a long yields a result; otherwise null. The default keeps the
         /// whole cleaned value.
         /// </summary>
         public ScanResult GetScanResult(String value)
@@ -247,8 +251,8 @@ namespace AlsaTix.Library
 
             String _v = value.Replace("\r", "").Replace("\n", "").Replace("*", "");
 
-            int n;
-            bool isNumeric = int.TryParse(_v, out n);
+            long n;
+            bool isNumeric = long.TryParse(_v, out n);
             if (isNumeric)
             {
                 switch (_v.Length)

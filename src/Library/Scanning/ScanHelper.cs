@@ -24,8 +24,8 @@ namespace AlsaTix.Library.Scanning
                 if (_ScanPairs is null)
                 {
                     _ScanPairs = new Dictionary<BarcodeFormat, string[]> { };
-                    // On the first three models Ean13 and Ean8 share one entry, so a code holding
-                    // it is assigned to whichever of the two WitchOf meets first.
+                    // On the first three models Ean13 and Ean8 share one entry, so WitchOf tells
+                    // them apart by the code's length.
                     switch (DeviceInfo.Model)
                     {
                         case "V2_PRO":
@@ -105,7 +105,7 @@ namespace AlsaTix.Library.Scanning
                     }
                     else
                     {
-                        hd = string.Format("{0:0000}{1:000}{2:00000}", _year, technicos, code);
+                        hd = string.Format("{0:0000}{1:000}{2:00000}", _year, technicos, code.PadLeft(5, '0'));
                     }
                 }
                 else if (frmt == BarcodeFormat.Code128)
@@ -135,9 +135,8 @@ namespace AlsaTix.Library.Scanning
                         // Ημερολογιακό έτος  Τεχνικός  Κύκλος
                         // 911-20911-00.....
                         case 9:
-                            // "240912345" becomes "0024" + "009" + "12345". The first two digits
-                            // are padded, not added to 2000.
-                            hd = string.Format("{0}{1}{2}", hd.Substring(0, 2).PadLeft(4, '0'), hd.Substring(2, 2).PadLeft(3, '0'), hd.Substring(4, 5).PadLeft(5, '0'));
+                            // "240912345" becomes "2024" + "009" + "12345".
+                            hd = string.Format("{0}{1}{2}", "20" + hd.Substring(0, 2), hd.Substring(2, 2).PadLeft(3, '0'), hd.Substring(4, 5).PadLeft(5, '0'));
                             break;
                         // 20 Ημερολογιακό έτος  Τεχνικός  Κύκλος
                         // 20-9110911-00.....
@@ -184,7 +183,7 @@ namespace AlsaTix.Library.Scanning
                         // Ημερολογιακό έτος  Τεχνικός  Κύκλος
                         // 911-20911-00.....
                         case 9:
-                            hd = string.Format("{0}{1}{2}", code.Substring(0, 2).PadLeft(4, '0'), code.Substring(2, 2).PadLeft(3, '0'), code.Substring(4, 5).PadLeft(5, '0'));
+                            hd = string.Format("{0}{1}{2}", "20" + code.Substring(0, 2), code.Substring(2, 2).PadLeft(3, '0'), code.Substring(4, 5).PadLeft(5, '0'));
                             break;
                         // καθαρός κωδικός για καρτέλες και συμβόλαια
                         // 20-91109110000000000...
@@ -223,8 +222,8 @@ namespace AlsaTix.Library.Scanning
         static KeyValuePair<BarcodeFormat, string[]> WitchOf(string code)
         {
             // Uses Contains, not StartsWith, so an entry found anywhere in the code selects the
-            // format. A null code throws.
-            return ScanPairs.Where(p => p.Value.Any(code.Contains)).FirstOrDefault();
+            // format. A code too short for Ean13 is Ean8. A null code throws.
+            return ScanPairs.Where(p => p.Value.Any(code.Contains)).FirstOrDefault(p => p.Key != BarcodeFormat.Ean13 || code.Length >= 15);
         }
 
         /// <summary>

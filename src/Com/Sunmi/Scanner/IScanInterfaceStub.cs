@@ -130,6 +130,7 @@ namespace Com.Sunmi.Scanner {
                     _ = this.remote.Transact (IScanInterfaceStub.TransactionSendKeyEvent, data, reply, (Android.OS.TransactionFlags) 0);
                     reply.ReadException ();
                 } finally {
+                    reply.Recycle ();
                     data.Recycle ();
                 }
             }
@@ -143,6 +144,7 @@ namespace Com.Sunmi.Scanner {
                     _ = this.remote.Transact (IScanInterfaceStub.TransactionScan, data, reply, (Android.OS.TransactionFlags) 0);
                     reply.ReadException ();
                 } finally {
+                    reply.Recycle ();
                     data.Recycle ();
                 }
             }
@@ -156,6 +158,7 @@ namespace Com.Sunmi.Scanner {
                     _ = this.remote.Transact (IScanInterfaceStub.TransactionStop, data, reply, (Android.OS.TransactionFlags) 0);
                     reply.ReadException ();
                 } finally {
+                    reply.Recycle ();
                     data.Recycle ();
                 }
             }

@@ -139,6 +139,7 @@ namespace Woyou.Aidlservice.Jiuiv5 {
                     // Rethrows locally any exception the remote side recorded in the reply header.
                     reply.ReadException ();
                 } finally {
+                    reply.Recycle ();
                     data.Recycle ();
                 }
             }
@@ -153,6 +154,7 @@ namespace Woyou.Aidlservice.Jiuiv5 {
                     _ = this.remote.Transact (ICallbackStub.TransactionOnReturnString, data, reply, (Android.OS.TransactionFlags) 0);
                     reply.ReadException ();
                 } finally {
+                    reply.Recycle ();
                     data.Recycle ();
                 }
             }
@@ -168,6 +170,7 @@ namespace Woyou.Aidlservice.Jiuiv5 {
                     _ = this.remote.Transact (ICallbackStub.TransactionOnRaiseException, data, reply, (Android.OS.TransactionFlags) 0);
                     reply.ReadException ();
                 } finally {
+                    reply.Recycle ();
                     data.Recycle ();
                 }
             }
@@ -183,6 +186,7 @@ namespace Woyou.Aidlservice.Jiuiv5 {
                     _ = this.remote.Transact (ICallbackStub.TransactionOnPrintResult, data, reply, (Android.OS.TransactionFlags) 0);
                     reply.ReadException ();
                 } finally {
+                    reply.Recycle ();
                     data.Recycle ();
                 }
             }

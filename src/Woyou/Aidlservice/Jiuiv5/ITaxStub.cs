@@ -89,6 +89,7 @@ namespace Woyou.Aidlservice.Jiuiv5 {
                     // Surfaces any exception the remote side wrote into the reply.
                     reply.ReadException ();
                 } finally {
+                    reply.Recycle ();
                     data_.Recycle ();
                 }
             }
