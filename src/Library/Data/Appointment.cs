@@ -221,6 +221,8 @@ namespace AlsaTix.Library.Data
             Tasks = thisRow.Tasks;
             DeliveryAddress = new Address(Source.LocalDB, thisRow.DeliveryAddress);
             Pricelist = thisRow.Pricelist;
+            Type = thisRow.Type;
+            Serie = thisRow.Serie;
             // Group is assigned a second time from the same value; the result is the same as line
             // 199.
             Group = thisRow.Group;
@@ -262,7 +264,7 @@ namespace AlsaTix.Library.Data
                     DoorBell = Row.Customer.DoorBel,
                     MobilePhone = Row.Customer.MobilePhone,
                     Collaborator = Row.Customer.Collaborator,
-                    Color = AlsaTix.Library.Helper.dbHelper.db.Find<AlsaTix.Data.Tables.Collaborator>(Row.Customer.Collaborator).COLOR
+                    Color = AlsaTix.Library.Helper.dbHelper.db.Find<AlsaTix.Data.Tables.Collaborator>(Row.Customer.Collaborator)?.COLOR
                 };
                 // The customer is inserted first so the appointment row inserted below refers to a
                 // customer that already exists locally.
@@ -297,6 +299,11 @@ namespace AlsaTix.Library.Data
                     Arrival = Row.Arrival,
                     Created = Row.Created,
                     Customer = Row.Customer.OID,
+                    DeliveryAddress = Row.DeliveryAddress.OID,
+                    Group = Row.Group,
+                    // The server's cancel flag is the only status the remote row carries.
+                    Status = (int)(Row.Canceled ? AppStatus.Canceled : AppStatus.Active),
+                    Pricelist = Row.Pricelist,
                     Distance = Row.Distance,
                     DoDate = Row.DoDate,
                     Duration = Row.Duration,

@@ -6,8 +6,8 @@ using System.Linq.Expressions;
 namespace AlsaTix.Library.Data
 {
 	/// <summary>
-	/// Customer view that can be built from a local or a remote row; Apply always reads the local
-	/// row.
+	/// Customer view that can be built from a local or a remote row; Apply reads the local row, or
+	/// the remote one when there is no local row.
 	/// </summary>
 	public class Customer : MultiSourceRow
 	{ 
@@ -142,8 +142,7 @@ namespace AlsaTix.Library.Data
                         throw;
                     }
                         break;
-                // For Web, Apply still reads LocalObject, which is null on this path, so filling
-                // the object throws unless a local row was set first.
+                // For Web, Apply reads the remote row, as LocalObject is null on this path.
                 case Source.Web:
                     try
                     {
@@ -168,8 +167,7 @@ namespace AlsaTix.Library.Data
         }
 
         /// <summary>
-        /// Same limitation as the Web branch above: only _RemoteObject is set, and Apply then
-        /// dereferences a null LocalObject.
+        /// As the Web branch above: only _RemoteObject is set, and Apply reads it.
         /// </summary>
         public Customer(AlsaTix.Deliveries.Customer Row)
         {
@@ -186,13 +184,13 @@ namespace AlsaTix.Library.Data
         }
 
         /// <summary>
-        /// Copies fields from the local row and resolves the Profession, Region, TaxOffice, Floor,
-        /// Advertisement and Pricelist ids through the local database. An id with no row yields a
-        /// null property and does not throw.
+        /// Copies fields from the local row, or without one from the remote row, and resolves the
+        /// Profession, Region, TaxOffice, Floor, Advertisement and Pricelist ids through the local
+        /// database. An id with no row yields a null property and does not throw.
         /// </summary>
         private void Apply()
         {
-            AlsaTix.Data.Tables.Customer thisRow = LocalObject;
+            AlsaTix.Data.Tables.Customer thisRow = LocalObject ?? new AlsaTix.Data.Tables.Customer(RemoteObject);
             LastName = thisRow.LastName;
             Address = thisRow.Address;
             FirstName = thisRow.FirstName;
@@ -209,16 +207,16 @@ namespace AlsaTix.Library.Data
             Remark3 = thisRow.Remark3;
             TaxOffice = AlsaTix.Library.Helper.dbHelper.db.Find<AlsaTix.Data.Tables.TaxOffice>(thisRow.TaxOffice);
             Vat = thisRow.Vat;
-            OID = LocalObject.OID;
-            DoorBell = LocalObject.DoorBell;
+            OID = thisRow.OID;
+            DoorBell = thisRow.DoorBell;
             Floor = AlsaTix.Library.Helper.dbHelper.db.Find<AlsaTix.Data.Tables.Floor>(thisRow.Floor);
             Directions = thisRow.Directions;
             ExtraPhone1 = thisRow.ExtraPhone1;
             ExtraPhone2 = thisRow.ExtraPhone2;
             Advertisement = AlsaTix.Library.Helper.dbHelper.db.Find<AlsaTix.Data.Tables.Advertisement>(thisRow.Advertisement);
             PricelistField = AlsaTix.Library.Helper.dbHelper.db.Find<AlsaTix.Data.Tables.Pricelist>(thisRow.Pricelist);
-            Updated = LocalObject.Updated;
-            Created = LocalObject.Created;
+            Updated = thisRow.Updated;
+            Created = thisRow.Created;
         }
 
     }

@@ -306,7 +306,8 @@ namespace AlsaTix.Library.Data
         #region Methods
         void Apply()
         {
-            var d = LocalObject;
+            // The web row is read as a local one; LocalObject would look up the OID not yet set.
+            var d = CreatedFromField == Source.Web ? new global::AlsaTix.Data.Tables.Address(_RemoteObject) : LocalObject;
             OID = d.OID;
             Customer = d.Customer;
             Description = d.DESCRIPTION;
