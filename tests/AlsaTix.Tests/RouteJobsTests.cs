@@ -138,8 +138,8 @@ namespace AlsaTix.Tests
             ToRoute();
 
             Assert.Equal(new[] { "ΠΑΠΑΔΟΠΟΥΛΟΣ ΓΕΩΡΓΙΟΣ", "ΙΩΑΝΝΟΥ ΜΑΡΙΑ", "ΒΑΣΙΛΕΙΟΥ ΚΑΤΕΡΙΝΑ" }, Rows());
-            Assert.Equal(new[] { "ΛΕΩΦ. ΑΛΕΞΑΝΔΡΑΣ 45, ΑΜΠΕΛΟΚΗΠΟΙ", "ΑΜΠΕΛΟΚΗΠΟΙ", "09:00", "09:30", "0" },
-                new[] { "txtAddress", "txtRegion", "txtStartHour", "txtFinishHour", "txtNumber" }.Select(v => session.Find<TextView>(v, 0).Text));
+            Assert.Equal(new[] { "ΛΕΩΦ. ΑΛΕΞΑΝΔΡΑΣ 45, ΑΜΠΕΛΟΚΗΠΟΙ", "ΑΜΠΕΛΟΚΗΠΟΙ", "09:00", "09:30", "0", "15000000-0000-4000-8000-000000000001" },
+                new[] { "txtAddress", "txtRegion", "txtStartHour", "txtFinishHour", "txtNumber", "txtSerie" }.Select(v => session.Find<TextView>(v, 0).Text));
             Assert.False(session.Find("btnDelivery", 0).Enabled);
             Assert.True(session.Find("btnDelivery", 1).Enabled);
 
@@ -327,6 +327,15 @@ namespace AlsaTix.Tests
             session.Drawer("left_drawer_apps");
             Assert.DoesNotContain("outside:", session.Execute("tap btnNavigate45 0"));
             Assert.Equal("Πλοήγηση\nΔεν βρέθηκε έγκυρη διεύθυνση", Snack);
+
+            // Empty or missing coordinates are no address either.
+            customer.Lat = "";
+            customer.Lon = null;
+            Db.Update(customer);
+            session.Drawer("left_drawer_apps");
+            var screen = session.Execute("tap btnNavigate45 0");
+            Assert.DoesNotContain("CRASH", screen);
+            Assert.DoesNotContain("outside:", screen);
         }
 
         [Fact]

@@ -37,8 +37,6 @@ namespace AlsaTix.Library.Adapters
             if (view != null)
             {
                 holder = view.Tag as ActionAdapterViewHolder;
-                holder.PhoneCall.Click += PhoneCall_Click;
-                holder.Sms.Click += Sms_Click;
             }
             if (holder is null)
             {
@@ -49,6 +47,8 @@ namespace AlsaTix.Library.Adapters
                 holder.Phone = view.FindViewById<TextView>(Resource.Id.txtPhone);
                 holder.PhoneCall = view.FindViewById<ImageView>(Resource.Id.ivPhoneCall);
                 holder.Sms = view.FindViewById<ImageView>(Resource.Id.ivAddress);
+                holder.PhoneCall.Click += PhoneCall_Click;
+                holder.Sms.Click += Sms_Click;
                 view.Tag = holder;
             }
 

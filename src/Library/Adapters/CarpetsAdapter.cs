@@ -85,13 +85,13 @@ namespace AlsaTix.Library.Adapters {
             holder.Year.Text = strYear;
             holder.Collaborator.Text = strCollaborator;
             holder.Code.Text = code;
-            // Category and Shelf must not be null, and neither may item, or binding throws.
-            holder.Category.Text = item.Category.Description;
-            holder.Shelf.Text = item.Shelf.Description;
+            // A null item, or a null Category or Shelf, leaves the text blank.
+            holder.Category.Text = item?.Category?.Description;
+            holder.Shelf.Text = item?.Shelf?.Description;
 
             // "N" uses the current culture's group and decimal separators and two decimal places,
             // e.g. 2.5 gives "2.50 x 1.80".
-            holder.Dims.Text = string.Format("{0:N} x {1:N}",item.Length,item.Width);
+            holder.Dims.Text = string.Format("{0:N} x {1:N}",item?.Length,item?.Width);
 
         }
 

@@ -128,11 +128,9 @@ namespace AlsaTix.Library.Adapters {
                  }
 
 
-            // The background is only ever set, never reset; a recycled view that was greyed keeps
-            // that colour when reused for an enabled row.
-            if(!row.Enabled) {
-                view.SetBackgroundColor(Android.Graphics.Color.WhiteSmoke);
-            }
+            // Both colours are set, so a recycled view that was greyed turns white for an enabled
+            // row.
+            view.SetBackgroundColor(row.Enabled ? Android.Graphics.Color.White : Android.Graphics.Color.WhiteSmoke);
 
             if(!Object.Equals(myicon,null)) { 
             holder.Image.SetImageDrawable(myicon);

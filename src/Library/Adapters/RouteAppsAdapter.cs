@@ -115,13 +115,13 @@ namespace AlsaTix.Library.Adapters
 
                 // Coordinates are stored as text that may use a comma as the decimal separator.
                 // Commas are turned into dots and parsed with en-US, so "37,98" and "37.98" both
-                // give 37.98 on any device locale.
+                // give 37.98 on any device locale; empty or missing coordinates give 0.
                 System.Globalization.CultureInfo cultures = new System.Globalization.CultureInfo("en-US");
                 Double Lat;
                 Double Lon;
 
-                Lat = Convert.ToDouble(app.FinalAddress().Lat.Replace(",", "."), cultures);
-                Lon = Convert.ToDouble(app.FinalAddress().Lon.Replace(",", "."), cultures);
+                Double.TryParse(app.FinalAddress()?.Lat?.Replace(",", "."), System.Globalization.NumberStyles.Float, cultures, out Lat);
+                Double.TryParse(app.FinalAddress()?.Lon?.Replace(",", "."), System.Globalization.NumberStyles.Float, cultures, out Lon);
 
                 // Zero on either axis counts as having no location, so a real point on the equator
                 // or the prime meridian would also be rejected.
@@ -135,6 +135,14 @@ namespace AlsaTix.Library.Adapters
                 }
 
 
+            };
+
+            holder.SwipeRowLayout.Click += (sender, e) =>
+            {
+                selectedItemPosition = holder.AdapterPosition;
+                // A full refresh is needed because both the old and the new selected row must
+                // repaint their background.
+                NotifyDataSetChanged();
             };
 
             holder.ShowMore.Click += (sender, e) =>
@@ -276,15 +284,6 @@ namespace AlsaTix.Library.Adapters
             var item = items[position];
             RouteAppsAdapterViewHolder VH = viewHolder as RouteAppsAdapterViewHolder;
 
-            // Runs on every bind, so a recycled row keeps earlier handlers. The captured position
-            // is the one bound at that moment and does not follow later moves.
-            VH.SwipeRowLayout.Click += (sender, e) =>
-            {
-                selectedItemPosition = position;
-                // A full refresh is needed because both the old and the new selected row must
-                // repaint their background.
-                NotifyDataSetChanged();
-            };
             // The highlight is applied to the row's parent LinearLayout, so the layout must keep
             // SwipeRowLayout directly inside a LinearLayout.
             if (selectedItemPosition == position)

@@ -37,7 +37,7 @@ namespace AlsaTix.Library.Adapters
         // Clean all elements of the recycler
         public void ClearData()
         {
-            items.Clear();
+            items?.Clear();
             NotifyDataSetChanged();
         }
 
@@ -76,9 +76,9 @@ namespace AlsaTix.Library.Adapters
 
             VH.Year.Text = CarpetDescription;
             VH.Code.Text = CarpetCode;
-            // A null item, or a null Category or Shelf, throws here despite the null check above.
-            VH.Category.Text = item.Category.Description;
-            VH.Shelf.Text = item.Shelf.Description;
+            // A null item, or a null Category or Shelf, leaves the text blank.
+            VH.Category.Text = item?.Category?.Description;
+            VH.Shelf.Text = item?.Shelf?.Description;
         }
 
         public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)

@@ -80,7 +80,14 @@ namespace AlsaTix.Library.Adapters.Receipts
             var id = Helper.Layouts.CategoryName;
             //Setup the view
             View itemView = LayoutInflater.From(parent.Context).Inflate(id, parent, false);
-            return new SumsPerCategoryAdapterViewHolder(itemView, OnClick, OnLongClick, OnButtonClick);
+            var holder = new SumsPerCategoryAdapterViewHolder(itemView, OnClick, OnLongClick, OnButtonClick);
+            // Added once per card; the position is read at the press, so it follows the row shown.
+            holder.Card.LongClick += (sender, e) =>
+            {
+                selectedItemPosition = holder.AdapterPosition;
+                NotifyDataSetChanged();
+            };
+            return holder;
         }
         /// <summary>
         /// Setting this redraws every row, so exactly the row at the new position is drawn gray; a
@@ -109,13 +116,6 @@ namespace AlsaTix.Library.Adapters.Receipts
             // The CODE view shows the piece count, not the category code.
             holder.CODE.Text = items[position].PIECES.ToString();
             holder.DESC.Text = items[position].DESC;
-            // This handler is added again on every bind, so a recycled card collects several
-            // handlers, and each captures the position it was bound with.
-            holder.Card.LongClick += (sender, e) =>
-            {
-                selectedItemPosition = position;
-                NotifyDataSetChanged();
-            };
 
             // Both colors are set explicitly because a recycled card would otherwise keep the gray
             // of the row it showed before.
