@@ -264,6 +264,12 @@ namespace Android.App
         public virtual Dialog OnCreateDialog(Bundle savedInstanceState) => null;
 
         public void Show(FragmentManager manager, string tag) => OnCreateDialog(null)?.Show();
+
+        public bool ShowsDialog { get; set; } = true;
+
+        public void Dismiss()
+        {
+        }
     }
 
     // A dialog shows in its own window; shown dialogs are listed in StandIn.Device.Dialogs.

@@ -120,6 +120,7 @@ namespace AlsaTix.Library.Views
                     // Throws ArgumentException if the saved text does not parse.
                     SetDateInternal(dateValue);
                 }
+                UpdateDisplayedDate();
             }
         }
 
@@ -235,7 +236,7 @@ namespace AlsaTix.Library.Views
 
         /// <summary>
         /// Holds a direct reference to the widget, set only by Create. An instance built any other
-        /// way has no host.
+        /// way has no host and closes at once.
         /// </summary>
         private class TimePickerTextViewCalendarDialogFragment : DialogFragment
         {
@@ -257,6 +258,14 @@ namespace AlsaTix.Library.Views
 
             public override Dialog OnCreateDialog(Bundle savedInstanceState)
             {
+                // Recreated by the system (e.g. after a rotation) without Create, it has no widget
+                // to open at or report to, so it closes instead of showing.
+                if (hostWidget is null)
+                {
+                    ShowsDialog = false;
+                    Dismiss();
+                    return null;
+                }
                 int year = hostWidget.theDate.Year;
                 int month = hostWidget.theDate.Month;
                 int day = hostWidget.theDate.Day;
