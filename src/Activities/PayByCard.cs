@@ -31,6 +31,12 @@ namespace AlsaTix.Activities
             else
             {
                 var ep = JsonConvert.DeserializeObject(data.GetQueryParameter("clientTransactionId"), typeof(clientTransactionId)) as clientTransactionId;
+                // Only the Viva app's answer to a sale that Delivery started carries back that sale's secret.
+                if (ep?.Secret != Settings.viva_secret)
+                {
+                    Finish();
+                    return;
+                }
                 if (System.Guid.TryParse(ep.OID, out var gOID))
                     OID = gOID.ToString();
                 var t = new Viva

@@ -168,6 +168,30 @@ namespace AlsaTix.Tests
             }
         }
 
+        /// <summary>Only the Viva app's answer carries back the secret of the sale; a result link without it is not a payment.</summary>
+        [Fact]
+        public void AResultLinkWithoutTheSalesSecretIsNotTakenAsAPayment()
+        {
+            var secret = Settings.viva_secret;
+            Settings.viva_secret = "S3";
+            try
+            {
+                var delivery = Guid.NewGuid();
+                var id = Uri.EscapeDataString(JsonConvert.SerializeObject(new clientTransactionId { Type = "Delivery", OID = delivery.ToString() }));
+                AppFixture.LogIn(session);
+
+                var screen = session.Execute("open paymentcallback://result?status=success&message=OK&action=sale&amount=4500&clientTransactionId=" + id);
+
+                Assert.IsType<Root>(Device.CurrentActivity);
+                Assert.DoesNotContain("Viva wallet", screen);
+                Assert.Empty(Db.Table<Tables.Viva>().Where(v => v.Delivery == delivery).ToList());
+            }
+            finally
+            {
+                Settings.viva_secret = secret;
+            }
+        }
+
         [Fact]
         public void FailedAndAbortedAnswersAreShownAndStoredButNotPrinted()
         {
@@ -203,7 +227,7 @@ namespace AlsaTix.Tests
         public void TheResultLinkShowsTheTransactionAndKeepsItOnTheStoredPayment()
         {
             var delivery = Guid.NewGuid();
-            var id = Uri.EscapeDataString(JsonConvert.SerializeObject(new clientTransactionId { Type = "Delivery", OID = delivery.ToString() }));
+            var id = Uri.EscapeDataString(JsonConvert.SerializeObject(new clientTransactionId { Type = "Delivery", OID = delivery.ToString(), Secret = Settings.viva_secret }));
             session.Launch();
             session.Execute("open paymentcallback://result?status=success&message=OK&action=sale&amount=4500&tid=77&clientTransactionId=" + id);
             var link = "mycallbackscheme://result?status=success&message=Approved&action=sale&clientTransactionId=" + delivery + "&amount=4500&tid=77&cardType=VISA&transactionId=T1";
