@@ -127,7 +127,7 @@ namespace AlsaTix.Activities
             i.PutExtra(RecognizerIntent.ExtraLanguageModel, "free_form");
 
             // Option to display a custom prompt. 
-            i.PutExtra(RecognizerIntent.ExtraPrompt, Application.Context.GetString(Resource.Id.RecordNotesButton));
+            i.PutExtra(RecognizerIntent.ExtraPrompt, RecordNotesButton.Text);
 
             // Extra Parameters for fine-grained recognition with 
             // acceptable speech-recognition delay, initial and 
@@ -249,6 +249,11 @@ namespace AlsaTix.Activities
                         break;
                     case (int)DialogButtonType.Positive:
                         int selectedPosition = ((AlertDialog)s).ListView.CheckedItemPosition;
+                        // No row is checked when the item's value is not in this category's list.
+                        if (selectedPosition < 0)
+                        {
+                            break;
+                        }
                         string selectedSerial = Values[selectedPosition];
 
                         Item.Quality = Guid.Parse(selectedSerial);
@@ -344,6 +349,11 @@ namespace AlsaTix.Activities
                         break;
                     case (int)DialogButtonType.Positive:
                         int selectedPosition = ((AlertDialog)s).ListView.CheckedItemPosition;
+                        // No row is checked when the item's value is not in this category's list.
+                        if (selectedPosition < 0)
+                        {
+                            break;
+                        }
                         var selectedSerial = Guid.Parse(Values[selectedPosition]);
 
                         Item.Size = selectedSerial;

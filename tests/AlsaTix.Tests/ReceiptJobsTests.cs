@@ -224,6 +224,24 @@ namespace AlsaTix.Tests
             Assert.Equal("ΜΑΛΛΙΝΟ", Text("textK_view", 0));
         }
 
+        /// <summary>A new item's quality and size are in none of its category's lists, so no row is checked.</summary>
+        [Fact]
+        public void OkWithoutAPickLeavesTheItemsQualityAndSize()
+        {
+            var app = NewOrder();
+            NewItem(app, Machine);
+            OpenCarpets(app);
+            session.Tap("gridViewItems", 0);
+
+            session.Tap("QUALITY");
+            session.Dialog("Εντάξει");
+            session.Tap("SIZE");
+            session.Dialog("Εντάξει");
+
+            Assert.IsType<Activities.Carpet>(Device.CurrentActivity);
+            Assert.Equal(new[] { "--", "ΑΓΝΩΣΤΟ" }, new[] { Text("QUALITY"), Text("SIZE") });
+        }
+
         [Fact]
         public void DeletingAnItemTakesItOffTheReceiptButAPrintedReceiptOffersNoDelete()
         {
