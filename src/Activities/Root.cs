@@ -85,10 +85,10 @@ namespace AlsaTix.Activities
             // Assigned first so anything reached from the rest of OnCreate already sees this
             // instance.
             Instance = this;
-            SetContentView(Resource.Layout.ann_root);
 
-            // A setting of "0" selects the dark style. Any other value falls back to UltraClean.
-            if (AlsaTix.Library.Settings.Theme == "0")
+            // A setting of "1" (Σκούρο) selects the dark style. Any other value falls back to
+            // UltraClean. The theme is set before the content view, which is inflated with it.
+            if (AlsaTix.Library.Settings.Theme == "1")
             {
                 ((Context)Instance).SetTheme(Resource.Style.dark_style);
             }
@@ -96,6 +96,7 @@ namespace AlsaTix.Activities
             {
                 ((Context)Instance).SetTheme(Resource.Style.UltraClean);
             }
+            SetContentView(Resource.Layout.ann_root);
 
             //Connectivity
             Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged;
@@ -182,11 +183,11 @@ namespace AlsaTix.Activities
         {
             if (Connectivity.NetworkAccess == NetworkAccess.None || Connectivity.NetworkAccess == NetworkAccess.Unknown)
             {
-                SupportActionBar.SetBackgroundDrawable(new ColorDrawable(Color.Red));
+                SupportActionBar?.SetBackgroundDrawable(new ColorDrawable(Color.Red));
             }
             else
             {
-                SupportActionBar.SetBackgroundDrawable(Resources.GetDrawable(Resource.Drawable.UbvBaseColor));
+                SupportActionBar?.SetBackgroundDrawable(Resources.GetDrawable(Resource.Drawable.UbvBaseColor));
             }
         }
 
@@ -544,9 +545,10 @@ namespace AlsaTix.Activities
             snakbar.Show();
             await Task.Run<bool>(() =>
             {
-                // The result reflects only the last file handled. With both folders empty it stays
-                // false.
+                // The result is true only when every file was sent or was already there. With both
+                // folders empty it stays false.
                 var ret = false;
+                var failed = false;
                 //Send Carpets First
                 foreach (var f in Library.Settings.CarpetPhotoDir.ListFiles())
                 {
@@ -556,7 +558,7 @@ namespace AlsaTix.Activities
                     if (!fName)
                     {
                         var photo = Library.Helper.FileToByteArray(f.Path);
-                        ret = Library.Helper.Deliveries.UploadPhoto(Library.Helper.DID, photo, f.Name);
+                        failed |= !(ret = Library.Helper.Deliveries.UploadPhoto(Library.Helper.DID, photo, f.Name));
                     }
                     else
                     {
@@ -570,7 +572,7 @@ namespace AlsaTix.Activities
                     if (!fName)
                     {
                         var photo = Library.Helper.FileToByteArray(f.Path);
-                        ret = Library.Helper.Deliveries.UploadPhoto(Library.Helper.DID, photo, f.Name);
+                        failed |= !(ret = Library.Helper.Deliveries.UploadPhoto(Library.Helper.DID, photo, f.Name));
                     }
                     else
                     {
@@ -578,7 +580,7 @@ namespace AlsaTix.Activities
                     }
 
                 }
-                return ret;
+                return ret && !failed;
             }).ContinueWith(t =>
             {
                 if (t.IsFaulted)
@@ -811,7 +813,7 @@ namespace AlsaTix.Activities
                 var deviceAddress = addresses?.FirstOrDefault();
                 if (deviceAddress is object)
                 {
-                    for (var i = 0; i < deviceAddress.MaxAddressLineIndex; i++)
+                    for (var i = 0; i <= deviceAddress.MaxAddressLineIndex; i++)
                     {
                         userAddress.Append(deviceAddress.GetAddressLine(i))
                             .AppendLine(",");

@@ -177,10 +177,11 @@ namespace Server
             return File.Exists(Store.DataFile("photos", Store.SafeName(Name)));
         }
 
+        /// <summary>Keeps the photo as photos/NAME; false for a missing or empty photo, as a failed capture leaves.</summary>
         [WebMethod]
         public bool UploadPhoto(string DID, byte[] Photo, string Name)
         {
-            if (Photo == null)
+            if (Photo == null || Photo.Length == 0)
             {
                 return false;
             }

@@ -330,6 +330,27 @@ namespace AlsaTix.Tests
             }
         }
 
+        /// <summary>An empty photo, as a failed capture leaves, is refused; a later photo that is sent does not hide it.</summary>
+        [Fact]
+        public void APhotoTheServerRefusesIsReportedThoughALaterOneIsSent()
+        {
+            string empty = Guid.NewGuid() + ".jpg", receipt = Guid.NewGuid() + ".jpg";
+            File.WriteAllText(Path.Combine(Settings.CarpetPhotoDir.Path, empty), "");
+            File.WriteAllText(Path.Combine(Settings.AppPhotoDir.Path, receipt), "receipt");
+            try
+            {
+                Drawer("left_drawer_updatephotos");
+
+                Assert.Contains("Η μεταφόρτωση απέτυχε", session.Screen());
+                Assert.Equal("receipt", File.ReadAllText(Path.Combine(server, "photos", receipt)));
+            }
+            finally
+            {
+                File.Delete(Path.Combine(Settings.CarpetPhotoDir.Path, empty));
+                File.Delete(Path.Combine(Settings.AppPhotoDir.Path, receipt));
+            }
+        }
+
         /// <summary>
         /// The monthly clean removes what is dated before the first day of this month, last
         /// December among it, and keeps this month's appointments.

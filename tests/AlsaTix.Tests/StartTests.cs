@@ -117,6 +117,31 @@ namespace AlsaTix.Tests
             }
         }
 
+        /// <summary>The bar is set up only when a truck is picked, and then takes the network's colour.</summary>
+        [Fact]
+        public void ANetworkChangeWhileTheTrucksAreListedShowsOnTheBarOfTheTruckPicked()
+        {
+            AppFixture.LogIn(session);
+            Settings.ChooseTruck = true;
+            try
+            {
+                session.Launch();
+                Assert.True(Device.WaitFor(Shows<Table>, 10000));
+                session.Refresh("recyclerView");
+
+                session.Net(false);
+                session.Tap("recyclerView", 1);
+
+                Assert.True(Shows<Calendar>());
+                Assert.Equal(Color.Red.ToArgb(), ((ColorDrawable)Root.mToolbar.Background).Color.ToArgb());
+            }
+            finally
+            {
+                session.Net(true);
+                Settings.ChooseTruck = false;
+            }
+        }
+
         [Fact]
         public void TheVersionHistoryShowsTheVersionFile()
         {
