@@ -399,12 +399,12 @@ namespace AlsaTix.Fragments
         }
         public async void PrintSummary()
         {
-            // The continuation runs only after the print task ends, so waiting on it again does
-            // not block; success shows a message and a failure shows nothing.
+            // The continuation runs only after the print task ends, so waiting on it again can
+            // neither block nor throw; success shows a message and a failure shows nothing.
             await Task.Run(() => { Sunmi.getInstance().PrintRouteDetails();}).ContinueWith((t) => 
             {
                 Task[] wait = { t };
-                Task.WaitAll(wait);
+                Task.WaitAny(wait);
                 if (t.IsCompletedSuccessfully)
                 {
                     var title = Context.GetString(Resource.String.Print_carpets);
@@ -428,18 +428,32 @@ namespace AlsaTix.Fragments
         }        
         public async void PrintUrgent()
         {
-            await Task.Run(() => { Sunmi.getInstance().PrintUrgent(); });
+            try
+            {
+                await Task.Run(() => { Sunmi.getInstance().PrintUrgent(); });
+            }
+            catch (Exception ex)
+            {
+                Helper.ErrorMessage("", ex.Message);
+            }
         }
         public async void PrintRepairs()
         {
-            await Task.Run(() => { Sunmi.getInstance().PrintRepairs(); }); 
+            try
+            {
+                await Task.Run(() => { Sunmi.getInstance().PrintRepairs(); }); 
+            }
+            catch (Exception ex)
+            {
+                Helper.ErrorMessage("", ex.Message);
+            }
         }
         public async void PrintDeliveryNotes()
         {
             await Task.Run(() => {
-                // Throws if the stored truck setting is not a valid Guid; the exception stays
-                // inside this fire-and-forget task and is not shown.
-                var truckId = new Guid(Settings.Truck);
+                // A stored truck setting that is not a valid Guid gives Guid.Empty, which matches
+                // no truck, so the "nothing found" message appears.
+                Guid.TryParse(Settings.Truck, out var truckId);
                 // Delivery notes always cover today, whichever tab is open.
                 var date = DateTime.Today.Date;
                 Sunmi.getInstance().PrintDeliveryNotes(truckId,date); }); 

@@ -417,6 +417,11 @@ namespace AlsaTix.Tests
             ToRoute(sync: false);
             session.Menu("Εκτύπωση δελτίων αποστολής");
             Assert.Equal("Εκτύπωση δελτίων\nΔεν βρέθηκαν παραστατικά για εκτύπωση", Snack);
+            // A stored truck that is no identifier names no truck either.
+            Settings.Truck = "";
+            session.Menu("Εκτύπωση δελτίων αποστολής");
+            Assert.Equal("Εκτύπωση δελτίων\nΔεν βρέθηκαν παραστατικά για εκτύπωση", Snack);
+            Settings.Truck = Truck.ToString();
 
             session.Refresh("my_recycler_view");
             var paper = string.Concat(Print("Εκτύπωση δελτίων αποστολής"));
