@@ -699,9 +699,9 @@ namespace AlsaTix.Fragments
 
                     if (lap == null)
                     {
-                        // New appointments always start as Active, whatever the server's cancel
-                        // flag says.
-                        Data.Tables.Appointment appointment = new Data.Tables.Appointment(ap, AppStatus.Active);
+                        // New appointments start as Active, or Canceled when the server's cancel
+                        // flag says so.
+                        Data.Tables.Appointment appointment = new Data.Tables.Appointment(ap, ap.Canceled ? AppStatus.Canceled : AppStatus.Active);
 
                         if (prnLog != null)
                         {
@@ -724,11 +724,10 @@ namespace AlsaTix.Fragments
                         // Re-read by key so the status is taken from the current database row
                         // rather than the snapshot loaded before the loop.
                         Data.Tables.Appointment dbApp = Helper.dbHelper.db.Find<Data.Tables.Appointment>(lap.OID);
-                        if (dbApp == null)
+                        if (dbApp == null || ap.Canceled)
                         {
-                            // The server's cancel flag is consulted only when no local row is
-                            // found; an existing local status always wins, so a driver's choice is
-                            // kept across syncs.
+                            // A cancellation from the server wins over the local status; with no
+                            // local row and no cancellation the appointment stays Active.
                             if (ap.Canceled)
                             {
                                 app_status = AppStatus.Canceled;
@@ -736,9 +735,8 @@ namespace AlsaTix.Fragments
                         }
                         else
                         {
-                            // Because the status is read back from the local row, a cancellation
-                            // sent by the server does not reach an appointment already stored
-                            // here.
+                            // Otherwise the local status wins, so a driver's choice is kept across
+                            // syncs.
                             app_status = (AppStatus)dbApp.Status;
                         }
 

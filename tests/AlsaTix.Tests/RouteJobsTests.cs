@@ -212,6 +212,23 @@ namespace AlsaTix.Tests
         }
 
         [Fact]
+        public void AnAppointmentTheServerCanceledIsStoredCanceledAndCancelsTheOneStoredBefore()
+        {
+            var canceled = Guid.Parse("22000000-0000-4000-8000-000000000016");
+            Settings.Truck = "13000000-0000-4000-8000-000000000002";
+            ToRoute(sync: false);
+            session.Swipe("pager", 2);
+
+            session.Refresh("my_recycler_view");
+            Assert.Equal((int)AppStatus.Canceled, App(canceled).Status);
+            Assert.Equal(new[] { "ΜΙΧΑΗΛΙΔΗΣ ΠΕΤΡΟΣ", "ΞΕΝΟΔΟΧΕΙΟ ΑΚΤΗ Α.Ε. " }, Rows());
+
+            Change(canceled, a => a.Status = (int)AppStatus.Active);
+            session.Refresh("my_recycler_view");
+            Assert.Equal((int)AppStatus.Canceled, App(canceled).Status);
+        }
+
+        [Fact]
         public void ANewAppointmentTakesTheNumberOfItsPrintLogAndIsLocked()
         {
             var printed = DateTime.Today.AddHours(8);
