@@ -258,11 +258,11 @@ namespace AlsaTix.Fragments
                 Android.Graphics.Color color = object.Equals(warehouse, null) || warehouse.Color == null ? Android.Graphics.Color.ParseColor("#000000") : Android.Graphics.Color.ParseColor(warehouse.Color);
                 RollsAdapterViewHolder holder = viewHolder as RollsAdapterViewHolder;
                 // The roll is shown as year, collaborator code and the number range, e.g. "2023 A1
-                // 1 έως 500". If no collaborator row matches, collaborator is null and binding
-                // throws.
-                holder.RollText.Text = string.Format("{0} {1} {2} έως {3}", items[position].Year.ToString(), collaborator.CODE, items[position].Starts.ToString(), items[position].Ends.ToString());
+                // 1 έως 500". If no collaborator row matches, for example before the reference
+                // tables are fetched, its code and description are left empty.
+                holder.RollText.Text = string.Format("{0} {1} {2} έως {3}", items[position].Year.ToString(), collaborator?.CODE, items[position].Starts.ToString(), items[position].Ends.ToString());
                 // The letter in brackets is Φ when Keeping is true and Ε otherwise.
-                holder.Description.Text = string.Format("{0} ({1}) {2}", items[position].DESCRIPTION, item.Keeping ? "Φ" : "Ε", collaborator.DESCRIPTION);
+                holder.Description.Text = string.Format("{0} ({1}) {2}", items[position].DESCRIPTION, item.Keeping ? "Φ" : "Ε", collaborator?.DESCRIPTION);
                 holder.Description.SetTextColor(color);
             }
 

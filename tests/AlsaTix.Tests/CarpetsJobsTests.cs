@@ -149,16 +149,19 @@ namespace AlsaTix.Tests
             ReferenceRows();
             Db.Insert(new Tables.Roll { OID = Guid.NewGuid(), Year = 2025, Collaborator = Collaborator1, Warehouse = Warehouse1, Starts = 501, Ends = 600, DESCRIPTION = "ΜΠΛΟΚ Α" });
             Db.Insert(new Tables.Roll { OID = Guid.NewGuid(), Year = 2025, Collaborator = Collaborator1, Warehouse = Guid.NewGuid(), Starts = 601, Ends = 650, Keeping = true, DESCRIPTION = "ΜΠΛΟΚ Β" });
+            Db.Insert(new Tables.Roll { OID = Guid.NewGuid(), Year = 2025, Collaborator = Guid.NewGuid(), Warehouse = Warehouse1, Starts = 651, Ends = 700, DESCRIPTION = "ΜΠΛΟΚ Γ" });
 
             OpenRolls();
 
-            Assert.Equal(2, Rows("RV01"));
+            Assert.Equal(3, Rows("RV01"));
             Assert.Equal("2025 001 501 έως 600", Text("RollText", 0));
             Assert.Equal("ΜΠΛΟΚ Α (Ε) ΚΑΤΑΣΤΗΜΑ ΑΜΠΕΛΟΚΗΠΩΝ", Text("RollDescription", 0));
             Assert.Equal(Color.ParseColor("#3949AB").ToArgb(), session.Find<TextView>("RollDescription", 0).CurrentTextColor);
             // A warehouse the device does not know gives black.
             Assert.Equal("ΜΠΛΟΚ Β (Φ) ΚΑΤΑΣΤΗΜΑ ΑΜΠΕΛΟΚΗΠΩΝ", Text("RollDescription", 1));
             Assert.Equal(Color.Black.ToArgb(), session.Find<TextView>("RollDescription", 1).CurrentTextColor);
+            // A collaborator the device does not know yet, before the reference tables are fetched, leaves its code out.
+            Assert.Equal("2025  651 έως 700", Text("RollText", 2));
         }
 
         [Fact]
