@@ -80,6 +80,7 @@ namespace AlsaTix.Fragments
             {
                 // The three pages are built once and held here, so GetItem always returns the same
                 // instance; that lets callers cast it back and call Refresh on the visible tab.
+                // InstantiateItem puts in their place the pages the fragment manager restored itself.
                 frags = new AppsPage[] {new AppsPage(0),
                                 new AppsPage(1),
                                 new AppsPage(2)};
@@ -91,6 +92,12 @@ namespace AlsaTix.Fragments
             /// </summary>
             public override Fragment GetItem(int position)
             {
+                return frags[position];
+            }
+
+            public override Java.Lang.Object InstantiateItem(ViewGroup container, int position)
+            {
+                frags[position] = (AppsPage)base.InstantiateItem(container, position);
                 return frags[position];
             }
             #endregion

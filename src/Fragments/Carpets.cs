@@ -50,7 +50,7 @@ namespace AlsaTix.Fragments
         {
             View view = inflater.Inflate(Resource.Layout.CarpetsFragment, container, false);
 
-            this.adapter = new CarpetsPageAdapter(FragmentManager);
+            this.adapter = new CarpetsPageAdapter(ChildFragmentManager);
             this.pager = (ViewPager)view.FindViewById(Resource.Id.viewpager);
             this.pager.Adapter = this.adapter;
             return view;
@@ -179,6 +179,16 @@ namespace AlsaTix.Fragments
         /// </summary>
         public override Fragment GetItem(int position)
         {
+            return frags[position];
+        }
+
+        /// <summary>
+        /// Puts in the array the page the fragment manager restored itself, so frags holds the
+        /// pages on screen.
+        /// </summary>
+        public override Java.Lang.Object InstantiateItem(ViewGroup container, int position)
+        {
+            frags[position] = (CarpetsFragment)base.InstantiateItem(container, position);
             return frags[position];
         }
 

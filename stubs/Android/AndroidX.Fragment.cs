@@ -282,10 +282,17 @@ namespace AndroidX.Fragment.App
             {
                 if (!pages.ContainsKey(i))
                 {
-                    pages[i] = GetItem(i);
-                    manager.Add(pager.Id, pages[i], "android:switcher:" + pager.Id + ":" + i);
+                    pages[i] = (Fragment)InstantiateItem(pager, i);
                 }
             }
+        }
+
+        // The page of that position: here always a new one from GetItem, as the stand-in restores no fragments.
+        public virtual Java.Lang.Object InstantiateItem(ViewGroup container, int position)
+        {
+            var page = GetItem(position);
+            manager.Add(container.Id, page, "android:switcher:" + container.Id + ":" + position);
+            return page;
         }
 
         internal override View PageView(int position) => pages.TryGetValue(position, out var f) ? f.View : null;
