@@ -80,6 +80,7 @@ namespace AlsaTix.Fragments
             {
                 // The three pages are built once and held here, so GetItem always returns the same
                 // instance; that lets callers cast it back and call Refresh on the visible tab.
+                // InstantiateItem puts in their place the pages the fragment manager restored itself.
                 frags = new AppsPage[] {new AppsPage(0),
                                 new AppsPage(1),
                                 new AppsPage(2)};
@@ -91,6 +92,12 @@ namespace AlsaTix.Fragments
             /// </summary>
             public override Fragment GetItem(int position)
             {
+                return frags[position];
+            }
+
+            public override Java.Lang.Object InstantiateItem(ViewGroup container, int position)
+            {
+                frags[position] = (AppsPage)base.InstantiateItem(container, position);
                 return frags[position];
             }
             #endregion
@@ -399,12 +406,12 @@ namespace AlsaTix.Fragments
         }
         public async void PrintSummary()
         {
-            // The continuation runs only after the print task ends, so waiting on it again does
-            // not block; success shows a message and a failure shows nothing.
+            // The continuation runs only after the print task ends, so waiting on it again can
+            // neither block nor throw; success shows a message and a failure shows nothing.
             await Task.Run(() => { Sunmi.getInstance().PrintRouteDetails();}).ContinueWith((t) => 
             {
                 Task[] wait = { t };
-                Task.WaitAll(wait);
+                Task.WaitAny(wait);
                 if (t.IsCompletedSuccessfully)
                 {
                     var title = Context.GetString(Resource.String.Print_carpets);
@@ -428,18 +435,32 @@ namespace AlsaTix.Fragments
         }        
         public async void PrintUrgent()
         {
-            await Task.Run(() => { Sunmi.getInstance().PrintUrgent(); });
+            try
+            {
+                await Task.Run(() => { Sunmi.getInstance().PrintUrgent(); });
+            }
+            catch (Exception ex)
+            {
+                Helper.ErrorMessage("", ex.Message);
+            }
         }
         public async void PrintRepairs()
         {
-            await Task.Run(() => { Sunmi.getInstance().PrintRepairs(); }); 
+            try
+            {
+                await Task.Run(() => { Sunmi.getInstance().PrintRepairs(); }); 
+            }
+            catch (Exception ex)
+            {
+                Helper.ErrorMessage("", ex.Message);
+            }
         }
         public async void PrintDeliveryNotes()
         {
             await Task.Run(() => {
-                // Throws if the stored truck setting is not a valid Guid; the exception stays
-                // inside this fire-and-forget task and is not shown.
-                var truckId = new Guid(Settings.Truck);
+                // A stored truck setting that is not a valid Guid gives Guid.Empty, which matches
+                // no truck, so the "nothing found" message appears.
+                Guid.TryParse(Settings.Truck, out var truckId);
                 // Delivery notes always cover today, whichever tab is open.
                 var date = DateTime.Today.Date;
                 Sunmi.getInstance().PrintDeliveryNotes(truckId,date); }); 
@@ -685,9 +706,9 @@ namespace AlsaTix.Fragments
 
                     if (lap == null)
                     {
-                        // New appointments always start as Active, whatever the server's cancel
-                        // flag says.
-                        Data.Tables.Appointment appointment = new Data.Tables.Appointment(ap, AppStatus.Active);
+                        // New appointments start as Active, or Canceled when the server's cancel
+                        // flag says so.
+                        Data.Tables.Appointment appointment = new Data.Tables.Appointment(ap, ap.Canceled ? AppStatus.Canceled : AppStatus.Active);
 
                         if (prnLog != null)
                         {
@@ -710,11 +731,10 @@ namespace AlsaTix.Fragments
                         // Re-read by key so the status is taken from the current database row
                         // rather than the snapshot loaded before the loop.
                         Data.Tables.Appointment dbApp = Helper.dbHelper.db.Find<Data.Tables.Appointment>(lap.OID);
-                        if (dbApp == null)
+                        if (dbApp == null || ap.Canceled)
                         {
-                            // The server's cancel flag is consulted only when no local row is
-                            // found; an existing local status always wins, so a driver's choice is
-                            // kept across syncs.
+                            // A cancellation from the server wins over the local status; with no
+                            // local row and no cancellation the appointment stays Active.
                             if (ap.Canceled)
                             {
                                 app_status = AppStatus.Canceled;
@@ -722,9 +742,8 @@ namespace AlsaTix.Fragments
                         }
                         else
                         {
-                            // Because the status is read back from the local row, a cancellation
-                            // sent by the server does not reach an appointment already stored
-                            // here.
+                            // Otherwise the local status wins, so a driver's choice is kept across
+                            // syncs.
                             app_status = (AppStatus)dbApp.Status;
                         }
 
