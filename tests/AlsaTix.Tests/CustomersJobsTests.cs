@@ -139,6 +139,38 @@ namespace AlsaTix.Tests
             }
         }
 
+        /// <summary>
+        /// Customers of a collaborator not stored on the device are listed all the same by the
+        /// route tab's download, the search and the nearby search.
+        /// </summary>
+        [Fact]
+        public void EachTabListsTheCustomersOfACollaboratorNotStored()
+        {
+            Infra();
+            var piraeus = Db.Find<Tables.Collaborator>(Guid.Parse("0b000000-0000-4000-8000-000000000002"));
+            Db.Delete(piraeus);
+            try
+            {
+                ToPicker();
+                session.Gps(37.9425, 23.6468);
+                session.Refresh("reyclerViewCustomers");
+                session.Tap("snackbar_no");
+                Assert.Contains("ΜΙΧΑΗΛΙΔΗΣ ΠΕΤΡΟΣ", Names());
+
+                session.Execute("swipe pager 1");
+                session.Type("txtSearch", "ΜΙΧΑΗΛΙΔΗΣ");
+                session.Refresh("reyclerViewCustomers");
+                Assert.Contains("ΜΙΧΑΗΛΙΔΗΣ ΠΕΤΡΟΣ", Names());
+
+                session.Execute("swipe pager 2");
+                Assert.Equal("ΞΕΝΟΔΟΧΕΙΟ ΑΚΤΗ Α.Ε.", Names()[0]);
+            }
+            finally
+            {
+                Db.Insert(piraeus);
+            }
+        }
+
         [Fact]
         public void TheSearchTabShowsTheCustomersTheServerFinds()
         {

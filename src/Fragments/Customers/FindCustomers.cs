@@ -83,8 +83,8 @@ namespace AlsaTix.Fragments.Customers {
                     var llist = (from o in e.Result select o.Floor).Distinct().ToList();
                     var lllist = (from o in e.Result select o.Profession).Distinct().ToList();
                     var llllist = (from o in e.Result select o.Collaborator).Distinct().ToList();
-                    // Find returns null for an unknown collaborator, which makes .COLOR throw; the
-                    // whole batch then fails into the message box and nothing is shown.
+                    // Find returns null for an unknown collaborator, whose customers then get no
+                    // color.
                     var cust = e.Result.ToList().Select(o => new Data.Tables.Customer() {
                         OID = o.OID,
                         Address = o.Address,
@@ -109,7 +109,7 @@ namespace AlsaTix.Fragments.Customers {
                         Vat = o.Vat,
                         WorkPhone = o.WorkPhone,
                         Collaborator = o.Collaborator,
-                        Color = Helper.dbHelper.db.Find<Collaborator>(o.Collaborator).COLOR,
+                        Color = Helper.dbHelper.db.Find<Collaborator>(o.Collaborator)?.COLOR,
                         Branch = o.Branch,
                         Pricelist = o.Pricelist,
                         Advertisement = o.Advertisement

@@ -156,7 +156,7 @@ namespace AlsaTix.Fragments.Customers {
                         Vat = o.Vat != null ? o.Vat : "",
                         WorkPhone = o.WorkPhone != null ? o.WorkPhone : "",
                         Collaborator = o.Collaborator,
-                        Color = Helper.dbHelper.db.Find<Collaborator>(o.Collaborator).COLOR,
+                        Color = Helper.dbHelper.db.Find<Collaborator>(o.Collaborator)?.COLOR,
                         Branch = o.Branch,
                         Pricelist = o.Pricelist,
                         Advertisement = o.Advertisement,

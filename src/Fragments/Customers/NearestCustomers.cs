@@ -139,7 +139,7 @@ namespace AlsaTix.Fragments.Customers
             if (!object.Equals(e.Result, null))
             {
                 // Sort is forced to 0 because server results carry no route order; Color comes
-                // from the local Collaborator table and throws if that collaborator is not stored
+                // from the local Collaborator table and is null if that collaborator is not stored
                 // locally.
                 var l = e.Result.ToList().Select(o =>
                 {
@@ -168,7 +168,7 @@ namespace AlsaTix.Fragments.Customers
                         Vat = o.Vat,
                         WorkPhone = o.WorkPhone,
                         Collaborator = o.Collaborator,
-                        Color = Helper.dbHelper.db.Find<Collaborator>(o.Collaborator).COLOR,
+                        Color = Helper.dbHelper.db.Find<Collaborator>(o.Collaborator)?.COLOR,
                         Branch = o.Branch,
                         Pricelist = o.Pricelist,
                         Advertisement = o.Advertisement
