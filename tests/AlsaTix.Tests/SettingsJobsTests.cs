@@ -289,6 +289,29 @@ namespace AlsaTix.Tests
             }
         }
 
+        /// <summary>
+        /// A default service no longer in the list opens the list with nothing checked, and OK
+        /// then keeps it.
+        /// </summary>
+        [Fact]
+        public void OkWithNoServiceCheckedKeepsTheDefaultService()
+        {
+            var gone = Guid.NewGuid();
+            Settings.DefaultService = gone;
+            try
+            {
+                Open("button_document_setting_key_storage");
+                session.Tap("DefaultService");
+                session.Dialog("Εντάξει");
+
+                Assert.Equal(gone, Settings.DefaultService);
+            }
+            finally
+            {
+                Settings.DefaultService = Guid.Empty;
+            }
+        }
+
         [Fact]
         public void ThePairedPrinterIsStoredByNameAndAddress()
         {

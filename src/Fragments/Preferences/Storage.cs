@@ -158,9 +158,13 @@ namespace AlsaTix.Fragments.Preferences
                     {
                         case (int)DialogButtonType.Positive:
                             {
-                                // With nothing checked CheckedItemPosition is -1, and Values[-1]
-                                // throws IndexOutOfRangeException.
+                                // With nothing checked CheckedItemPosition is -1, and the stored
+                                // service is kept.
                                 int sel = ((((AlertDialog)s).ListView).CheckedItemPosition);
+                                if (sel < 0)
+                                {
+                                    break;
+                                }
                                 // Stores the service as a Guid parsed from its OID text, then
                                 // refreshes the summary at once rather than waiting for a
                                 // preference change event.
