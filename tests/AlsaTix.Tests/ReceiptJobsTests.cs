@@ -152,6 +152,26 @@ namespace AlsaTix.Tests
             Assert.Equal(new[] { "ΧΑΛΙ ΜΗΧΑΝΗΣ 2", "ΧΑΛΙ ΧΕΙΡΟΠΟΙΗΤΟ 0", "ΜΟΚΕΤΑ 0" }, Enumerable.Range(0, 3).Select(i => Text("textD_view", i) + " " + Text("textI_view", i)));
         }
 
+        /// <summary>An enabled category of the last type, «Λοιπά», gets its card among the totals.</summary>
+        [Fact]
+        public void ACategoryOfTheLastTypeGetsItsCardWithItsItems()
+        {
+            var other = new Tables.Categorie { OID = Guid.NewGuid(), CODE = "99", DESCRIPTION = "ΚΟΥΡΤΙΝΑ", ENABLED = true, Type = 99, Sort = 9, Sizes = "", Qualities = "" };
+            Db.Insert(other);
+            try
+            {
+                var app = NewOrder();
+                NewItem(app, other.OID);
+                Open(app);
+
+                Assert.Equal("Λοιπά 1", Text("textDesc", 3) + " " + Text("StatusBarPinCode", 3));
+            }
+            finally
+            {
+                Db.Delete(other);
+            }
+        }
+
         [Fact]
         public void ASizeButtonAddsAnItemOfThatSizeWithTheFirstFreeCodeWhenCodesAreAutomatic()
         {
@@ -184,6 +204,12 @@ namespace AlsaTix.Tests
             var item = Items(app).Single();
             Assert.Equal(new object[] { 0L, Machine, Guid.Empty }, new object[] { item.Carpet, item.Category, item.Size });
             Assert.Equal("1", Text("textNo_view", 0));
+
+            // Then on another category the button adds one item, of that category alone.
+            session.Execute("back");
+            session.Tap("recycler", 1);
+            session.Tap("OneSize");
+            Assert.Equal(new[] { Machine, Guid.Parse("05000000-0000-4000-8000-000000000002") }, Items(app).Select(i => i.Category).OrderBy(c => c));
         }
 
         [Fact]

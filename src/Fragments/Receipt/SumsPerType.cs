@@ -243,7 +243,7 @@ namespace AlsaTix.Fragments.Receipt
                     {
                         _groups = new List<GroupSum>();
 
-                        for (int i = 0; i < ids.Count() - 1; i++)
+                        for (int i = 0; i < ids.Count(); i++)
                         {
                             int idx = ids[i];
                             if (Helper.dbHelper.db.Table<Categorie>().Where(x => x.Type == idx &&
