@@ -44,6 +44,10 @@ namespace AlsaTix.Fragments
             public int deleted { get; set; }
             public int expected { get; set; }
             /// <summary>
+            /// True once the table's call has answered: with rows, with none, or with an error.
+            /// </summary>
+            public bool answered { get; set; }
+            /// <summary>
             /// True when every expected row has produced an insert, update, delete or error. For
             /// example, expected 10 with 7 inserted, 2 updated and 1 error is finished.
             /// </summary>
@@ -154,6 +158,16 @@ namespace AlsaTix.Fragments
         {
             DettachHandlers();
             base.OnStop();
+        }
+
+        /// <summary>
+        /// A refresh left unfinished keeps the TableChanged handler; the shared database lets go
+        /// of this fragment here.
+        /// </summary>
+        public override void OnDestroy()
+        {
+            AlsaTix.Library.Helper.dbHelper.db.TableChanged -= db_TableChanged;
+            base.OnDestroy();
         }
 
         /// <summary>
@@ -987,11 +1001,11 @@ namespace AlsaTix.Fragments
 		{
 			get
 			{
-				// The && order matters. ProgressPercent is read only once every table has a
-				// nonzero expected count, so Rows is positive and the division cannot see zero.
-				// Both conditions are needed: rows from early tables can reach 100% while other
-				// tables have not answered yet.
-				if ((TableProgress == 1) && (ProgressPercent >= 1)) 
+				// The && order matters. ProgressPercent is read only once every table has answered
+				// and some table expects rows, so the division cannot see zero. Both conditions
+				// are needed: rows from early tables can reach 100% while other tables have not
+				// answered yet.
+				if ((TableProgress == 1) && (Rows == 0 || ProgressPercent >= 1)) 
 					return true;
 				else return false;
 			}
@@ -999,11 +1013,10 @@ namespace AlsaTix.Fragments
 
 		private decimal TableProgress
 		{
-			// Share of tables whose download has reported a row count, rounded to two decimals.
-			// For example, 20 of 21 tables gives 0.952, shown as 0.95, and only 21 of 21 gives
-			// exactly 1. A table whose service result is empty, or whose call returned an error,
-			// keeps expected at 0. While that holds, this value stays below 1.
-			get { return Math.Round((decimal)(Completed.Where(x => x.expected != 0).Count()) / Completed.Count, 2); }
+			// Share of tables whose call has answered, rounded to two decimals. For example, 20 of
+			// 21 tables gives 0.952, shown as 0.95, and only 21 of 21 gives exactly 1. A table
+			// whose service result is empty, or whose call returned an error, has answered too.
+			get { return Math.Round((decimal)(Completed.Where(x => x.answered).Count()) / Completed.Count, 2); }
 		}
 		private decimal ProgressPercent
 		{
@@ -1017,13 +1030,21 @@ namespace AlsaTix.Fragments
 
 		/// <summary>
 		/// Adds one error to the named table. The error still counts toward ProgressPercent. For a
-		/// failed service call, expected stays 0.
+		/// failed service call, expected stays 0; the table has answered, so the refresh may be
+		/// complete.
 		/// </summary>
 		private void SetError(string Table)
 		{
 			var t = Completed.Where(t => t.table == Table).FirstOrDefault();
 			if (t != null)
+			{
 				t.errors += 1;
+				if (!t.answered)
+				{
+					t.answered = true;
+					SetStatus(this, new Progress(Completed.Count() == da.Tables.Count()));
+				}
+			}
 		}
 		/// <summary>
 		/// Records how many rows the service returned for a table. This must happen before the rows
@@ -1035,6 +1056,7 @@ namespace AlsaTix.Fragments
 			if (t != null)
             {
 				t.expected = Rows;
+				t.answered = true;
 				Log.WriteLine(LogPriority.Debug, "", $"{t.table} {Rows}");
             }
 		}
@@ -1138,6 +1160,8 @@ namespace AlsaTix.Fragments
             // Clearing forces the Completed getter to rebuild zeroed entries on its next read.
             Completed.Clear();
 
+            // Detached first, so a pull before the last one finished still counts each change once.
+            AlsaTix.Library.Helper.dbHelper.db.TableChanged -= db_TableChanged;
             AlsaTix.Library.Helper.dbHelper.db.TableChanged += db_TableChanged;
             da.progress += SetStatus;
 

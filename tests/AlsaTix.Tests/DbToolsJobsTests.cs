@@ -88,6 +88,53 @@ namespace AlsaTix.Tests
             Assert.Equal(Count("Serie").ToString(), session.Find<TextView>("dbTableCode", 20).Text);
         }
 
+        /// <summary>
+        /// A pull whose calls all fail ends all the same: the spinner stops and the report counts
+        /// the failed tables.
+        /// </summary>
+        [Fact]
+        public void APullTheServerDoesNotAnswerStopsAndReportsTheErrors()
+        {
+            try
+            {
+                AppFixture.UseServer(AppFixture.FreePort());
+                ToDbTools();
+                session.Tap("GetAll");
+                session.Refresh("grid");
+
+                Assert.Contains("Βρέθηκαν 21 σφάλματα", session.Screen());
+                Assert.False(Device.Run(() => session.Find<AndroidX.SwipeRefreshLayout.Widget.SwipeRefreshLayout>("refresher").Refreshing));
+                session.Dialog("Εντάξει");
+            }
+            finally
+            {
+                AppFixture.UseServer(app.Port);
+            }
+        }
+
+        /// <summary>
+        /// A pull cut short by another screen coming in front (a payment link), then a pull on the
+        /// way back, reports each row once.
+        /// </summary>
+        [Fact]
+        public void APullAfterOneCutShortCountsEachRowOnce()
+        {
+            ToDbTools();
+            session.Tap("GetAll");
+            var (inserted, updated) = PullAll();
+
+            var refresher = session.Find<AndroidX.SwipeRefreshLayout.Widget.SwipeRefreshLayout>("refresher");
+            Device.Run(() =>
+            {
+                Device.PullToRefresh(refresher);
+                Device.OpenUri("mycallbackscheme://result?status=ABORTED&message=Aborted&clientTransactionId=" + Guid.NewGuid());
+            });
+            Assert.True(Device.WaitIdle());
+            session.Execute("back");
+
+            Assert.Equal((0, inserted + updated), PullAll());
+        }
+
         [Fact]
         public void ATableShowsItsLocalRowsByOrderAndItsPullFetchesItAgain()
         {
