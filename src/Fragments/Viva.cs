@@ -48,9 +48,9 @@ namespace AlsaTix.Fragments
         {
             // Use this to return your custom view for this Fragment
             var layout = inflater.Inflate(Resource.Layout.FragmentViva, container, false);
-            // The pager adapter gets this fragment's FragmentManager, so the page fragments are
-            // managed by the same manager as this fragment.
-            adapter = new VivaPageAdapter(FragmentManager);
+            // The pager adapter gets this fragment's ChildFragmentManager, so the page fragments
+            // are managed, kept and restored with this fragment.
+            adapter = new VivaPageAdapter(ChildFragmentManager);
             pager = layout.FindViewById<ViewPager>(Resource.Id.viewpager);
             pager.Adapter = adapter;
 
@@ -189,7 +189,7 @@ namespace AlsaTix.Fragments
 
                 refresher = layout.FindViewById<SwipeRefreshLayout>(Resource.Id.receiptsAppRefresher);
                 refresher.Refreshing = false;
-                refresher.SetColorSchemeColors(Resource.Color.loader_color, Resource.Color.loader_color1, Resource.Color.loader_color2, Resource.Color.loader_color3);
+                refresher.SetColorSchemeResources(Resource.Color.loader_color, Resource.Color.loader_color1, Resource.Color.loader_color2, Resource.Color.loader_color3);
                 refresher.Refresh += HandleRefresh;
 
             }
@@ -253,9 +253,8 @@ namespace AlsaTix.Fragments
 
             da.ClearData();
 
-            // A pull-to-refresh drops the tid filter used in OnResume, so rows without a tid can
-            // appear until the next resume.
-            da.SetData(Helper.dbHelper.db.Table<Data.Tables.Viva>().OrderByDescending(o => o.Created).ToList());
+            // A pull-to-refresh reloads the rows OnResume shows: those with a tid, newest first.
+            da.SetData(Helper.dbHelper.db.Table<Data.Tables.Viva>().Where(x => !string.IsNullOrEmpty(x.tid)).OrderByDescending(o => o.Created).ToList());
             refresher.Refreshing = false;
         }
     }

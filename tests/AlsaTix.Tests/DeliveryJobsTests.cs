@@ -237,7 +237,8 @@ namespace AlsaTix.Tests
             Assert.Equal("310 success", Row(0));
 
             session.Refresh("receiptApp");
-            Assert.Equal("310 fail", Row(0));
+            Assert.Equal(withTid, session.Find<RecyclerView>("receiptApp").ChildCount);
+            Assert.Equal("310 success", Row(0));
         }
     }
 }
