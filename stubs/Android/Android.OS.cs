@@ -175,6 +175,21 @@ namespace Android.OS
         }
     }
 
+    // The device runs Android 9, as Xamarin.Essentials.DeviceInfo.Version says.
+    public static class Build
+    {
+        public static class VERSION
+        {
+            public static BuildVersionCodes SdkInt => BuildVersionCodes.P;
+        }
+    }
+
+    public enum BuildVersionCodes
+    {
+        P = 28,
+        S = 31,
+    }
+
     public static class Environment
     {
         public static string DirectoryDcim => "DCIM";

@@ -43,10 +43,11 @@ namespace AlsaTix.Fragments.Preferences
                 Library.Helper.ErrorMessage("", ex.Message);
             }
 
-            // The non-short-circuit | still evaluates both checks. If either permission is
+            // Before Android 12 neither permission exists, and bonded devices are listed without
+            // them. The non-short-circuit | still evaluates both checks. If either permission is
             // missing, the request is made and the scanner list stays unfilled until the screen is
             // created again after a grant.
-            if ((ContextCompat.CheckSelfPermission(Activity, Manifest.Permission.BluetoothScan) != Permission.Granted) | (ContextCompat.CheckSelfPermission(Activity, Manifest.Permission.BluetoothConnect) != Permission.Granted))
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.S && ((ContextCompat.CheckSelfPermission(Activity, Manifest.Permission.BluetoothScan) != Permission.Granted) | (ContextCompat.CheckSelfPermission(Activity, Manifest.Permission.BluetoothConnect) != Permission.Granted)))
             {
                 RequestCameraPermission();
                 return;
