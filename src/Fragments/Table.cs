@@ -68,16 +68,24 @@ namespace AlsaTix.Fragments
         /// <summary>
         /// TableName must match one of the case labels used in AttachHandler, DettachHandler,
         /// GetWebData and LocalData. Any other name gives an empty list, and refreshing then
-        /// downloads nothing.
+        /// downloads nothing. The name is kept in Arguments too, where OnCreate reads it when the
+        /// system recreates the fragment through the parameterless constructor.
         /// </summary>
         public Table(string name) : base()
         {
             TableName = name;
+            Arguments = new Bundle();
+            Arguments.PutString(nameof(TableName), name);
+        }
+
+        public Table() : base()
+        {
         }
 
         public override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
+            TableName = Arguments.GetString(nameof(TableName));
             // Needed so that OnCreateOptionsMenu is called and the refresh item appears in the
             // toolbar.
             HasOptionsMenu = true;

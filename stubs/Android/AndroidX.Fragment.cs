@@ -98,6 +98,8 @@ namespace AndroidX.Fragment.App
 
         public string Tag { get; internal set; }
 
+        public Bundle Arguments { get; set; }
+
         public View View { get; private set; }
 
         public bool HasOptionsMenu

@@ -55,17 +55,28 @@ namespace AlsaTix.Fragments.Receipt
 			base.OnCreateOptionsMenu(menu, inflater);
 		}
 
+		/// <summary>
+		/// The category's OID is kept in Arguments too, where OnCreate finds the category when the
+		/// system recreates the fragment through the parameterless constructor.
+		/// </summary>
 		public ItemsPerCategory(Categorie category)
 		{
 			this.category = category;
+			Arguments = new Bundle();
+			Arguments.PutString(nameof(category), category.OID.ToString());
 
 
 
 		}
 
+		public ItemsPerCategory()
+		{
+		}
+
 		public override void OnCreate(Bundle savedInstanceState)
 		{
 			base.OnCreate(savedInstanceState);
+			category = category ?? Helper.dbHelper.db.Find<Categorie>(Guid.Parse(Arguments.GetString(nameof(category))));
             // Assumes the host is Activities.Receipt. The launcher has to be registered in
             // OnCreate, before the fragment is started, because registering later is rejected by
             // AndroidX.
@@ -102,7 +113,7 @@ namespace AlsaTix.Fragments.Receipt
 			adapter.ItemLongClick += Adapter_ItemLongClick;
 
 			refresher = view.FindViewById<SwipeRefreshLayout>(Resource.Id.simpleItemsSwipeRefreshLyout);
-			refresher.SetColorSchemeColors(Resource.Color.loader_color, Resource.Color.loader_color1, Resource.Color.loader_color2, Resource.Color.loader_color3);
+			refresher.SetColorSchemeResources(Resource.Color.loader_color, Resource.Color.loader_color1, Resource.Color.loader_color2, Resource.Color.loader_color3);
 			refresher.SetDistanceToTriggerSync(100);
 			refresher.Refreshing = false;
 			refresher.Refresh += HandleRefresh;
