@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Collections.Generic;
+using System.Globalization;
 using AndroidX.CardView.Widget;
 using Android.Gms.Maps;
 using Android.Gms.Maps.Model;
@@ -100,14 +101,27 @@ namespace AlsaTix.Fragments
         public override void OnPause()
         {            
             base.OnPause();
+            this.mapView.OnPause();
         }
 
         public override void OnStop()
         {
             base.OnStop();
-            // Unsubscribed in OnStop and subscribed in OnResume, so a route that completes while
+            // Unsubscribed in OnStop and subscribed in OnStart, so a route that completes while
             // the fragment is stopped is never received here.
             Helper.Deliveries.RoutePointsCompleted -= Deliveries_RoutePointsCompleted;
+        }
+
+        public override void OnDestroyView()
+        {
+            base.OnDestroyView();
+            this.mapView.OnDestroy();
+        }
+
+        public override void OnLowMemory()
+        {
+            base.OnLowMemory();
+            this.mapView.OnLowMemory();
         }
 
         public override void OnResume()
@@ -120,39 +134,16 @@ namespace AlsaTix.Fragments
             HourTo.Text = Item.Finish.ToString("HH:mm");
             HourEst.Text = Item.Arrival.ToString("HH:mm");
 
-            // Subscribed on every resume; OnStop removes it, so the handler is attached at most
-            // once as long as resume and stop stay paired.
-            Helper.Deliveries.RoutePointsCompleted += Deliveries_RoutePointsCompleted;
+            this.mapView.OnResume();
             this.mapView.PostInvalidate();
-
-            // Points survive only while this instance lives; on resume the last route is drawn
-            // again, without moving the camera.
-            if (Points != null)
-            {
-                Activity.RunOnUiThread(() =>
-                {
-
-                    LatLng[] location = Points.Select(p => new LatLng(p._lat, p._lon)).ToArray();
-                    PolylineOptions polylineOptions = new PolylineOptions();
-                    foreach (LatLng pos in location)
-                    {
-                        polylineOptions.Add(pos);
-                    }
-
-                    // A z-index of 3000 keeps the route above the traffic layer and other overlays
-                    // drawn at lower z.
-                    polylineOptions.InvokeZIndex(3000);
-                    Polyline polline = mMap.AddPolyline(polylineOptions);
-                    polline.Color = ContextCompat.GetColor(Activity, Resource.Color.solnetia_colorPrimary);
-                    polline.Width = 15;
-                    this.mapView.RefreshDrawableState();
-                });
-            }
         }        
 
         public override void OnStart()
         {
             base.OnStart();
+            // Subscribed on every start; OnStop removes it, so the handler is attached at most
+            // once.
+            Helper.Deliveries.RoutePointsCompleted += Deliveries_RoutePointsCompleted;
         }
 
         public override void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater)
@@ -190,11 +181,10 @@ namespace AlsaTix.Fragments
             mapView = view.FindViewById<MapView>(Resource.Id.map);
             if (mapView != null)
             {
-                // A MapView needs its lifecycle calls forwarded; only OnCreate and OnResume are
-                // passed here, with no saved state, so the map starts fresh each time the view is
-                // created.
+                // A MapView needs its lifecycle calls forwarded; OnCreate is passed here, with no
+                // saved state, so the map starts fresh each time the view is created; the
+                // fragment's resume, pause, view destruction and low memory pass on the rest.
                 mapView.OnCreate(null);
-                mapView.OnResume();
                 // OnMapReady arrives later; mMap stays null until then, so anything that draws on
                 // the map assumes that callback has already run.
                 mapView.GetMapAsync(this);
@@ -203,7 +193,7 @@ namespace AlsaTix.Fragments
 
         /// <summary>
         /// Raised by Helper.Deliveries when a route is ready; the result is kept in Points so
-        /// OnResume can draw it again after the fragment comes back.
+        /// OnMapReady can draw it again on the map of a view created anew.
         /// </summary>
         private void Deliveries_RoutePointsCompleted(object sender, Deliveries.RoutePointsCompletedEventArgs e)
         {
@@ -251,7 +241,8 @@ namespace AlsaTix.Fragments
         }
 
         /// <summary>
-        /// Parsed once and cached; a blank or unparsable customer coordinate leaves that part at 0,
+        /// Parsed once and cached, with a comma or a dot as the decimal separator whatever the
+        /// device's locale; a blank or unparsable customer coordinate leaves that part at 0,
         /// so the pin, the camera target and the route bounds all fall back to 0,0 on that axis.
         /// </summary>
         private LatLng Destination
@@ -261,8 +252,8 @@ namespace AlsaTix.Fragments
                 if (_Destination == null)
                 {
                     double lat, lon;
-                    double.TryParse(Item.Customer.Lat, out lat);
-                    double.TryParse(Item.Customer.Lon, out lon);
+                    double.TryParse(Item.Customer.Lat?.Replace(",", "."), NumberStyles.Float, CultureInfo.InvariantCulture, out lat);
+                    double.TryParse(Item.Customer.Lon?.Replace(",", "."), NumberStyles.Float, CultureInfo.InvariantCulture, out lon);
                     _Destination = new LatLng(lat, lon);
                 }
                 return _Destination;
@@ -290,8 +281,11 @@ namespace AlsaTix.Fragments
         {
             mMap = googleMap;
             // MyLocationEnabled requires location permission to have been granted before this
-            // point, or the map throws.
-            mMap.MyLocationEnabled = true;
+            // point, or the map throws; without it the map shows no location.
+            if (ContextCompat.CheckSelfPermission(Activity, Android.Manifest.Permission.AccessFineLocation) == Android.Content.PM.Permission.Granted)
+            {
+                mMap.MyLocationEnabled = true;
+            }
             mMap.BuildingsEnabled = true;
             mMap.UiSettings.CompassEnabled = true;
             mMap.UiSettings.MapToolbarEnabled = true;
@@ -305,6 +299,30 @@ namespace AlsaTix.Fragments
 
             CameraPosition cameraPosition = new CameraPosition.Builder().Target(Destination).Zoom(18).Build();
             mMap.AnimateCamera(CameraUpdateFactory.NewCameraPosition(cameraPosition));
+
+            // Points survive only while this instance lives; on the map of a view created anew
+            // the last route is drawn again, without moving the camera.
+            if (Points != null)
+            {
+                Activity.RunOnUiThread(() =>
+                {
+
+                    LatLng[] location = Points.Select(p => new LatLng(p._lat, p._lon)).ToArray();
+                    PolylineOptions polylineOptions = new PolylineOptions();
+                    foreach (LatLng pos in location)
+                    {
+                        polylineOptions.Add(pos);
+                    }
+
+                    // A z-index of 3000 keeps the route above the traffic layer and other overlays
+                    // drawn at lower z.
+                    polylineOptions.InvokeZIndex(3000);
+                    Polyline polline = mMap.AddPolyline(polylineOptions);
+                    polline.Color = ContextCompat.GetColor(Activity, Resource.Color.solnetia_colorPrimary);
+                    polline.Width = 15;
+                    this.mapView.RefreshDrawableState();
+                });
+            }
         }
 
         private void MMap_MyLocationChange(object sender, GoogleMap.MyLocationChangeEventArgs e)
@@ -315,8 +333,8 @@ namespace AlsaTix.Fragments
             {                
                 _sLocation = e.Location;
 
-                // The two-point list runs from the first fix to the customer; it is built here and
-                // not handed on anywhere in this method.
+                // The two-point list runs from the first fix to the customer; the server answers
+                // with the route along it, which Deliveries_RoutePointsCompleted draws.
                 List<Deliveries.Location> route = new List<Deliveries.Location>
                 {
                     new Deliveries.Location
@@ -330,6 +348,7 @@ namespace AlsaTix.Fragments
                         Longitude = Destination.Longitude
                     }
                 };
+                Helper.Deliveries.RoutePointsAsync(route.ToArray(), Helper.DID);
             }
 
             if (e.Location.HasBearing)

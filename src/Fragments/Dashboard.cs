@@ -10,6 +10,7 @@ using Android.Widget;
 using AndroidX.Core.App;
 using AndroidX.Fragment.App;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using AlsaTix.Activities;
@@ -88,6 +89,7 @@ namespace AlsaTix.Fragments
 		public override void OnResume()
 		{
 			base.OnResume();
+			mapView?.OnResume();
 			RefreshTotals();
 
 			if (!IsGooglePlayServicesInstalled())
@@ -96,6 +98,24 @@ namespace AlsaTix.Fragments
 			}
 
 			InitPins();
+		}
+
+		public override void OnPause()
+		{
+			base.OnPause();
+			mapView?.OnPause();
+		}
+
+		public override void OnDestroyView()
+		{
+			base.OnDestroyView();
+			mapView?.OnDestroy();
+		}
+
+		public override void OnLowMemory()
+		{
+			base.OnLowMemory();
+			mapView?.OnLowMemory();
 		}
 
 		private void InitPins()
@@ -112,7 +132,7 @@ namespace AlsaTix.Fragments
 				if (u != null)
 				{
 					using MarkerOptions markerOptions = new MarkerOptions();
-					LatLng latLng = new LatLng(Convert.ToDouble(u.Lat), Convert.ToDouble(u.Lon));
+					LatLng latLng = new LatLng(Convert.ToDouble(u.Lat?.Replace(",", "."), CultureInfo.InvariantCulture), Convert.ToDouble(u.Lon?.Replace(",", "."), CultureInfo.InvariantCulture));
 					markerOptions.SetPosition(latLng);
 					markerOptions.SetTitle(u.LastName);
 
@@ -131,7 +151,6 @@ namespace AlsaTix.Fragments
 			if(mapView != null)
 			{
 				mapView.OnCreate(null);
-				mapView.OnResume();
 				mapView.GetMapAsync(this);
 			}
 		}
@@ -155,8 +174,10 @@ namespace AlsaTix.Fragments
 				{
 					ActivityCompat.RequestPermissions(Activity, new String[] { Android.Manifest.Permission.AccessCoarseLocation, Android.Manifest.Permission.AccessFineLocation }, 0);
 				}
-
-				mMap.MyLocationEnabled = true;
+				else
+				{
+					mMap.MyLocationEnabled = true;
+				}
 				mMap.BuildingsEnabled = true;
 				mMap.UiSettings.CompassEnabled = true;
 				mMap.UiSettings.MapToolbarEnabled = true;
@@ -184,7 +205,7 @@ namespace AlsaTix.Fragments
 					LatLng latLng = new LatLng(0,0);
 					if(dbCust != null)
 					{
-						latLng = new LatLng(Convert.ToDouble(dbCust.Lat), Convert.ToDouble(dbCust.Lon));
+						latLng = new LatLng(Convert.ToDouble(dbCust.Lat?.Replace(",", "."), CultureInfo.InvariantCulture), Convert.ToDouble(dbCust.Lon?.Replace(",", "."), CultureInfo.InvariantCulture));
 					}
 
 					var location = await Geolocation.GetLastKnownLocationAsync();

@@ -47,7 +47,7 @@ namespace Android.Content
         {
         }
 
-        public Permission CheckSelfPermission(string permission) => Permission.Granted;
+        public Permission CheckSelfPermission(string permission) => StandIn.Device.Denied.Contains(permission) ? Permission.Denied : Permission.Granted;
 
         public virtual void StartActivity(Intent intent) => StandIn.Device.Launch(intent, this as Android.App.Activity, -1, null);
 

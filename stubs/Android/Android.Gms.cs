@@ -1,6 +1,7 @@
 // Android stand-in: Android.Gms.Common and Android.Gms.Maps(.Model) (a map that records its markers, lines and camera).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Android.Content;
 using Android.OS;
 using Android.Util;
@@ -60,6 +61,18 @@ namespace Android.Gms.Maps
         {
         }
 
+        public void OnPause()
+        {
+        }
+
+        public void OnDestroy()
+        {
+        }
+
+        public void OnLowMemory()
+        {
+        }
+
         public void GetMapAsync(IOnMapReadyCallback callback) => StandIn.Device.Post(() => callback.OnMapReady(Map));
     }
 
@@ -90,6 +103,7 @@ namespace Android.Gms.Maps
         internal readonly List<Polyline> Polylines = new List<Polyline>();
         internal CameraUpdate Camera;
         float minZoom, maxZoom;
+        bool myLocation;
 
         public event EventHandler<MyLocationChangeEventArgs> MyLocationChange;
 
@@ -97,7 +111,14 @@ namespace Android.Gms.Maps
 
         public bool BuildingsEnabled { get; set; }
 
-        public bool MyLocationEnabled { get; set; }
+        // As on a device, the location layer needs a location permission.
+        public bool MyLocationEnabled
+        {
+            get => myLocation;
+            set => myLocation = value && new[] { Android.Manifest.Permission.AccessFineLocation, Android.Manifest.Permission.AccessCoarseLocation }.All(StandIn.Device.Denied.Contains)
+                ? throw new Java.Lang.SecurityException("my location requires permission ACCESS_FINE_LOCATION or ACCESS_COARSE_LOCATION")
+                : value;
+        }
 
         public bool TrafficEnabled { get; set; }
 

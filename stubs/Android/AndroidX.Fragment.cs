@@ -155,6 +155,10 @@ namespace AndroidX.Fragment.App
         {
         }
 
+        public virtual void OnLowMemory()
+        {
+        }
+
         public virtual void OnActivityResult(int requestCode, int resultCode, Intent data)
         {
         }

@@ -31,11 +31,11 @@ namespace AndroidX.Core.Content.Resources
 
 namespace AndroidX.Core.App
 {
-    // Every permission is granted on this device; the answer comes back on the UI thread.
+    // The user grants every permission but those the device denies; the answer comes back on the UI thread.
     public class ActivityCompat : AndroidX.Core.Content.ContextCompat
     {
         public static void RequestPermissions(Android.App.Activity activity, string[] permissions, int requestCode) =>
-            StandIn.Device.Post(() => activity.OnRequestPermissionsResult(requestCode, permissions, permissions.Select(p => Permission.Granted).ToArray()));
+            StandIn.Device.Post(() => activity.OnRequestPermissionsResult(requestCode, permissions, permissions.Select(activity.CheckSelfPermission).ToArray()));
 
         public static bool ShouldShowRequestPermissionRationale(Android.App.Activity activity, string permission) => false;
 

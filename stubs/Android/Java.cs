@@ -105,6 +105,13 @@ namespace Java.Lang
         {
         }
     }
+
+    public class SecurityException : Exception
+    {
+        public SecurityException(string message) : base(message)
+        {
+        }
+    }
 }
 
 namespace Java.IO

@@ -41,6 +41,9 @@ namespace StandIn
         /// <summary>Bound services offered to the app, by the action of the intent that binds them.</summary>
         public static Dictionary<string, IBinder> Services { get; } = new Dictionary<string, IBinder>();
 
+        /// <summary>The permissions the user refuses to the app; it holds every other.</summary>
+        public static HashSet<string> Denied { get; } = new HashSet<string>();
+
         /// <summary>
         /// Other apps of the device, by intent action: an implicit intent no activity of the app takes goes to the
         /// handler, which answers (now or later) through the callback with the result for the caller.

@@ -133,6 +133,25 @@ namespace AlsaTix.Tests
         }
 
         [Fact]
+        public void WithTheLocationRefusedTheDashboardStillPinsEachCustomer()
+        {
+            ToRoute();
+            Device.Denied.UnionWith(new[] { Android.Manifest.Permission.AccessFineLocation, Android.Manifest.Permission.AccessCoarseLocation });
+            try
+            {
+                session.Drawer("left_drawer_home");
+
+                var screen = session.Screen();
+                Assert.DoesNotContain("-- dialog --", screen);
+                Assert.Equal(3, Regex.Matches(screen.Split('\n').Single(l => l.StartsWith("map view_map:")), "marker ").Count);
+            }
+            finally
+            {
+                Device.Denied.Clear();
+            }
+        }
+
+        [Fact]
         public void TheRouteShowsEachDaysStopsOfTheTruckInThreeTabs()
         {
             ToRoute();
