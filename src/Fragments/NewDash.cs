@@ -33,6 +33,7 @@ namespace AlsaTix.Fragments
 			base.OnResume();
 			string[] Header = new string[] { "Δ", "Τ", "Τ", "Π", "Π", "Σ", "Κ" };
 			var bkgnd = Android.Graphics.Color.ParseColor("#333333");
+			Days.RemoveAllViews();
 			for (int i = 0; i < 7; i += 1)
 			{
 				var txt = new TextView(Context);

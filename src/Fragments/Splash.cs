@@ -20,6 +20,8 @@ namespace AlsaTix.Fragments
     /// </summary>
     public class Splash : AndroidX.Fragment.App.Fragment
     {
+        System.Threading.CancellationTokenSource running;
+
         public override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
@@ -43,18 +45,29 @@ namespace AlsaTix.Fragments
         {
             base.OnResume();
             // Startup runs off the UI thread so the delay doesn't block drawing. Each resume
-            // starts another run.
-            new System.Threading.Tasks.Task(() => { SimulateStartup(); }).Start();
+            // starts another run, and the pause before it cancels the one running.
+            var run = running = new System.Threading.CancellationTokenSource();
+            new System.Threading.Tasks.Task(() => { SimulateStartup(run.Token); }).Start();
         }
 
-        async void SimulateStartup()
+        public override void OnPause()
+        {
+            base.OnPause();
+            running.Cancel();
+        }
+
+        async void SimulateStartup(System.Threading.CancellationToken cancel)
         {
             await System.Threading.Tasks.Task.Delay(3000);
             // Activity is read after the delay, so it is null if the fragment was detached during
-            // the wait.
+            // the wait; a detached fragment was paused first, so its run is cancelled.
             Root act = (Root)Activity;
-            Activity.RunOnUiThread(() =>
+            act?.RunOnUiThread(() =>
             {
+                if (cancel.IsCancellationRequested)
+                {
+                    return;
+                }
                 if (Library.Helper.IsLoged == false)
                 {
                     act.mCurrentFragment = new login();

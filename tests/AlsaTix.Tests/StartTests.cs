@@ -65,6 +65,22 @@ namespace AlsaTix.Tests
         }
 
         [Fact]
+        public void TheSplashLeftForAnotherAppAndBackGoesOnOnceToLogin()
+        {
+            Settings.IsLoged = false;
+            session.Launch();
+
+            session.Execute("open mycallbackscheme://result?status=fail&message=Declined");
+            session.Execute("wait 1");
+            session.Execute("back");
+            Assert.True(Device.WaitFor(Shows<login>, 10000));
+            // Past the three seconds of a run started by the return.
+            session.Execute("wait 2");
+
+            Assert.True(Shows<login>());
+        }
+
+        [Fact]
         public void LoginOpensTheCalendarWithTheToolbarAndDrawerBack()
         {
             ToCalendar();
@@ -73,6 +89,17 @@ namespace AlsaTix.Tests
             Assert.Equal(ViewStates.Visible, Root.mToolbar.Visibility);
             session.Execute("up");
             Assert.Contains("drawer: Πίνακας ελέγχου | Δρομολόγιο", session.Screen());
+        }
+
+        [Fact]
+        public void TheCalendarShowsOneWeekDayHeaderAfterAnotherAppWasInFront()
+        {
+            ToCalendar();
+
+            session.Execute("open mycallbackscheme://result?status=fail&message=Declined");
+            session.Execute("back");
+
+            Assert.Equal(7, Device.Run(() => session.Find<GridLayout>("DayNames").ChildCount));
         }
 
         [Fact]
