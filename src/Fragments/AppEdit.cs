@@ -47,6 +47,10 @@ namespace AlsaTix.Fragments
 
             HasOptionsMenu = true;
 
+            DatePicker = view.FindViewById<DatePickerTextView>(Resource.Id.DatePicker);
+            TimeFrom = view.FindViewById<TimePickerTextView>(Resource.Id.TimeFrom);
+            TimeTo = view.FindViewById<TimePickerTextView>(Resource.Id.TimeTo);
+
             DatePicker.Date = Record.DoDate;
             TimeFrom.Date = Record.Start;
             TimeTo.Date = Record.Finish;

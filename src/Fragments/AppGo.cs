@@ -93,13 +93,18 @@ namespace AlsaTix.Fragments
             // Idiotensicher...
             if (object.Equals(current, null)) { return; }
 
-            // Only the tags "Navigate" and "Job" lead back; any other tag leaves the current page
-            // in place.
+            // Only the tags "Navigate", "Jobs" and "Job" lead back; any other tag leaves the
+            // current page in place.
             switch (current.Tag.ToString())
             {
                 case "Navigate":
                     frg = new AppEditContainer(Item);
                     Name = "Edit";
+                    break;
+
+                case "Jobs":
+                    frg = new AppNaviBs(new Library.Data.Appointment(Item));
+                    Name = "Navigate";
                     break;
 
                 case "Job":
@@ -128,10 +133,15 @@ namespace AlsaTix.Fragments
             // Idiotensicher...
             if (object.Equals(current, null)) { return; }
 
-            // Only "Navigate" and "Jobs" lead forward; any other tag returns without a
+            // Only "Edit", "Navigate" and "Jobs" lead forward; any other tag returns without a
             // transaction.
             switch (current.Tag.ToString())
             {
+                case "Edit":
+                    frg = new AppNaviBs(new Library.Data.Appointment(Item));
+                    Name = "Navigate";
+                    break;
+
                 case "Navigate":
                     frg = new AppJobs(this);
                     Name = "Jobs";

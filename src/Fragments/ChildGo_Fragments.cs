@@ -40,6 +40,10 @@ namespace AlsaTix.Fragments
             this.Job = Job;
         }
 
+        public AppJob()
+        {
+        }
+
         public override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
@@ -61,6 +65,10 @@ namespace AlsaTix.Fragments
         public AppJobs(AppGo parent)
         {
             this.parent = parent;
+        }
+
+        public AppJobs()
+        {
         }
 
         public override void OnCreate(Bundle savedInstanceState) => base.OnCreate(savedInstanceState);

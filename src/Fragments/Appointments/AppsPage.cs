@@ -50,6 +50,14 @@ namespace AlsaTix.Fragments.Appointments
             this.ID = ID;
         }
 
+        /// <summary>
+        /// The system rebuilds a fragment through its parameterless constructor; the page then
+        /// shows today.
+        /// </summary>
+        public AppsPage()
+        {
+        }
+
         public static AppsPage newInstance(int ID)
         {
             AppsPage fragment = new AppsPage(ID);
