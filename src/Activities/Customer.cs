@@ -126,7 +126,7 @@ namespace AlsaTix.Activities
                 // SingleOrDefault yields null when no row matches. In that case Item fetches the
                 // customer from the server and stores it locally.
                 _Item = dbHelper.db.Table<AlsaTix.Data.Tables.Customer>().Where(c => c.OID == GID).SingleOrDefault();
-                location = new Location(Convert.ToDouble(Item.Lat), Convert.ToDouble(Item.Lon));
+                location = new Location(Convert.ToDouble(Item.Lat?.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture), Convert.ToDouble(Item.Lon?.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture));
             }
             else
             {
