@@ -219,6 +219,12 @@ namespace AlsaTix.Tests
             NewItem(app, Machine);
             OpenCarpets(app);
             session.Tap("gridViewItems", 0);
+            // A new item's quality and size are in none of its category's lists: OK with no row checked keeps them.
+            session.Tap("QUALITY");
+            session.Dialog("Εντάξει");
+            session.Tap("SIZE");
+            session.Dialog("Εντάξει");
+            Assert.Equal(new[] { "--", "ΑΓΝΩΣΤΟ" }, new[] { Text("QUALITY"), Text("SIZE") });
             session.Tap("QUALITY");
             session.Dialog("ΜΑΛΛΙΝΟ");
             session.Dialog("Εντάξει");
@@ -248,24 +254,6 @@ namespace AlsaTix.Tests
             Assert.Equal(new[] { "ΚΟΚΚΙΝΟ", "ΜΠΕΖ" }, item.Colors.Split(',').Select(c => Db.Find<Tables.Color>(Guid.Parse(c)).DESCRIPTION));
             Assert.Equal(new object[] { (short)1, true, "ΛΕΚΕΣ. ΣΚΙΣΜΕΝΟ ΣΤΗΝ ΑΚΡΗ" }, new object[] { item.Keeping, item.Canceled, item.Remarks });
             Assert.Equal("ΜΑΛΛΙΝΟ", Text("textK_view", 0));
-        }
-
-        /// <summary>A new item's quality and size are in none of its category's lists, so no row is checked.</summary>
-        [Fact]
-        public void OkWithoutAPickLeavesTheItemsQualityAndSize()
-        {
-            var app = NewOrder();
-            NewItem(app, Machine);
-            OpenCarpets(app);
-            session.Tap("gridViewItems", 0);
-
-            session.Tap("QUALITY");
-            session.Dialog("Εντάξει");
-            session.Tap("SIZE");
-            session.Dialog("Εντάξει");
-
-            Assert.IsType<Activities.Carpet>(Device.CurrentActivity);
-            Assert.Equal(new[] { "--", "ΑΓΝΩΣΤΟ" }, new[] { Text("QUALITY"), Text("SIZE") });
         }
 
         [Fact]
