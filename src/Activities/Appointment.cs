@@ -66,7 +66,7 @@ namespace AlsaTix.Activities
                 }
                 catch (Exception ex)
                 {
-                    Helper.ShowMessage("Καταχώρηση ραντεβού", ex.Message, -1, MessageBoxButtons.OK);
+                    Helper.ShowMessage("Καταχώρηση ραντεβού", ex.Message, Google.Android.Material.Snackbar.Snackbar.LengthShort, MessageBoxButtons.OK);
                 }
             }
 

@@ -916,7 +916,7 @@ namespace AlsaTix.Activities
                     if (t.IsFaulted)
                         Helper.ErrorMessage("Λήψη φωτογραφίας", t.Exception.Message, false);
                     else if (t.IsCompletedSuccessfully)
-                        Helper.ShowMessage("Λήψη φωτογραφίας", "Η φωτογραφία είδους αποθηκεύτηκε με επιτυχία", -2, Library.MessageBoxButtons.OK, false);
+                        Helper.ShowMessage("Λήψη φωτογραφίας", "Η φωτογραφία είδους αποθηκεύτηκε με επιτυχία", Snackbar.LengthIndefinite, Library.MessageBoxButtons.OK, false);
                 }, TaskScheduler.FromCurrentSynchronizationContext());
             }
             catch (Exception e)

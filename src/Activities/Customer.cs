@@ -247,7 +247,7 @@ namespace AlsaTix.Activities
                     Guid Value;
                 switch (args.Which)
                 {
-                    case -1: // DialogInterfaceButton.Positive                              
+                    case (int)global::Android.Content.DialogButtonType.Positive:
                         // CheckedItemPosition is -1 when nothing was preselected and the user
                         // pressed OK without choosing. The guard below leaves Item and the text
                         // unchanged in that case.
@@ -260,7 +260,7 @@ namespace AlsaTix.Activities
                         Item.Floor = Value;
                         floor.Text = Names[Index];
                         break;
-                    case -2: //DialogInterfaceButton.Negative
+                    case (int)global::Android.Content.DialogButtonType.Negative:
                         break;
                 }
             };
@@ -288,7 +288,7 @@ namespace AlsaTix.Activities
                     Guid Value;
                 switch (args.Which)
                 {
-                    case -1: // DialogInterfaceButton.Positive                              
+                    case (int)global::Android.Content.DialogButtonType.Positive:
                         Index = ((global::Android.App.AlertDialog)s).ListView.CheckedItemPosition;
                         if (Index < 0)
                             break;
@@ -296,7 +296,7 @@ namespace AlsaTix.Activities
                         Item.Branch = Value;
                         branch.Text = Names[Index];
                         break;
-                    case -2: //DialogInterfaceButton.Negative
+                    case (int)global::Android.Content.DialogButtonType.Negative:
                         break;
                 }
             };
@@ -324,7 +324,7 @@ namespace AlsaTix.Activities
                     Guid Value;
                 switch (args.Which)
                 {
-                    case -1: // DialogInterfaceButton.Positive                              
+                    case (int)global::Android.Content.DialogButtonType.Positive:
                         Index = ((global::Android.App.AlertDialog)s).ListView.CheckedItemPosition;
                         if (Index < 0)
                             break;
@@ -332,7 +332,7 @@ namespace AlsaTix.Activities
                         Item.Pricelist = Value;
                         pricelist.Text = Names[Index];
                         break;
-                    case -2: //DialogInterfaceButton.Negative
+                    case (int)global::Android.Content.DialogButtonType.Negative:
                         break;
                 }
             };
@@ -361,7 +361,7 @@ namespace AlsaTix.Activities
                     Guid Value;
                 switch (args.Which)
                 {
-                    case -1: // DialogInterfaceButton.Positive                              
+                    case (int)global::Android.Content.DialogButtonType.Positive:
                         Index = ((global::Android.App.AlertDialog)s).ListView.CheckedItemPosition;
                         if (Index < 0)
                             break;
@@ -369,7 +369,7 @@ namespace AlsaTix.Activities
                         Item.TaxOffice = Value;
                         taxoffice.Text = Names[Index];
                         break;
-                    case -2: //DialogInterfaceButton.Negative
+                    case (int)global::Android.Content.DialogButtonType.Negative:
                         break;
                 }
             };
@@ -398,7 +398,7 @@ namespace AlsaTix.Activities
                     Guid Value;
                 switch (args.Which)
                 {
-                    case -1: // DialogInterfaceButton.Positive                              
+                    case (int)global::Android.Content.DialogButtonType.Positive:
                         Index = ((global::Android.App.AlertDialog)s).ListView.CheckedItemPosition;
                         if (Index < 0)
                             break;
@@ -406,7 +406,7 @@ namespace AlsaTix.Activities
                         Item.Profession = Value;
                         profession.Text = Names[Index];
                         break;
-                    case -2: //DialogInterfaceButton.Negative
+                    case (int)global::Android.Content.DialogButtonType.Negative:
                         break;
                 }
             };
@@ -435,7 +435,7 @@ namespace AlsaTix.Activities
                     Guid Value;
                 switch (args.Which)
                 {
-                    case -1: // DialogInterfaceButton.Positive                              
+                    case (int)global::Android.Content.DialogButtonType.Positive:
                         Index = ((global::Android.App.AlertDialog)s).ListView.CheckedItemPosition;
                         if (Index < 0)
                             break;
@@ -443,7 +443,7 @@ namespace AlsaTix.Activities
                         Item.Collaborator = Value;
                         collaborator.Text = Names[Index];
                         break;
-                    case -2: //DialogInterfaceButton.Negative
+                    case (int)global::Android.Content.DialogButtonType.Negative:
                         break;
                 }
             };
@@ -471,7 +471,7 @@ namespace AlsaTix.Activities
                     Guid Value;
                 switch (args.Which)
                 {
-                    case -1: // DialogInterfaceButton.Positive                              
+                    case (int)global::Android.Content.DialogButtonType.Positive:
                         Index = ((global::Android.App.AlertDialog)s).ListView.CheckedItemPosition;
                         if (Index < 0)
                             break;
@@ -479,7 +479,7 @@ namespace AlsaTix.Activities
                         Item.Region = Value;
                         region.Text = Names[Index];
                         break;
-                    case -2: //DialogInterfaceButton.Negative
+                    case (int)global::Android.Content.DialogButtonType.Negative:
                         break;
                 }
             };
@@ -507,7 +507,7 @@ namespace AlsaTix.Activities
                     Guid Value;
                 switch (args.Which)
                 {
-                    case -1: // DialogInterfaceButton.Positive                              
+                    case (int)global::Android.Content.DialogButtonType.Positive:
                         Index = ((global::Android.App.AlertDialog)s).ListView.CheckedItemPosition;
                         if (Index < 0)
                             break;
@@ -515,7 +515,7 @@ namespace AlsaTix.Activities
                         Item.Advertisement = Value;
                         adverticement.Text = Names[Index];
                         break;
-                    case -2: //DialogInterfaceButton.Negative
+                    case (int)global::Android.Content.DialogButtonType.Negative:
                         break;
                 }
             };
@@ -543,7 +543,7 @@ namespace AlsaTix.Activities
                     Guid Value;
                 switch (args.Which)
                 {
-                    case -1: // DialogInterfaceButton.Positive                              
+                    case (int)global::Android.Content.DialogButtonType.Positive:
                         Index = ((global::Android.App.AlertDialog)s).ListView.CheckedItemPosition;
                         if (Index < 0)
                             break;
@@ -551,7 +551,7 @@ namespace AlsaTix.Activities
                         Item.PaymentMethod = Value;
                         payment.Text = Names[Index];
                         break;
-                    case -2: //DialogInterfaceButton.Negative
+                    case (int)global::Android.Content.DialogButtonType.Negative:
                         break;
                 }
             };
@@ -756,7 +756,7 @@ namespace AlsaTix.Activities
 					// Assigning through the property is what updates the address field.
 					this.placemark = placemark; 
 						
-                    AlsaTix.Library.Helper.ShowMessage("Εντοπίστηκε ως ..", addr, -2, MessageBoxButtons.OK,false   );
+                    AlsaTix.Library.Helper.ShowMessage("Εντοπίστηκε ως ..", addr, Google.Android.Material.Snackbar.Snackbar.LengthIndefinite, MessageBoxButtons.OK,false   );
                     return await Task.FromResult(true);
                 }
                 

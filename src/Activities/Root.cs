@@ -263,8 +263,7 @@ namespace AlsaTix.Activities
 
         public override bool OnOptionsItemSelected(IMenuItem item)
         {
-            // 16908332 is the platform id of the Home/Up button (android.R.id.home).
-            if (item.ItemId == 16908332)
+            if (item.ItemId == Android.Resource.Id.Home)
             {
                 // While the hamburger is showing, the toggle opens or closes the left drawer.
                 // Otherwise the arrow acts as Back and chooses the parent screen from the current
