@@ -196,7 +196,7 @@ namespace AlsaTix.Activities
             string[] CategoryIds = Values.ToArray();
             // The current category's position in the list. It is -1 when the item's category is
             // not in the list, and then no entry is preselected.
-            int selected = CategoryIds.ToList().IndexOf(Values.Cast<string>().Where(v => v == Item.Category.ToString()).FirstOrDefault());
+            int selected = CategoryIds.ToList().IndexOf(Values.Where(v => v == Item.Category.ToString()).FirstOrDefault());
 
             EventHandler<DialogClickEventArgs> ds = (s, args) =>
             {
@@ -240,7 +240,7 @@ namespace AlsaTix.Activities
             // position i in the labels belongs to id i.
             Values = qualityDetails.Keys.ToArray();
             values = qualityDetails.Values.ToArray();
-            int selected = Values.ToList().IndexOf(Values.Cast<string>().Where(v => v == Item.Quality.ToString()).FirstOrDefault());
+            int selected = Values.ToList().IndexOf(Values.Where(v => v == Item.Quality.ToString()).FirstOrDefault());
             EventHandler<DialogClickEventArgs> ds = (s, args) =>
             {
                 switch (args.Which)
@@ -286,7 +286,7 @@ namespace AlsaTix.Activities
                 CarpetValues = "".Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
             }
             // One flag per dialog row, true when that row's id is already stored on the item.
-            bool[] boolvalues = Values.Cast<string>().Select(c => CarpetValues.Contains(c)).ToArray();
+            bool[] boolvalues = Values.Select(c => CarpetValues.Contains(c)).ToArray();
 
             EventHandler<DialogClickEventArgs> ds = (s, args) =>
             {
@@ -309,7 +309,7 @@ namespace AlsaTix.Activities
                                 // Each checked id is appended after a comma, which gives ",a,b".
                                 // The leading comma is removed below, so two picks are stored as
                                 // "a,b" and no picks as an empty string.
-                                selectedValues = string.Format("{0},{1}", selectedValues, ((object)Values[key]).ToString());
+                                selectedValues = string.Format("{0},{1}", selectedValues, Values[key]);
                             }
                         }
 
@@ -339,7 +339,7 @@ namespace AlsaTix.Activities
             }
             string[] Values = valueDetails.Keys.ToArray();
             string[] svalues = valueDetails.Values.ToArray();
-            int selected = Values.ToList().IndexOf(Values.Cast<string>().Where(v => v == Item.Size.ToString()).FirstOrDefault());
+            int selected = Values.ToList().IndexOf(Values.Where(v => v == Item.Size.ToString()).FirstOrDefault());
 
             EventHandler<DialogClickEventArgs> ds = (s, args) =>
             {
@@ -380,11 +380,11 @@ namespace AlsaTix.Activities
             int selected = -1;
             if (!object.Equals(Item.Service, Guid.Empty) && !object.Equals(Item.Service, App.MainService))
             {
-                selected = Values.ToList().IndexOf(Values.Cast<string>().Where(v => v == Item.Service.ToString()).FirstOrDefault());
+                selected = Values.ToList().IndexOf(Values.Where(v => v == Item.Service.ToString()).FirstOrDefault());
             }
             else
             {
-                selected = Values.ToList().IndexOf(Values.Cast<string>().Where(v => v == App.MainService.ToString()).FirstOrDefault());
+                selected = Values.ToList().IndexOf(Values.Where(v => v == App.MainService.ToString()).FirstOrDefault());
             }
 
             EventHandler<DialogClickEventArgs> ds = (s, args) =>
@@ -426,7 +426,7 @@ namespace AlsaTix.Activities
             {
                 CarpetValues = "".Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
             }
-            bool[] boolvalues = Values.Cast<string>().Select(c => CarpetValues.Contains(c)).ToArray();
+            bool[] boolvalues = Values.Select(c => CarpetValues.Contains(c)).ToArray();
 
             EventHandler<DialogClickEventArgs> ds = (s, args) =>
             {
@@ -446,7 +446,7 @@ namespace AlsaTix.Activities
 
                             if (value == true)
                             {
-                                selectedValues = string.Format("{0},{1}", selectedValues, ((object)Values[key]).ToString());
+                                selectedValues = string.Format("{0},{1}", selectedValues, Values[key]);
                             }
                         }
 
@@ -480,7 +480,7 @@ namespace AlsaTix.Activities
             {
                 CarpetValues = "".Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
             }
-            bool[] boolvalues = Values.Cast<string>().Select(c => CarpetValues.Contains(c)).ToArray();
+            bool[] boolvalues = Values.Select(c => CarpetValues.Contains(c)).ToArray();
 
             EventHandler<DialogClickEventArgs> ds = (s, args) =>
             {
@@ -500,7 +500,7 @@ namespace AlsaTix.Activities
 
                             if (value == true)
                             {
-                                selectedValues = string.Format("{0},{1}", selectedValues, ((object)Values[key]).ToString());
+                                selectedValues = string.Format("{0},{1}", selectedValues, Values[key]);
                             }
                         }
 

@@ -238,7 +238,7 @@ namespace AlsaTix.Activities
             // The index of the stored Guid among Values. If it is absent, FirstOrDefault gives
             // null and IndexOf(null) gives -1, so nothing is preselected. Example: Values
             // ["a","b","c"] with Item.Floor "b" gives 1; Guid.Empty, when filtered out, gives -1.
-            currentIndex=Values.ToList().IndexOf ( Values.Cast<string>().Where(v => (v == Item.Floor.ToString() )).FirstOrDefault() );
+            currentIndex=Values.ToList().IndexOf ( Values.Where(v => (v == Item.Floor.ToString() )).FirstOrDefault() );
                 
             // One handler serves both buttons. Which is -1 for the positive button and -2 for the
             // negative one, so Cancel falls through without touching Item.
@@ -281,7 +281,7 @@ namespace AlsaTix.Activities
             var Names = Items.Select(s => s.DESCRIPTION).ToArray();
             var Values = Items.Select(s => s.OID.ToString() ).ToArray();
             int currentIndex = -1;
-            currentIndex=Values.ToList().IndexOf ( Values.Cast<string>().Where(v => (v == Item.Branch.ToString() )).FirstOrDefault() );
+            currentIndex=Values.ToList().IndexOf ( Values.Where(v => (v == Item.Branch.ToString() )).FirstOrDefault() );
                 
             EventHandler<global::Android.Content.DialogClickEventArgs> PositiveButton = (object s, global::Android.Content.DialogClickEventArgs args) => {
                     int Index;
@@ -317,7 +317,7 @@ namespace AlsaTix.Activities
             var Names = Items.Select(s => s.DESCRIPTION).ToArray();
             var Values = Items.Select(s => s.OID.ToString() ).ToArray();
             int currentIndex = -1;
-            currentIndex=Values.ToList().IndexOf ( Values.Cast<string>().Where(v => (v == Item.Pricelist.ToString() )).FirstOrDefault() );
+            currentIndex=Values.ToList().IndexOf ( Values.Where(v => (v == Item.Pricelist.ToString() )).FirstOrDefault() );
                 
             EventHandler<global::Android.Content.DialogClickEventArgs> PositiveButton = (object s, global::Android.Content.DialogClickEventArgs args) => {
                     int Index;
@@ -354,7 +354,7 @@ namespace AlsaTix.Activities
             var Names = Items.Select(s => s.DESCRIPTION).ToArray();
             var Values = Items.Select(s => s.OID.ToString() ).ToArray();
             int currentIndex = -1;
-            currentIndex=Values.ToList().IndexOf ( Values.Cast<string>().Where(v => (v == Item.TaxOffice.ToString() )).FirstOrDefault() );
+            currentIndex=Values.ToList().IndexOf ( Values.Where(v => (v == Item.TaxOffice.ToString() )).FirstOrDefault() );
                 
             EventHandler<global::Android.Content.DialogClickEventArgs> PositiveButton = (object s, global::Android.Content.DialogClickEventArgs args) => {
                     int Index;
@@ -391,7 +391,7 @@ namespace AlsaTix.Activities
             var Names = Items.Select(s => s.DESCRIPTION).ToArray();
             var Values = Items.Select(s => s.OID.ToString() ).ToArray();
             int currentIndex = -1;
-            currentIndex=Values.ToList().IndexOf ( Values.Cast<string>().Where(v => (v == Item.Profession.ToString() )).FirstOrDefault() );
+            currentIndex=Values.ToList().IndexOf ( Values.Where(v => (v == Item.Profession.ToString() )).FirstOrDefault() );
                 
             EventHandler<global::Android.Content.DialogClickEventArgs> PositiveButton = (object s, global::Android.Content.DialogClickEventArgs args) => {
                     int Index;
@@ -428,7 +428,7 @@ namespace AlsaTix.Activities
             var Names = Items.Select(s => s.DESCRIPTION).ToArray();
             var Values = Items.Select(s => s.OID.ToString() ).ToArray();
             int currentIndex = -1;
-            currentIndex=Values.ToList().IndexOf ( Values.Cast<string>().Where(v => (v == Item.Collaborator.ToString() )).FirstOrDefault() );
+            currentIndex=Values.ToList().IndexOf ( Values.Where(v => (v == Item.Collaborator.ToString() )).FirstOrDefault() );
                 
             EventHandler<global::Android.Content.DialogClickEventArgs> PositiveButton = (object s, global::Android.Content.DialogClickEventArgs args) => {
                     int Index;
@@ -464,7 +464,7 @@ namespace AlsaTix.Activities
             var Names = Items.Select(s => s.DESCRIPTION).ToArray();
             var Values = Items.Select(s => s.OID.ToString() ).ToArray();
             int currentIndex = -1;
-            currentIndex=Values.ToList().IndexOf ( Values.Cast<string>().Where(v => (v == Item.Region.ToString() )).FirstOrDefault() );
+            currentIndex=Values.ToList().IndexOf ( Values.Where(v => (v == Item.Region.ToString() )).FirstOrDefault() );
                 
             EventHandler<global::Android.Content.DialogClickEventArgs> PositiveButton = (object s, global::Android.Content.DialogClickEventArgs args) => {
                     int Index;
@@ -500,7 +500,7 @@ namespace AlsaTix.Activities
             var Names = Items.Select(s => s.DESCRIPTION).ToArray();
             var Values = Items.Select(s => s.OID.ToString() ).ToArray();
             int currentIndex = -1;
-            currentIndex=Values.ToList().IndexOf ( Values.Cast<string>().Where(v => (v == Item.Advertisement.ToString() )).FirstOrDefault() );
+            currentIndex=Values.ToList().IndexOf ( Values.Where(v => (v == Item.Advertisement.ToString() )).FirstOrDefault() );
                 
             EventHandler<global::Android.Content.DialogClickEventArgs> PositiveButton = (object s, global::Android.Content.DialogClickEventArgs args) => {
                     int Index;
@@ -536,7 +536,7 @@ namespace AlsaTix.Activities
             var Names = Items.Select(s => s.DESCRIPTION).ToArray();
             var Values = Items.Select(s => s.OID.ToString() ).ToArray();
             int currentIndex = -1;
-            currentIndex=Values.ToList().IndexOf ( Values.Cast<string>().Where(v => (v == Item.PaymentMethod.ToString() )).FirstOrDefault() );
+            currentIndex=Values.ToList().IndexOf ( Values.Where(v => (v == Item.PaymentMethod.ToString() )).FirstOrDefault() );
                 
             EventHandler<global::Android.Content.DialogClickEventArgs> PositiveButton = (object s, global::Android.Content.DialogClickEventArgs args) => {
                     int Index;

@@ -65,7 +65,7 @@ namespace AlsaTix.Activities
                 };
                 dbHelper.db.Insert(t);
                 DocumentText.Text = data.GetQueryParameter("status");
-                switch (data.GetQueryParameter("status").ToString().ToUpper())
+                switch (data.GetQueryParameter("status").ToUpper())
                 {
                     case "FAIL":
                         ShowMessage("Viva wallet", "Η είσπραξη με κάρτα απέτυχε");

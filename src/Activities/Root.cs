@@ -90,11 +90,11 @@ namespace AlsaTix.Activities
             // UltraClean. The theme is set before the content view, which is inflated with it.
             if (AlsaTix.Library.Settings.Theme == "1")
             {
-                ((Context)Instance).SetTheme(Resource.Style.dark_style);
+                Instance.SetTheme(Resource.Style.dark_style);
             }
             else
             {
-                ((Context)Instance).SetTheme(Resource.Style.UltraClean);
+                Instance.SetTheme(Resource.Style.UltraClean);
             }
             SetContentView(Resource.Layout.ann_root);
 
@@ -689,7 +689,7 @@ namespace AlsaTix.Activities
                 // Provide an additional rationale to the user if the permission was not granted
                 // and the user would benefit from additional context for the use of the permission.
                 // For example if the user has previously denied the permission.
-                Snackbar.Make((View)FindViewById(Android.Resource.Id.Content), Resource.String.permission_location_rationale, Snackbar.LengthIndefinite)
+                Snackbar.Make(FindViewById(Android.Resource.Id.Content), Resource.String.permission_location_rationale, Snackbar.LengthIndefinite)
                         .SetAction(Resource.String.ok, new Action<View>(delegate (View obj)
                         {
                             ActivityCompat.RequestPermissions(this, Root.REQUIRED_PERMISSIONS, RC_REQUEST_LOCATION_PERMISSION);
