@@ -95,9 +95,8 @@ namespace AlsaTix.Activities
 
         public override bool OnOptionsItemSelected(IMenuItem item)
         {
-            var menu_item_id = item.ItemId;
             // The toolbar's up arrow closes the screen.
-            if (menu_item_id == global::Android.Resource.Id.Home) 
+            if (item.ItemId == global::Android.Resource.Id.Home) 
             {
                 Finish();
             }

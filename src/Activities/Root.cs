@@ -482,10 +482,9 @@ namespace AlsaTix.Activities
 
             Snackbar snakbar = Snackbar.Make(view, builder, Snackbar.LengthIndefinite);
             var textView = snakbar.View.FindViewById<TextView>(Resource.Id.snackbar_text);
-            var d = snakbar.View;
             // Stretches the snackbar to the full window width. Five lines leave room for the
             // two-line message or a longer error text.
-            d.SetMinimumWidth(Window.DecorView.Width);
+            snakbar.View.SetMinimumWidth(Window.DecorView.Width);
             textView.SetLines(5);
             snakbar.Show();
             await Task.Run<bool>(() =>
@@ -538,8 +537,7 @@ namespace AlsaTix.Activities
 
             Snackbar snakbar = Snackbar.Make(view, builder, Snackbar.LengthIndefinite);
             var textView = snakbar.View.FindViewById<TextView>(Resource.Id.snackbar_text);
-            var d = snakbar.View;
-            d.SetMinimumWidth(Window.DecorView.Width);
+            snakbar.View.SetMinimumWidth(Window.DecorView.Width);
             textView.SetLines(5);
             snakbar.Show();
             await Task.Run<bool>(() =>
