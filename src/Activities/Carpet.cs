@@ -270,10 +270,10 @@ namespace AlsaTix.Activities
         private void COLOR_Click(object sender, EventArgs e)
         {
             List<Guid> uids = Library.Helper.dbHelper.Colors.Select(i => i.OID).ToList();
-            List<AlsaTix.Data.Tables.Color> dim = Library.Helper.dbHelper.Colors.Join(uids, c => c.OID, v => v, (c, v) => c).ToList();
+            List<AlsaTix.Data.Tables.Color> colors = Library.Helper.dbHelper.Colors.Join(uids, c => c.OID, v => v, (c, v) => c).ToList();
 
-            string[] values = dim.Select(s => s.DESCRIPTION).ToArray();
-            string[] Values = dim.Select(s => s.OID.ToString()).ToArray();
+            string[] values = colors.Select(s => s.DESCRIPTION).ToArray();
+            string[] Values = colors.Select(s => s.OID.ToString()).ToArray();
 
             string[] CarpetValues;
             // A null list is treated as empty, so no colour starts checked.
@@ -732,27 +732,27 @@ namespace AlsaTix.Activities
         }
         private void ApplyQuality()
         {
-            var cat = Library.Helper.dbHelper.Qualities.Where(c => c.OID == Item.Quality).FirstOrDefault();
-            QUALITY.Text = cat.DESCRIPTION;
+            var quality = Library.Helper.dbHelper.Qualities.Where(c => c.OID == Item.Quality).FirstOrDefault();
+            QUALITY.Text = quality.DESCRIPTION;
         }
 
         private void ApplySize()
         {
-            var cat = Library.Helper.dbHelper.Sizes.Where(c => c.OID == Item.Size).FirstOrDefault();
-            SIZE.Text = cat.DESCRIPTION;
+            var size = Library.Helper.dbHelper.Sizes.Where(c => c.OID == Item.Size).FirstOrDefault();
+            SIZE.Text = size.DESCRIPTION;
         }
 
         private void ApplyService()
         {
             if (!object.Equals(Item.Service, Guid.Empty) && !object.Equals(Item.Service, App.MainService))
             {
-                var cat = Library.Helper.dbHelper.Services.Where(c => c.OID == Item.Service).FirstOrDefault();
-                SERVICE.Text = cat.DESCRIPTION;
+                var service = Library.Helper.dbHelper.Services.Where(c => c.OID == Item.Service).FirstOrDefault();
+                SERVICE.Text = service.DESCRIPTION;
             }
             else
             {
-                var cat = Library.Helper.dbHelper.Services.Where(c => c.OID == App.MainService).FirstOrDefault();
-                SERVICE.Text = cat.DESCRIPTION;
+                var service = Library.Helper.dbHelper.Services.Where(c => c.OID == App.MainService).FirstOrDefault();
+                SERVICE.Text = service.DESCRIPTION;
             }
         }
         #endregion

@@ -201,8 +201,8 @@ namespace AlsaTix.Activities
             // The address field's end icon is the Material internal CheckableImageButton with id
             // text_input_end_icon. Setting Pressable lets it raise Click, which triggers a
             // location lookup.
-            var right_icon = FindViewById<TextInputLayout>(Resource.Id.GroupAddress);
-            var rightIcon  = right_icon.FindViewById<Google.Android.Material.Internal.CheckableImageButton>(Resource.Id.text_input_end_icon);
+            var groupAddress = FindViewById<TextInputLayout>(Resource.Id.GroupAddress);
+            var rightIcon  = groupAddress.FindViewById<Google.Android.Material.Internal.CheckableImageButton>(Resource.Id.text_input_end_icon);
             rightIcon.Pressable = true;
             rightIcon.Click += Address_RightButton_Click;
 

@@ -551,8 +551,8 @@ namespace AlsaTix.Activities
                 {
                     // Existence is checked by file name before the file is read, so photos already
                     // on the server are neither read nor sent again.
-                    var fName = Library.Helper.Deliveries.PhotoExists(Library.Helper.DID, f.Name);
-                    if (!fName)
+                    var exists = Library.Helper.Deliveries.PhotoExists(Library.Helper.DID, f.Name);
+                    if (!exists)
                     {
                         var photo = Library.Helper.FileToByteArray(f.Path);
                         failed |= !(ret = Library.Helper.Deliveries.UploadPhoto(Library.Helper.DID, photo, f.Name));
@@ -565,8 +565,8 @@ namespace AlsaTix.Activities
 
                 foreach (var f in Library.Settings.AppPhotoDir.ListFiles())
                 {
-                    var fName = Library.Helper.Deliveries.PhotoExists(Library.Helper.DID, f.Name);
-                    if (!fName)
+                    var exists = Library.Helper.Deliveries.PhotoExists(Library.Helper.DID, f.Name);
+                    if (!exists)
                     {
                         var photo = Library.Helper.FileToByteArray(f.Path);
                         failed |= !(ret = Library.Helper.Deliveries.UploadPhoto(Library.Helper.DID, photo, f.Name));
