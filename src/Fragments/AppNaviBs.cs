@@ -156,9 +156,9 @@ namespace AlsaTix.Fragments
             ChatMenu.SetIcon(Resource.Mipmap.ic_chat_w);
             ChatMenu.SetShowAsAction(ShowAsAction.Never);
 
-            IMenuItem NCAMenu = menu.Add(Menu.None, 9902, 0, Resource.String.text_Delete);
-            NCAMenu.SetIcon(Resource.Mipmap.ic_cancel_w);
-            NCAMenu.SetShowAsAction(ShowAsAction.Never);
+            IMenuItem CancelMenu = menu.Add(Menu.None, 9902, 0, Resource.String.text_Delete);
+            CancelMenu.SetIcon(Resource.Mipmap.ic_cancel_w);
+            CancelMenu.SetShowAsAction(ShowAsAction.Never);
         }
 
         public override bool OnOptionsItemSelected(IMenuItem item)
@@ -215,9 +215,9 @@ namespace AlsaTix.Fragments
                     }               
 
                     polylineOptions.InvokeZIndex(3000);
-                    Polyline polline = mMap.AddPolyline(polylineOptions);
-                    polline.Color = ContextCompat.GetColor(Activity, Resource.Color.solnetia_colorPrimary);
-                    polline.Width = 15;
+                    Polyline polyline = mMap.AddPolyline(polylineOptions);
+                    polyline.Color = ContextCompat.GetColor(Activity, Resource.Color.solnetia_colorPrimary);
+                    polyline.Width = 15;
 
                     builder = new LatLngBounds.Builder();
                     builder.Include(Source);
@@ -317,9 +317,9 @@ namespace AlsaTix.Fragments
                     // A z-index of 3000 keeps the route above the traffic layer and other overlays
                     // drawn at lower z.
                     polylineOptions.InvokeZIndex(3000);
-                    Polyline polline = mMap.AddPolyline(polylineOptions);
-                    polline.Color = ContextCompat.GetColor(Activity, Resource.Color.solnetia_colorPrimary);
-                    polline.Width = 15;
+                    Polyline polyline = mMap.AddPolyline(polylineOptions);
+                    polyline.Color = ContextCompat.GetColor(Activity, Resource.Color.solnetia_colorPrimary);
+                    polyline.Width = 15;
                     this.mapView.RefreshDrawableState();
                 });
             }

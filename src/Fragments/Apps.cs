@@ -127,7 +127,7 @@ namespace AlsaTix.Fragments
             }
         }
         #region BottomSheet    
-        public void ShowStatusDialog(RouteAppsAdapter rapd, Library.Data.Appointment App)
+        public void ShowStatusDialog(RouteAppsAdapter routeAppsAdapter, Library.Data.Appointment App)
         {
             BottomSheetDialog bsd = new BottomSheetDialog(Context);
             bsd.SetContentView(Resource.Layout.radiobuttons);
@@ -658,11 +658,11 @@ namespace AlsaTix.Fragments
                     // Null means the appointment is new to this device and goes to the insert
                     // branch; otherwise the local row is refreshed from the server copy.
                     Data.Tables.Appointment lap = LocalApps.Where(lap => lap.OID == ap.OID).FirstOrDefault();
-                    var q_RollsTable = Helper.dbHelper.db.Table<Data.Tables.PrintLog>();
+                    var q_PrintLogTable = Helper.dbHelper.db.Table<Data.Tables.PrintLog>();
                     // A print log row keyed by appointment OID and the server's receipt lets a
                     // newly inserted appointment take over the number and print time already
                     // issued for it on this device.
-                    Data.Tables.PrintLog prnLog = q_RollsTable.Where(x => (x.AID == (ap.OID)) && (x.DID == ap.Receipt)).FirstOrDefault();
+                    Data.Tables.PrintLog prnLog = q_PrintLogTable.Where(x => (x.AID == (ap.OID)) && (x.DID == ap.Receipt)).FirstOrDefault();
                     // Printed appointments are left untouched, and their customer and address are
                     // not refreshed either, because this skip comes before those updates.
                     if ((lap!=null) && (lap.Printed)) continue;
@@ -783,10 +783,10 @@ namespace AlsaTix.Fragments
                     try
                     {
 
-                        Data.Tables.Roll type = Helper.dbHelper.db.Find<Data.Tables.Roll>(rll.OID);
+                        Data.Tables.Roll roll = Helper.dbHelper.db.Find<Data.Tables.Roll>(rll.OID);
 
 
-                        if (type == null)
+                        if (roll == null)
                         {
                             Data.Tables.Roll dBAppsRoll = new Data.Tables.Roll(rll);
                             Helper.dbHelper.db.Insert(dBAppsRoll);

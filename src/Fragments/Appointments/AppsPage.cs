@@ -429,14 +429,14 @@ namespace AlsaTix.Fragments.Appointments
             {
 
                 string r = e.Result;
-                string[] la_er2 = r.Split(';');
+                string[] parts = r.Split(';');
                 DateTime day = new System.DateTime(2000, 1, 1);
                 Int64 num = 0;
-                if (System.DateTime.TryParse(la_er2[0], out day))
+                if (System.DateTime.TryParse(parts[0], out day))
                 {
                     Settings.LastDay = day;
                 }
-                if (la_er2.Length > 1 && Int64.TryParse(la_er2[1], out num))
+                if (parts.Length > 1 && Int64.TryParse(parts[1], out num))
                 {
                     Settings.LastDocuNum = num;
                 }
