@@ -54,7 +54,7 @@ namespace AlsaTix.Fragments
             base.OnCreate(savedInstanceState);
 
             ((Activities.Root)this.Activity).SupportActionBar.Title = Item.Customer.LastName;
-            ((Activities.Root)this.Activity).mDrawerLayout.SetDrawerLockMode(1);
+            ((Activities.Root)this.Activity).mDrawerLayout.SetDrawerLockMode(AndroidX.DrawerLayout.Widget.DrawerLayout.LockModeLockedClosed);
             
             // Keeps the display awake while driving; the flag stays on the activity window after
             // this fragment leaves.

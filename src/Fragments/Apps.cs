@@ -416,7 +416,7 @@ namespace AlsaTix.Fragments
                 {
                     var title = Context.GetString(Resource.String.Print_carpets);
                     var message = Context.GetString(Resource.String.Sunmi_print_success);
-                    Helper.ShowMessage(title, message, -1);
+                    Helper.ShowMessage(title, message, Snackbar.LengthShort);
                 }
             });
         }
@@ -428,7 +428,7 @@ namespace AlsaTix.Fragments
                 {
                     var title = Context.GetString(Resource.String.Print_carpets);
                     var message = Context.GetString(Resource.String.Sunmi_print_success);
-                    Helper.ShowMessage(title, message, -1);
+                    Helper.ShowMessage(title, message, Snackbar.LengthShort);
                 }
             });
 
@@ -476,7 +476,7 @@ namespace AlsaTix.Fragments
                 case 9993:
                     Activity.RunOnUiThread(() =>
                     {
-                        Helper.ShowMessage(Context.GetString(Resource.String.Sunmi_Printing_notes_to_rent), wait_message, -2, MessageBoxButtons.OK, false);
+                        Helper.ShowMessage(Context.GetString(Resource.String.Sunmi_Printing_notes_to_rent), wait_message, Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
                         PrintDeliveryNotes();
                     });
                     
@@ -486,27 +486,27 @@ namespace AlsaTix.Fragments
                     Activity.RunOnUiThread(() =>
                     {
                         var title = Context.GetString(Resource.String.Sunmi_print_repairs);
-                        Helper.ShowMessage(title, wait_message, -2, MessageBoxButtons.OK, false);
+                        Helper.ShowMessage(title, wait_message, Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
                         // The print call is not awaited, so the success message is shown right
                         // after the job starts, before printing has finished or could have failed.
                         PrintRepairs();
-                        Helper.ShowMessage(title, success_message, -1, MessageBoxButtons.OK, false);
+                        Helper.ShowMessage(title, success_message, Snackbar.LengthShort, MessageBoxButtons.OK, false);
                     });
                     return true;
                 case 9995:
                     Activity.RunOnUiThread(() =>
                     {
                         var title = Context.GetString(Resource.String.Sunmi_print_urgent);
-                        Helper.ShowMessage(title, wait_message, -2, MessageBoxButtons.OK, false);
+                        Helper.ShowMessage(title, wait_message, Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
                         PrintUrgent();
-                        Helper.ShowMessage(title, success_message, -1, MessageBoxButtons.OK, false);
+                        Helper.ShowMessage(title, success_message, Snackbar.LengthShort, MessageBoxButtons.OK, false);
 
                     });
                     return true;
                 case 9996:
                     Activity.RunOnUiThread(() =>
                     {
-                        Helper.ShowMessage(Context.GetString(Resource.String.Print_carpets), wait_message, -2, MessageBoxButtons.OK, false);
+                        Helper.ShowMessage(Context.GetString(Resource.String.Print_carpets), wait_message, Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
                         PrintCarpets();
                     });
 
@@ -514,7 +514,7 @@ namespace AlsaTix.Fragments
                 case 9997:
                     Activity.RunOnUiThread(() =>
                     {
-                        Helper.ShowMessage(Context.GetString(Resource.String.Print_carpets), wait_message, -2, MessageBoxButtons.OK, false);
+                        Helper.ShowMessage(Context.GetString(Resource.String.Print_carpets), wait_message, Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
                         PrintSummary();
                     });
 
@@ -618,7 +618,7 @@ namespace AlsaTix.Fragments
                     }
 
                     var title = "Φόρτωση ραντεβού";
-                    Helper.ShowMessage(title, message, -2);
+                    Helper.ShowMessage(title, message, Snackbar.LengthIndefinite);
 
                     if (!Equals(appsPage, null))
                     {
@@ -759,7 +759,7 @@ namespace AlsaTix.Fragments
                     // record does not stop the others; several failures give several messages.
                     Activity.RunOnUiThread(() =>
                     {
-                        Helper.ShowMessage("Φόρτωση ραντεβού", ex.Message, 0);
+                        Helper.ShowMessage("Φόρτωση ραντεβού", ex.Message, Snackbar.LengthLong);
 
                     });
 

@@ -89,11 +89,11 @@ namespace AlsaTix.Fragments
 
                     // PrintOutgoings is async void and is not awaited, so the success message
                     // follows at once, not when printing ends.
-                    Library.Helper.ShowMessage(message, Wait, -2, MessageBoxButtons.OK);
+                    Library.Helper.ShowMessage(message, Wait, Snackbar.LengthIndefinite, MessageBoxButtons.OK);
 
                     PrintOutgoings();
 
-                    Library.Helper.ShowMessage(message, Success, -1, MessageBoxButtons.OK);
+                    Library.Helper.ShowMessage(message, Success, Snackbar.LengthShort, MessageBoxButtons.OK);
                 });
 
                 return true;

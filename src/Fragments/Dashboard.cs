@@ -94,7 +94,7 @@ namespace AlsaTix.Fragments
 
 			if (!IsGooglePlayServicesInstalled())
 			{
-				Helper.ShowMessage("Χάρτες", "Τα Google Play Services δεν είναι εγκατεστημένα στην συσκευή", -2, Library.MessageBoxButtons.OK);
+				Helper.ShowMessage("Χάρτες", "Τα Google Play Services δεν είναι εγκατεστημένα στην συσκευή", Google.Android.Material.Snackbar.Snackbar.LengthIndefinite, Library.MessageBoxButtons.OK);
 			}
 
 			InitPins();
