@@ -223,7 +223,7 @@ namespace AlsaTix.Fragments
 					var location = await Geolocation.GetLastKnownLocationAsync();
 					if (location != null)
 					{
-						LatLng latLng = new LatLng(Convert.ToDouble(location.Latitude), Convert.ToDouble(location.Longitude));
+						LatLng latLng = new LatLng(location.Latitude, location.Longitude);
 						var cameraPosition = new CameraPosition.Builder().Target(latLng).Zoom(11).Bearing(0).Tilt(30).Build();
 						mMap.AnimateCamera(CameraUpdateFactory.NewCameraPosition(cameraPosition));
 					}

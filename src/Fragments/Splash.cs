@@ -34,8 +34,8 @@ namespace AlsaTix.Fragments
 
             View view = inflater.Inflate(Resource.Layout.main, container, false);
             string version = Context.PackageManager.GetPackageInfo(Context.PackageName, 0).VersionName;
-            // The version code is cast to int and shown after the name, e.g. "1.4 - 27".
-            int versionNum =(int)Context.PackageManager.GetPackageInfo(Context.PackageName, 0).VersionCode;
+            // The version code is shown after the name, e.g. "1.4 - 27".
+            int versionNum = Context.PackageManager.GetPackageInfo(Context.PackageName, 0).VersionCode;
             string ver = string.Format("{0} - {1}", version, versionNum);
             view.FindViewById<TextView>(Resource.Id.version).Text = ver;
             return view;

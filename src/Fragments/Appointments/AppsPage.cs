@@ -319,7 +319,7 @@ namespace AlsaTix.Fragments.Appointments
                     if ((Settings.CheckBefore) && NeedInfraUpdate)
                     {
                         refresher.Refreshing = false;
-                        ((Android.App.Activity)Activity).RunOnUiThread(() =>
+                        Activity.RunOnUiThread(() =>
                         {
                             Helper.ShowMessage("Ελεγχος υποδομής", "Οι πίνακες υποδομής έχουν τροποποιηθεί .\nΠαρακαλώ ενημερώστε τους.",
                                 Google.Android.Material.Snackbar.Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
