@@ -61,15 +61,13 @@ namespace AlsaTix.Fragments
             base.OnResume();
 
             // Assumes the host activity is Root; any other host throws an invalid cast.
-            var drawerToggle = ((Root)base.Activity).mDrawerToggle;
-            drawerToggle.DrawerIndicatorEnabled = false;
+            ((Root)base.Activity).mDrawerToggle.DrawerIndicatorEnabled = false;
 
             // This runs on every resume, so returning to the screen replaces the child with a
             // fresh AppEdit and its entry animation.
             var transaction = ChildFragmentManager.BeginTransaction();
             transaction.SetCustomAnimations(Resource.Animation.trans_right_in, Resource.Animation.trans_left_out, Resource.Animation.trans_left_in, Resource.Animation.trans_right_out);
-            AppEdit Nav = new AppEdit(this);
-            transaction.Replace(Resource.Id.fragmentContainer2, Nav, "Edit");
+            transaction.Replace(Resource.Id.fragmentContainer2, new AppEdit(this), "Edit");
             transaction.Commit();
         }
     }

@@ -69,8 +69,7 @@ namespace AlsaTix.Fragments
             transaction.SetCustomAnimations(Resource.Animation.trans_right_in, Resource.Animation.trans_left_out, Resource.Animation.trans_left_in, Resource.Animation.trans_right_out);
             // On every resume the pages start again at the edit page, tagged "Edit", so a step
             // reached earlier is not kept.
-            AppEditContainer frg = new AppEditContainer(Item);
-            transaction.Replace(Resource.Id.fragmentContainer2, frg, "Edit");
+            transaction.Replace(Resource.Id.fragmentContainer2, new AppEditContainer(Item), "Edit");
             transaction.Commit();
         }
 

@@ -53,9 +53,7 @@ namespace AlsaTix.Fragments
                 var linearLayout =view.FindViewById<LinearLayout>(Resource.Id.appsSheet);
                 bottomSheetBehavior = BottomSheetBehavior.From(linearLayout);
 
-                int peekHeight = 160;
-
-                bottomSheetBehavior.PeekHeight = peekHeight;
+                bottomSheetBehavior.PeekHeight = 160;
                 bottomSheetBehavior.Hideable = true;
                 bottomSheetBehavior.State = BottomSheetBehavior.StateHidden;
 
@@ -256,17 +254,15 @@ namespace AlsaTix.Fragments
 
             }
 
-            ActionAdapter itemsAdapter = new ActionAdapter( Context, data);
-            list.Adapter = itemsAdapter;
+            list.Adapter = new ActionAdapter( Context, data);
             list.ItemClick += (object? sender, AdapterView.ItemClickEventArgs e) =>
             {
 
                 // The row position indexes the same list given to the adapter, so the two must
                 // stay in the same order.
                 CustomerActions action = data[e.Position];
-                var act = action.Action;
 
-                switch (act)
+                switch (action.Action)
                 {
                     case PhoneActionEnum.PhoneCall: 
                         PhonecallInvoke(sender, e);
@@ -617,8 +613,7 @@ namespace AlsaTix.Fragments
                         message = String.Format("Προστέθηκαν {0} εγγραφές", result);
                     }
 
-                    var title = "Φόρτωση ραντεβού";
-                    Helper.ShowMessage(title, message, Snackbar.LengthIndefinite);
+                    Helper.ShowMessage("Φόρτωση ραντεβού", message, Snackbar.LengthIndefinite);
 
                     if (!Equals(appsPage, null))
                     {

@@ -36,8 +36,7 @@ namespace AlsaTix.Fragments
             string version = Context.PackageManager.GetPackageInfo(Context.PackageName, 0).VersionName;
             // The version code is shown after the name, e.g. "1.4 - 27".
             int versionNum = Context.PackageManager.GetPackageInfo(Context.PackageName, 0).VersionCode;
-            string ver = string.Format("{0} - {1}", version, versionNum);
-            view.FindViewById<TextView>(Resource.Id.version).Text = ver;
+            view.FindViewById<TextView>(Resource.Id.version).Text = string.Format("{0} - {1}", version, versionNum);
             return view;
         }
 

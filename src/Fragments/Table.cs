@@ -1641,8 +1641,7 @@ namespace AlsaTix.Fragments
         {
             // The entry is removed by its reference, so a duplicate reference earlier in the list
             // would be removed in its place.
-            var to = items[position];
-            items.Remove(to);
+            items.Remove(items[position]);
             NotifyItemRemoved(position);
         }
 

@@ -60,8 +60,7 @@ namespace AlsaTix.Fragments.Appointments
 
         public static AppsPage newInstance(int ID)
         {
-            AppsPage fragment = new AppsPage(ID);
-            return fragment;
+            return new AppsPage(ID);
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Android.OS.Bundle savedInstanceState)
@@ -428,8 +427,7 @@ namespace AlsaTix.Fragments.Appointments
             if (e.Error == null && !object.Equals(e.Result, null))
             {
 
-                string r = e.Result;
-                string[] parts = r.Split(';');
+                string[] parts = e.Result.Split(';');
                 DateTime day = new System.DateTime(2000, 1, 1);
                 Int64 num = 0;
                 if (System.DateTime.TryParse(parts[0], out day))
