@@ -386,8 +386,8 @@ namespace AlsaTix.Fragments
                 printItem.SetIcon(Resource.Drawable.menu_print_small);
                 printItem.SetShowAsAction(ShowAsAction.IfRoom);
 
-                var itemPrintRouteAsappsDetails =  menu.Add(0, 9996, 2, Resource.String.print_carpets);
-                itemPrintRouteAsappsDetails.SetShowAsAction(ShowAsAction.WithText);
+                var printCarpets =  menu.Add(0, 9996, 2, Resource.String.print_carpets);
+                printCarpets.SetShowAsAction(ShowAsAction.WithText);
                 
                 var printUrgent = menu.Add(0, 9995, 2, Resource.String.print_urgent);
                 printUrgent.SetShowAsAction(ShowAsAction.WithText);
