@@ -53,9 +53,7 @@ namespace AlsaTix.Fragments
                 var linearLayout =view.FindViewById<LinearLayout>(Resource.Id.appsSheet);
                 bottomSheetBehavior = BottomSheetBehavior.From(linearLayout);
 
-                int peekHeight = 160;
-
-                bottomSheetBehavior.PeekHeight = peekHeight;
+                bottomSheetBehavior.PeekHeight = 160;
                 bottomSheetBehavior.Hideable = true;
                 bottomSheetBehavior.State = BottomSheetBehavior.StateHidden;
 
@@ -127,7 +125,7 @@ namespace AlsaTix.Fragments
             }
         }
         #region BottomSheet    
-        public void ShowStatusDialog(RouteAppsAdapter rapd, Library.Data.Appointment App)
+        public void ShowStatusDialog(RouteAppsAdapter routeAppsAdapter, Library.Data.Appointment App)
         {
             BottomSheetDialog bsd = new BottomSheetDialog(Context);
             bsd.SetContentView(Resource.Layout.radiobuttons);
@@ -256,17 +254,15 @@ namespace AlsaTix.Fragments
 
             }
 
-            ActionAdapter itemsAdapter = new ActionAdapter( Context, data);
-            list.Adapter = itemsAdapter;
+            list.Adapter = new ActionAdapter( Context, data);
             list.ItemClick += (object? sender, AdapterView.ItemClickEventArgs e) =>
             {
 
                 // The row position indexes the same list given to the adapter, so the two must
                 // stay in the same order.
                 CustomerActions action = data[e.Position];
-                var act = action.Action;
 
-                switch (act)
+                switch (action.Action)
                 {
                     case PhoneActionEnum.PhoneCall: 
                         PhonecallInvoke(sender, e);
@@ -390,8 +386,8 @@ namespace AlsaTix.Fragments
                 printItem.SetIcon(Resource.Drawable.menu_print_small);
                 printItem.SetShowAsAction(ShowAsAction.IfRoom);
 
-                var itemPrintRouteAsappsDetails =  menu.Add(0, 9996, 2, Resource.String.print_carpets);
-                itemPrintRouteAsappsDetails.SetShowAsAction(ShowAsAction.WithText);
+                var printCarpets =  menu.Add(0, 9996, 2, Resource.String.print_carpets);
+                printCarpets.SetShowAsAction(ShowAsAction.WithText);
                 
                 var printUrgent = menu.Add(0, 9995, 2, Resource.String.print_urgent);
                 printUrgent.SetShowAsAction(ShowAsAction.WithText);
@@ -416,7 +412,7 @@ namespace AlsaTix.Fragments
                 {
                     var title = Context.GetString(Resource.String.Print_carpets);
                     var message = Context.GetString(Resource.String.Sunmi_print_success);
-                    Helper.ShowMessage(title, message, -1);
+                    Helper.ShowMessage(title, message, Snackbar.LengthShort);
                 }
             });
         }
@@ -428,7 +424,7 @@ namespace AlsaTix.Fragments
                 {
                     var title = Context.GetString(Resource.String.Print_carpets);
                     var message = Context.GetString(Resource.String.Sunmi_print_success);
-                    Helper.ShowMessage(title, message, -1);
+                    Helper.ShowMessage(title, message, Snackbar.LengthShort);
                 }
             });
 
@@ -476,7 +472,7 @@ namespace AlsaTix.Fragments
                 case 9993:
                     Activity.RunOnUiThread(() =>
                     {
-                        Helper.ShowMessage(Context.GetString(Resource.String.Sunmi_Printing_notes_to_rent), wait_message, -2, MessageBoxButtons.OK, false);
+                        Helper.ShowMessage(Context.GetString(Resource.String.Sunmi_Printing_notes_to_rent), wait_message, Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
                         PrintDeliveryNotes();
                     });
                     
@@ -486,27 +482,27 @@ namespace AlsaTix.Fragments
                     Activity.RunOnUiThread(() =>
                     {
                         var title = Context.GetString(Resource.String.Sunmi_print_repairs);
-                        Helper.ShowMessage(title, wait_message, -2, MessageBoxButtons.OK, false);
+                        Helper.ShowMessage(title, wait_message, Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
                         // The print call is not awaited, so the success message is shown right
                         // after the job starts, before printing has finished or could have failed.
                         PrintRepairs();
-                        Helper.ShowMessage(title, success_message, -1, MessageBoxButtons.OK, false);
+                        Helper.ShowMessage(title, success_message, Snackbar.LengthShort, MessageBoxButtons.OK, false);
                     });
                     return true;
                 case 9995:
                     Activity.RunOnUiThread(() =>
                     {
                         var title = Context.GetString(Resource.String.Sunmi_print_urgent);
-                        Helper.ShowMessage(title, wait_message, -2, MessageBoxButtons.OK, false);
+                        Helper.ShowMessage(title, wait_message, Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
                         PrintUrgent();
-                        Helper.ShowMessage(title, success_message, -1, MessageBoxButtons.OK, false);
+                        Helper.ShowMessage(title, success_message, Snackbar.LengthShort, MessageBoxButtons.OK, false);
 
                     });
                     return true;
                 case 9996:
                     Activity.RunOnUiThread(() =>
                     {
-                        Helper.ShowMessage(Context.GetString(Resource.String.Print_carpets), wait_message, -2, MessageBoxButtons.OK, false);
+                        Helper.ShowMessage(Context.GetString(Resource.String.Print_carpets), wait_message, Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
                         PrintCarpets();
                     });
 
@@ -514,7 +510,7 @@ namespace AlsaTix.Fragments
                 case 9997:
                     Activity.RunOnUiThread(() =>
                     {
-                        Helper.ShowMessage(Context.GetString(Resource.String.Print_carpets), wait_message, -2, MessageBoxButtons.OK, false);
+                        Helper.ShowMessage(Context.GetString(Resource.String.Print_carpets), wait_message, Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
                         PrintSummary();
                     });
 
@@ -617,8 +613,7 @@ namespace AlsaTix.Fragments
                         message = String.Format("Προστέθηκαν {0} εγγραφές", result);
                     }
 
-                    var title = "Φόρτωση ραντεβού";
-                    Helper.ShowMessage(title, message, -2);
+                    Helper.ShowMessage("Φόρτωση ραντεβού", message, Snackbar.LengthIndefinite);
 
                     if (!Equals(appsPage, null))
                     {
@@ -658,11 +653,11 @@ namespace AlsaTix.Fragments
                     // Null means the appointment is new to this device and goes to the insert
                     // branch; otherwise the local row is refreshed from the server copy.
                     Data.Tables.Appointment lap = LocalApps.Where(lap => lap.OID == ap.OID).FirstOrDefault();
-                    var q_RollsTable = Helper.dbHelper.db.Table<Data.Tables.PrintLog>();
+                    var q_PrintLogTable = Helper.dbHelper.db.Table<Data.Tables.PrintLog>();
                     // A print log row keyed by appointment OID and the server's receipt lets a
                     // newly inserted appointment take over the number and print time already
                     // issued for it on this device.
-                    Data.Tables.PrintLog prnLog = q_RollsTable.Where(x => (x.AID == (ap.OID)) && (x.DID == ap.Receipt)).FirstOrDefault();
+                    Data.Tables.PrintLog prnLog = q_PrintLogTable.Where(x => (x.AID == (ap.OID)) && (x.DID == ap.Receipt)).FirstOrDefault();
                     // Printed appointments are left untouched, and their customer and address are
                     // not refreshed either, because this skip comes before those updates.
                     if ((lap!=null) && (lap.Printed)) continue;
@@ -759,7 +754,7 @@ namespace AlsaTix.Fragments
                     // record does not stop the others; several failures give several messages.
                     Activity.RunOnUiThread(() =>
                     {
-                        Helper.ShowMessage("Φόρτωση ραντεβού", ex.Message, 0);
+                        Helper.ShowMessage("Φόρτωση ραντεβού", ex.Message, Snackbar.LengthLong);
 
                     });
 
@@ -783,10 +778,10 @@ namespace AlsaTix.Fragments
                     try
                     {
 
-                        Data.Tables.Roll type = Helper.dbHelper.db.Find<Data.Tables.Roll>(rll.OID);
+                        Data.Tables.Roll roll = Helper.dbHelper.db.Find<Data.Tables.Roll>(rll.OID);
 
 
-                        if (type == null)
+                        if (roll == null)
                         {
                             Data.Tables.Roll dBAppsRoll = new Data.Tables.Roll(rll);
                             Helper.dbHelper.db.Insert(dBAppsRoll);

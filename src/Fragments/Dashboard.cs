@@ -94,7 +94,7 @@ namespace AlsaTix.Fragments
 
 			if (!IsGooglePlayServicesInstalled())
 			{
-				Helper.ShowMessage("Χάρτες", "Τα Google Play Services δεν είναι εγκατεστημένα στην συσκευή", -2, Library.MessageBoxButtons.OK);
+				Helper.ShowMessage("Χάρτες", "Τα Google Play Services δεν είναι εγκατεστημένα στην συσκευή", Google.Android.Material.Snackbar.Snackbar.LengthIndefinite, Library.MessageBoxButtons.OK);
 			}
 
 			InitPins();
@@ -223,7 +223,7 @@ namespace AlsaTix.Fragments
 					var location = await Geolocation.GetLastKnownLocationAsync();
 					if (location != null)
 					{
-						LatLng latLng = new LatLng(Convert.ToDouble(location.Latitude), Convert.ToDouble(location.Longitude));
+						LatLng latLng = new LatLng(location.Latitude, location.Longitude);
 						var cameraPosition = new CameraPosition.Builder().Target(latLng).Zoom(11).Bearing(0).Tilt(30).Build();
 						mMap.AnimateCamera(CameraUpdateFactory.NewCameraPosition(cameraPosition));
 					}

@@ -60,8 +60,7 @@ namespace AlsaTix.Fragments.Appointments
 
         public static AppsPage newInstance(int ID)
         {
-            AppsPage fragment = new AppsPage(ID);
-            return fragment;
+            return new AppsPage(ID);
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Android.OS.Bundle savedInstanceState)
@@ -319,7 +318,7 @@ namespace AlsaTix.Fragments.Appointments
                     if ((Settings.CheckBefore) && NeedInfraUpdate)
                     {
                         refresher.Refreshing = false;
-                        ((Android.App.Activity)Activity).RunOnUiThread(() =>
+                        Activity.RunOnUiThread(() =>
                         {
                             Helper.ShowMessage("Ελεγχος υποδομής", "Οι πίνακες υποδομής έχουν τροποποιηθεί .\nΠαρακαλώ ενημερώστε τους.",
                                 Google.Android.Material.Snackbar.Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
@@ -428,15 +427,14 @@ namespace AlsaTix.Fragments.Appointments
             if (e.Error == null && !object.Equals(e.Result, null))
             {
 
-                string r = e.Result;
-                string[] la_er2 = r.Split(';');
+                string[] parts = e.Result.Split(';');
                 DateTime day = new System.DateTime(2000, 1, 1);
                 Int64 num = 0;
-                if (System.DateTime.TryParse(la_er2[0], out day))
+                if (System.DateTime.TryParse(parts[0], out day))
                 {
                     Settings.LastDay = day;
                 }
-                if (la_er2.Length > 1 && Int64.TryParse(la_er2[1], out num))
+                if (parts.Length > 1 && Int64.TryParse(parts[1], out num))
                 {
                     Settings.LastDocuNum = num;
                 }
