@@ -49,7 +49,7 @@ namespace AlsaTix.Fragments.Preferences
             // created again after a grant.
             if (Build.VERSION.SdkInt >= BuildVersionCodes.S && ((ContextCompat.CheckSelfPermission(Activity, Manifest.Permission.BluetoothScan) != Permission.Granted) | (ContextCompat.CheckSelfPermission(Activity, Manifest.Permission.BluetoothConnect) != Permission.Granted)))
             {
-                RequestCameraPermission();
+                RequestBluetoothPermissions();
                 return;
             }
 
@@ -77,7 +77,7 @@ namespace AlsaTix.Fragments.Preferences
             }
         }
 
-        private void RequestCameraPermission()
+        private void RequestBluetoothPermissions()
         {
             // This is true once the driver has denied before. In that case the request is sent
             // only after OK is tapped on the indefinite Snackbar.
