@@ -79,10 +79,10 @@ namespace AlsaTix.Fragments.Customers {
 
             if ( !object.Equals(e.Result, null) ) {
                 try {
-                    var list = (from o in e.Result select o.Region).Distinct().ToList();
-                    var llist = (from o in e.Result select o.Floor).Distinct().ToList();
-                    var lllist = (from o in e.Result select o.Profession).Distinct().ToList();
-                    var llllist = (from o in e.Result select o.Collaborator).Distinct().ToList();
+                    var regions = (from o in e.Result select o.Region).Distinct().ToList();
+                    var floors = (from o in e.Result select o.Floor).Distinct().ToList();
+                    var professions = (from o in e.Result select o.Profession).Distinct().ToList();
+                    var collaborators = (from o in e.Result select o.Collaborator).Distinct().ToList();
                     // Find returns null for an unknown collaborator, whose customers then get no
                     // color.
                     var cust = e.Result.ToList().Select(o => new Data.Tables.Customer() {

@@ -125,10 +125,10 @@ namespace AlsaTix.Fragments.Customers {
 
             if ( !object.Equals(e.Result, null) ) {
                 try {
-                    var list = (from o in e.Result select o.Region).Distinct().ToList();
-                    var llist = (from o in e.Result select o.Floor).Distinct().ToList();
-                    var lllist = (from o in e.Result select o.Profession).Distinct().ToList();
-                    var llllist = (from o in e.Result select o.Collaborator).Distinct().ToList();
+                    var regions = (from o in e.Result select o.Region).Distinct().ToList();
+                    var floors = (from o in e.Result select o.Floor).Distinct().ToList();
+                    var professions = (from o in e.Result select o.Profession).Distinct().ToList();
+                    var collaborators = (from o in e.Result select o.Collaborator).Distinct().ToList();
                     // Text fields are upper-cased and null strings become "", so the stored rows
                     // match in later searches and do not hold nulls; numeric and id fields are
                     // copied as they are.
