@@ -63,7 +63,6 @@ namespace AlsaTix.Fragments.Preferences
                     // value is a name, not an address. Two paired devices with the same name
                     // cannot be told apart.
                     string[] list = Library.Helper.BluetoothAdapter.BondedDevices
-                        .Cast<Android.Bluetooth.BluetoothDevice>()
                         .Select(i => i.Name)
                         .ToArray();
 
@@ -257,8 +256,8 @@ namespace AlsaTix.Fragments.Preferences
                             // Names and addresses are read in two passes over BondedDevices. Index
                             // i in each array must describe the same device for Entry and Value to
                             // belong together.
-                            var availableDeviceNames = Library.Helper.BluetoothAdapter.BondedDevices.Cast<Android.Bluetooth.BluetoothDevice>().Select(i => i.Name).ToArray();
-                            var availableDeviceAddresses = Library.Helper.BluetoothAdapter.BondedDevices.Cast<Android.Bluetooth.BluetoothDevice>().Select(i => i.Address).ToArray();
+                            var availableDeviceNames = Library.Helper.BluetoothAdapter.BondedDevices.Select(i => i.Name).ToArray();
+                            var availableDeviceAddresses = Library.Helper.BluetoothAdapter.BondedDevices.Select(i => i.Address).ToArray();
 
                             printerDevicePref.SetEntries(availableDeviceNames);
                             printerDevicePref.SetEntryValues(availableDeviceAddresses);

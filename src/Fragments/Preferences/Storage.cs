@@ -148,7 +148,7 @@ namespace AlsaTix.Fragments.Preferences
 
                 // selected becomes -1 when the stored service is not in the list, and the dialog
                 // then opens with nothing checked.
-                int selected = Values.ToList().IndexOf(Values.Cast<string>().Where(v => v == Library.Settings.DefaultService.ToString()).FirstOrDefault());
+                int selected = Values.ToList().IndexOf(Values.Where(v => v == Library.Settings.DefaultService.ToString()).FirstOrDefault());
 
                 // One handler serves both buttons; args.Which tells the positive button apart from
                 // the negative one.
