@@ -98,7 +98,7 @@ namespace AlsaTix.Fragments.Customers
                 if (e.Error.GetType() == typeof(System.Net.WebException))
                 {
 
-                    ((Android.App.Activity)Activity).RunOnUiThread(() =>
+                    Activity.RunOnUiThread(() =>
                     {
                         string s1 = string.Format("Πρόβλημα επικοινωνίας με κεντρικό.\n{0}", e.Error.Message);
                         Google.Android.Material.Snackbar.Snackbar.Make(v, s1, Google.Android.Material.Snackbar.Snackbar.LengthLong).Show();
@@ -108,7 +108,7 @@ namespace AlsaTix.Fragments.Customers
                 else
                 {
 
-                    ((Android.App.Activity)Activity).RunOnUiThread(() =>
+                    Activity.RunOnUiThread(() =>
                     {
                         Google.Android.Material.Snackbar.Snackbar.Make(v, e.Error.Message, Google.Android.Material.Snackbar.Snackbar.LengthLong).Show();
                         refresher.Refreshing = false;

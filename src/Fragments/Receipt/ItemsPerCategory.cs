@@ -93,7 +93,7 @@ namespace AlsaTix.Fragments.Receipt
 
 			var main = (Activities.Receipt)Activity;
 
-			((Activity)Activity).FindViewById<TextView>(Resource.Id.toolbarTitle).Text = category.DESCRIPTION;
+			Activity.FindViewById<TextView>(Resource.Id.toolbarTitle).Text = category.DESCRIPTION;
 
 			grid = view.FindViewById<RecyclerView>(Resource.Id.gridViewItems);
 

@@ -54,7 +54,7 @@ namespace AlsaTix.Fragments.Receipt
         public override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
-            ((Activity)Activity).FindViewById<TextView>(Resource.Id.AppBarTitle).Text = Context.Resources.GetString(Resource.String.CATEGORIES);            
+            Activity.FindViewById<TextView>(Resource.Id.AppBarTitle).Text = Context.Resources.GetString(Resource.String.CATEGORIES);            
             // Without this flag OnCreateOptionsMenu is never called and the print item does not
             // appear.
             HasOptionsMenu = true;
@@ -102,7 +102,7 @@ namespace AlsaTix.Fragments.Receipt
                 // Εκτύπωση
                 case 9700:
                     {
-                        ((Activity)Activity).RunOnUiThread(() =>
+                        Activity.RunOnUiThread(() =>
                         {
                             // The wait message is shown before PrintDocument starts, so it is
                             // visible while printing runs on the UI thread.
