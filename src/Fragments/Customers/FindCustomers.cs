@@ -116,7 +116,7 @@ namespace AlsaTix.Fragments.Customers {
                     }).ToList();
                     da.SetData(cust);
                 } catch (Exception ex) {
-                    Helper.ShowMessage("Αναζήτηση πελάτη", ex.Message, -1, MessageBoxButtons.OK, false);
+                    Helper.ShowMessage("Αναζήτηση πελάτη", ex.Message, Snackbar.LengthShort, MessageBoxButtons.OK, false);
                 }
             }
         }

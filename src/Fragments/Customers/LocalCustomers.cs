@@ -209,7 +209,7 @@ namespace AlsaTix.Fragments.Customers {
                     // answer.
                     refresher.Refreshing = false;
                 } catch (Exception ex) {
-                    Helper.ShowMessage("Αναζήτηση πελάτη", ex.Message, -1, MessageBoxButtons.OK, false);
+                    Helper.ShowMessage("Αναζήτηση πελάτη", ex.Message, Snackbar.LengthShort, MessageBoxButtons.OK, false);
                     refresher.Refreshing = false;
                 }
             }

@@ -16,6 +16,7 @@ using AndroidX.RecyclerView.Widget;
 using Java.IO;
 using AlsaTix.Library.Adapters.Receipts;
 using Clans.Fab;
+using Google.Android.Material.Snackbar;
 using AlsaTix.Library;
 using AlsaTix.Data.Tables;
 using System.Collections.Generic;
@@ -229,7 +230,7 @@ namespace AlsaTix.Fragments.Receipt
 			{
 				Activity.RunOnUiThread(() =>
 				{
-					Helper.ShowMessage("Εκτύπωση δελτίου", "Παρακαλώ περιμένετε ....", -2, MessageBoxButtons.OK, false);
+					Helper.ShowMessage("Εκτύπωση δελτίου", "Παρακαλώ περιμένετε ....", Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
 
 					var main = (Activities.Receipt)Activity;
 					main.PrintDocument(true);

@@ -8,6 +8,7 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
+using Google.Android.Material.Snackbar;
 using AlsaTix.Activities;
 using AlsaTix.Data.Tables;
 using AlsaTix.Library;
@@ -106,7 +107,7 @@ namespace AlsaTix.Fragments.Receipt
                         {
                             // The wait message is shown before PrintDocument starts, so it is
                             // visible while printing runs on the UI thread.
-                            Helper.ShowMessage("Εκτύπωση δελτίου", "Παρακαλώ περιμένετε ....", -2, MessageBoxButtons.OK, false);
+                            Helper.ShowMessage("Εκτύπωση δελτίου", "Παρακαλώ περιμένετε ....", Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
                             ((AlsaTix.Activities.Receipt)Activity).PrintDocument(true);
                         });
                         return true;
