@@ -49,7 +49,7 @@ namespace AlsaTix.Fragments.Preferences
             // created again after a grant.
             if (Build.VERSION.SdkInt >= BuildVersionCodes.S && ((ContextCompat.CheckSelfPermission(Activity, Manifest.Permission.BluetoothScan) != Permission.Granted) | (ContextCompat.CheckSelfPermission(Activity, Manifest.Permission.BluetoothConnect) != Permission.Granted)))
             {
-                RequestCameraPermission();
+                RequestBluetoothPermissions();
                 return;
             }
 
@@ -63,7 +63,6 @@ namespace AlsaTix.Fragments.Preferences
                     // value is a name, not an address. Two paired devices with the same name
                     // cannot be told apart.
                     string[] list = Library.Helper.BluetoothAdapter.BondedDevices
-                        .Cast<Android.Bluetooth.BluetoothDevice>()
                         .Select(i => i.Name)
                         .ToArray();
 
@@ -77,7 +76,7 @@ namespace AlsaTix.Fragments.Preferences
             }
         }
 
-        private void RequestCameraPermission()
+        private void RequestBluetoothPermissions()
         {
             // This is true once the driver has denied before. In that case the request is sent
             // only after OK is tapped on the indefinite Snackbar.
@@ -257,8 +256,8 @@ namespace AlsaTix.Fragments.Preferences
                             // Names and addresses are read in two passes over BondedDevices. Index
                             // i in each array must describe the same device for Entry and Value to
                             // belong together.
-                            var availableDeviceNames = Library.Helper.BluetoothAdapter.BondedDevices.Cast<Android.Bluetooth.BluetoothDevice>().Select(i => i.Name).ToArray();
-                            var availableDeviceAddresses = Library.Helper.BluetoothAdapter.BondedDevices.Cast<Android.Bluetooth.BluetoothDevice>().Select(i => i.Address).ToArray();
+                            var availableDeviceNames = Library.Helper.BluetoothAdapter.BondedDevices.Select(i => i.Name).ToArray();
+                            var availableDeviceAddresses = Library.Helper.BluetoothAdapter.BondedDevices.Select(i => i.Address).ToArray();
 
                             printerDevicePref.SetEntries(availableDeviceNames);
                             printerDevicePref.SetEntryValues(availableDeviceAddresses);

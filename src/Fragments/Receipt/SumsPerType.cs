@@ -8,6 +8,7 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
+using Google.Android.Material.Snackbar;
 using AlsaTix.Activities;
 using AlsaTix.Data.Tables;
 using AlsaTix.Library;
@@ -54,7 +55,7 @@ namespace AlsaTix.Fragments.Receipt
         public override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
-            ((Activity)Activity).FindViewById<TextView>(Resource.Id.AppBarTitle).Text = Context.Resources.GetString(Resource.String.CATEGORIES);            
+            Activity.FindViewById<TextView>(Resource.Id.AppBarTitle).Text = Context.Resources.GetString(Resource.String.CATEGORIES);            
             // Without this flag OnCreateOptionsMenu is never called and the print item does not
             // appear.
             HasOptionsMenu = true;
@@ -102,11 +103,11 @@ namespace AlsaTix.Fragments.Receipt
                 // Εκτύπωση
                 case 9700:
                     {
-                        ((Activity)Activity).RunOnUiThread(() =>
+                        Activity.RunOnUiThread(() =>
                         {
                             // The wait message is shown before PrintDocument starts, so it is
                             // visible while printing runs on the UI thread.
-                            Helper.ShowMessage("Εκτύπωση δελτίου", "Παρακαλώ περιμένετε ....", -2, MessageBoxButtons.OK, false);
+                            Helper.ShowMessage("Εκτύπωση δελτίου", "Παρακαλώ περιμένετε ....", Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
                             ((AlsaTix.Activities.Receipt)Activity).PrintDocument(true);
                         });
                         return true;
