@@ -14,8 +14,8 @@ namespace AlsaTix.Library.Adapters
 
         public override int GetMovementFlags(RecyclerView recyclerView, RecyclerView.ViewHolder viewHolder)
         {
-            return MakeMovementFlags((int)(ItemTouchHelper.Up | ItemTouchHelper.Down
-                | ItemTouchHelper.Right | ItemTouchHelper.Left), 0);
+            return MakeMovementFlags(ItemTouchHelper.Up | ItemTouchHelper.Down
+                | ItemTouchHelper.Right | ItemTouchHelper.Left, 0);
         }
 
         public override bool OnMove(RecyclerView recyclerView, RecyclerView.ViewHolder viewHolder, RecyclerView.ViewHolder target)
@@ -37,11 +37,11 @@ namespace AlsaTix.Library.Adapters
         {
             switch (actionState)
             {
-                case (int)ItemTouchHelper.ActionStateSwipe:
+                case ItemTouchHelper.ActionStateSwipe:
                     break;
-                case (int)ItemTouchHelper.ActionStateDrag:
+                case ItemTouchHelper.ActionStateDrag:
                     break;
-                case (int)ItemTouchHelper.ActionStateIdle:
+                case ItemTouchHelper.ActionStateIdle:
                     break;
             }
 

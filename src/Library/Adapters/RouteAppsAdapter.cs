@@ -288,11 +288,11 @@ namespace AlsaTix.Library.Adapters
             // SwipeRowLayout directly inside a LinearLayout.
             if (selectedItemPosition == position)
             {
-                ((LinearLayout)((View)VH.SwipeRowLayout).Parent).SetBackgroundColor(Android.Graphics.Color.LightGray);
+                ((LinearLayout)VH.SwipeRowLayout.Parent).SetBackgroundColor(Android.Graphics.Color.LightGray);
             }
             else
             {
-                ((LinearLayout)((View)VH.SwipeRowLayout).Parent).SetBackgroundColor(Android.Graphics.Color.White);
+                ((LinearLayout)VH.SwipeRowLayout.Parent).SetBackgroundColor(Android.Graphics.Color.White);
             }
 
 
@@ -538,7 +538,7 @@ namespace AlsaTix.Library.Adapters
 
         public RouteAppsAdapterViewHolder(View itemView) : base(itemView)
         {
-            SwipeRowLayout = ((View)base.ItemView).FindViewById<LinearLayout>(Resource.Id.SwipeRowLayout);
+            SwipeRowLayout = base.ItemView.FindViewById<LinearLayout>(Resource.Id.SwipeRowLayout);
             SortImage = itemView.FindViewById<ImageView>(Resource.Id.SortImage);
             FullName = itemView.FindViewById<TextView>(Resource.Id.txtFullName);
             Address = itemView.FindViewById<TextView>(Resource.Id.txtAddress);
@@ -550,7 +550,7 @@ namespace AlsaTix.Library.Adapters
             DoorBell = itemView.FindViewById<TextView>(Resource.Id.txtDoorBell);
             Floor = itemView.FindViewById<TextView>(Resource.Id.txtFloor);
             Region = itemView.FindViewById<TextView>(Resource.Id.txtRegion);
-            Tasks = ((View)base.ItemView).FindViewById<TextView>(Resource.Id.txtTasks);
+            Tasks = base.ItemView.FindViewById<TextView>(Resource.Id.txtTasks);
             Receipt = itemView.FindViewById<TextView>(Resource.Id.btnReceipt);
             Delivery = itemView.FindViewById<TextView>(Resource.Id.btnDelivery);
             ShowMore = itemView.FindViewById<TextView>(Resource.Id.btnShowMore);

@@ -94,7 +94,7 @@ namespace AlsaTix.Library.Adapters
 
         public RouteItemsAdapterViewHolder(View itemView) : base(itemView)
         {
-            Year = ((View)base.ItemView).FindViewById<TextView>(Resource.Id.txtYear);
+            Year = base.ItemView.FindViewById<TextView>(Resource.Id.txtYear);
             Code = itemView.FindViewById<TextView>(Resource.Id.txtCode);
             Category = itemView.FindViewById<TextView>(Resource.Id.txtCategory);
             Shelf = itemView.FindViewById<TextView>(Resource.Id.txtShelf);
