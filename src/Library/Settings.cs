@@ -429,7 +429,7 @@ namespace AlsaTix.Library
         public static int Accuracy
         {
             // Stored as a string. A non-numeric value makes Convert.ToInt32 throw FormatException.
-            get { return Convert.ToInt32(prefs.GetString("Accuracy", ((int)0).ToString())); }
+            get { return Convert.ToInt32(prefs.GetString("Accuracy", 0.ToString())); }
             set { prefs.Edit().PutString("Accuracy", value.ToString()).Commit(); }
         }
         #endregion Network
@@ -476,13 +476,13 @@ namespace AlsaTix.Library
         #region Pickup Dates
         public static int DaysBefore
         {
-            // Stored as an int. Convert.ToInt32 does not change the value.
-            get { return Convert.ToInt32(prefs.GetInt("DaysBefore", (int)0)); }
+            // Stored as an int.
+            get { return prefs.GetInt("DaysBefore", 0); }
             set { prefs.Edit().PutInt("DaysBefore", value).Commit(); }
         }
         public static int DaysAfter
         {
-            get { return Convert.ToInt32(prefs.GetInt("DaysAfter", (int)15)); }
+            get { return prefs.GetInt("DaysAfter", 15); }
             set { prefs.Edit().PutInt("DaysAfter", value).Commit(); }
         }
         public static bool ShowOther

@@ -1454,7 +1454,7 @@ namespace AlsaTix.Library.Data
                             // Shortcut mode uses the first two characters of CODE, padded to two.
                             // For example, "R15" gives "R1" and "7" gives "7 ". A null CODE
                             // throws.
-                            sReturn = string.Format("{0},{1}", sReturn, br.CODE.Substring(0, System.Convert.ToInt32(br.CODE.Length) > 2 ? 2 : br.CODE.Length).PadRight(2, ' '));
+                            sReturn = string.Format("{0},{1}", sReturn, br.CODE.Substring(0, br.CODE.Length > 2 ? 2 : br.CODE.Length).PadRight(2, ' '));
                         }
                     }
                 }
