@@ -59,13 +59,13 @@ namespace AlsaTix.Library.Adapters
         {
             var item = items[position];
 
-            var ujd = viewHolder as AppSumsAdapterViewHolder;
+            var holder = viewHolder as AppSumsAdapterViewHolder;
             (viewHolder as AppSumsAdapterViewHolder).Day.Text = items[position].Day.ToString("dddd dd MMMM"); 
-            ujd.Apps.Text = items[position].Apps.ToString();
-            ujd.Receipts.Text = items[position].Receipts.ToString();
-            ujd.InComings.Text = items[position].Incoming.ToString();
-            ujd.Deliveries.Text = items[position].Deliveries.ToString();
-            ujd.Outgoings.Text = items[position].Outgoings.ToString();
+            holder.Apps.Text = items[position].Apps.ToString();
+            holder.Receipts.Text = items[position].Receipts.ToString();
+            holder.InComings.Text = items[position].Incoming.ToString();
+            holder.Deliveries.Text = items[position].Deliveries.ToString();
+            holder.Outgoings.Text = items[position].Outgoings.ToString();
         }
 
         public void ClearData()

@@ -466,9 +466,9 @@ namespace AlsaTix.Library.Adapters
         /// </summary>
         public bool OnItemMove(int fromPosition, int toPosition)
         {
-            Appointment tempObject = items[fromPosition];
+            Appointment movedItem = items[fromPosition];
             items[fromPosition] = items[toPosition];
-            items[toPosition] = tempObject;
+            items[toPosition] = movedItem;
             NotifyItemMoved(fromPosition, toPosition);
             return true;
         }
@@ -497,7 +497,7 @@ namespace AlsaTix.Library.Adapters
 
         public void OnSelectedChanged(RecyclerView.ViewHolder viewHolder, int actionState)
         {
-            Apps Context = (Apps)((Root)context).mCurrentFragment;
+            Apps apps = (Apps)((Root)context).mCurrentFragment;
 
         }
 

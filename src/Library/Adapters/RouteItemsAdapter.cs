@@ -58,7 +58,7 @@ namespace AlsaTix.Library.Adapters
             Carpet item = items[position];
             var VH = viewHolder as RouteItemsAdapterViewHolder;
 
-            string CarpetDescription = null;
+            string CarpetYear = null;
             string CarpetCode = null;
 
             if (!Object.Equals(item, null))
@@ -68,13 +68,13 @@ namespace AlsaTix.Library.Adapters
                 // other length leaves both fields blank.
                 if (item.OID.ToString().Length == 12)
                 {
-                    CarpetDescription = item.OID.ToString().Substring(0, 4);
+                    CarpetYear = item.OID.ToString().Substring(0, 4);
                     string BoardNumber = item.OID.ToString().Substring(4, 3);
                     CarpetCode = item.OID.ToString().Substring(7, 5);
                 }
             }
 
-            VH.Year.Text = CarpetDescription;
+            VH.Year.Text = CarpetYear;
             VH.Code.Text = CarpetCode;
             // A null item, or a null Category or Shelf, leaves the text blank.
             VH.Category.Text = item?.Category?.Description;

@@ -76,9 +76,9 @@ namespace AlsaTix.Library.Adapters.Delivery
         // Create new views (invoked by the layout manager)
         public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
         {
-            var type = Helper.Layouts.AppoMainName;
+            var id = Helper.Layouts.AppoMainName;
             //Setup the view
-            View itemView = LayoutInflater.From(parent.Context).Inflate(type, parent, false);
+            View itemView = LayoutInflater.From(parent.Context).Inflate(id, parent, false);
             return new DeliveryItemsAdapterViewHolder(itemView, OnClick, OnLongClick, OnButtonClick);
         }
 
@@ -91,8 +91,8 @@ namespace AlsaTix.Library.Adapters.Delivery
             var holder = viewHolder as DeliveryItemsAdapterViewHolder;
 
             string Year = null;
-            string Community = null;
-            string Owner = null;
+            string Collaborator = null;
+            string Code = null;
 
             if (object.Equals(item.Carpet, null) == false)
             {
@@ -101,15 +101,15 @@ namespace AlsaTix.Library.Adapters.Delivery
                 if (item.Carpet.OID.ToString().Length == 12)
                 {
                     Year = item.Carpet.OID.ToString().Substring(0, 4);
-                    Community = item.Carpet.OID.ToString().Substring(4, 3);
-                    Owner = item.Carpet.OID.ToString().Substring(7, 5);
+                    Collaborator = item.Carpet.OID.ToString().Substring(4, 3);
+                    Code = item.Carpet.OID.ToString().Substring(7, 5);
                 }
             }
             // The fields are assigned even when they are null, which clears text a recycled holder
             // still shows from an earlier row.
             holder.Year.Text = Year;
-            holder.Clbr.Text = Community;
-            holder.Code.Text = Owner;
+            holder.Clbr.Text = Collaborator;
+            holder.Code.Text = Code;
             // Positions start at 0, while the row number shown starts at 1.
             holder.Counter.Text = (position + 1).ToString();
 
