@@ -189,11 +189,11 @@ namespace AlsaTix.Library.Data
                 case Source.LocalDB:
                     try
                     {
-                        var userRecord = AlsaTix.Library.Helper.dbHelper.db.Table<global::AlsaTix.Data.Tables.Address>().Where(a => a.OID == OID).FirstOrDefault();
-                        if (userRecord != null)
+                        var addressRecord = AlsaTix.Library.Helper.dbHelper.db.Table<global::AlsaTix.Data.Tables.Address>().Where(a => a.OID == OID).FirstOrDefault();
+                        if (addressRecord != null)
                         {
                             CreatedFromField = Source.LocalDB;
-                            _LocalObject = userRecord;
+                            _LocalObject = addressRecord;
                             Apply();
                         }
                     }
@@ -204,11 +204,11 @@ namespace AlsaTix.Library.Data
                 case Source.Web:
                     try
                     {
-                        var userRecord = Library.Helper.Deliveries.GetObject("Address", OID.ToString(), AlsaTix.Library.Helper.DID);
-                        if (userRecord != null)
+                        var addressRecord = Library.Helper.Deliveries.GetObject("Address", OID.ToString(), AlsaTix.Library.Helper.DID);
+                        if (addressRecord != null)
                         {
                             CreatedFromField = Source.Web;
-                            _RemoteObject = (global::AlsaTix.Deliveries.Address)userRecord;
+                            _RemoteObject = (global::AlsaTix.Deliveries.Address)addressRecord;
                             Apply();
                         }
                     }
