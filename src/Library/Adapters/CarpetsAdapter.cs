@@ -112,9 +112,7 @@ namespace AlsaTix.Library.Adapters {
 
         string FirstLetter(int position) {
 
-            string firstletter = " ";
-
-            return firstletter;
+            return " ";
         }
         public void ClearData() {
             // This empties the list the caller passed in, since the adapter holds that same
@@ -129,8 +127,7 @@ namespace AlsaTix.Library.Adapters {
 
 
         public DateTime LastChange() {
-            DateTime LastChange = DateTime.MinValue;
-            return LastChange;
+            return DateTime.MinValue;
         }
     }
 

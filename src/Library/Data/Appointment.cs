@@ -81,20 +81,18 @@ namespace AlsaTix.Library.Data
         {
             // FinalAddress may return null when the address row is not cached locally, and reading
             // .Region then throws.
-            AlsaTix.Data.Tables.Region thisRegion = AlsaTix.Library.Helper.dbHelper.db
+            return AlsaTix.Library.Helper.dbHelper.db
                             .Find<AlsaTix.Data.Tables.Region>
                                 (FinalAddress().Region); 
-            return thisRegion;
         }
 
         private AlsaTix.Data.Tables.Floor DeliveryFloor(Customer customer, Guid Address)
         {
             // The customer and Address arguments are not read; the floor always comes from
             // FinalAddress.
-            AlsaTix.Data.Tables.Floor thisFloor = AlsaTix.Library.Helper.dbHelper.db
+            return AlsaTix.Library.Helper.dbHelper.db
                             .Find<AlsaTix.Data.Tables.Floor>
                                 (FinalAddress().Floor);
-            return thisFloor;
         }
 
         /// <summary>

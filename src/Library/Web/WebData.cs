@@ -12,9 +12,7 @@ namespace AlsaTix.Library.Web
     {
         public static bool GetWebTableData(string Table)
         {
-            bool res = false;
-
-            return res;
+            return false;
         }
         #region Completed
         /// <summary>

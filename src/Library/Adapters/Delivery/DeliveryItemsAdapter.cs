@@ -121,8 +121,7 @@ namespace AlsaTix.Library.Adapters.Delivery
             }
             else
             {
-                Category Cat = item.Carpet.Category;
-                holder.Quality.Text = Cat.Description;
+                holder.Quality.Text = item.Carpet.Category.Description;
             }
         }
 
