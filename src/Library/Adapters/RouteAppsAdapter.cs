@@ -15,6 +15,7 @@ using AlsaTix.Fragments;
 using AlsaTix.HelperClasses;
 using AlsaTix.Library.Data;
 using AlsaTix.Library.Touch;
+using Google.Android.Material.Snackbar;
 using Xamarin.Essentials;
 using XamarinTextDrawable;
 using XamarinTextDrawable.Util;
@@ -75,7 +76,7 @@ namespace AlsaTix.Library.Adapters
                     }
                     else
                     {
-                        Helper.ShowMessage("Παραστατικό παραλαβής", "Το παραστατικό είναι κλειδωμένο", -2, MessageBoxButtons.OK, false);
+                        Helper.ShowMessage("Παραστατικό παραλαβής", "Το παραστατικό είναι κλειδωμένο", Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
                     }
                 }
 
@@ -100,7 +101,7 @@ namespace AlsaTix.Library.Adapters
                     }
                     else
                     {
-                        Helper.ShowMessage("Παραστατικό παράδοσης", "Το παραστατικό είναι κλειδωμένο", -2, MessageBoxButtons.OK, false);
+                        Helper.ShowMessage("Παραστατικό παράδοσης", "Το παραστατικό είναι κλειδωμένο", Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
                     }
                 }
                 catch (Exception ex)
@@ -131,7 +132,7 @@ namespace AlsaTix.Library.Adapters
                 }
                 else
                 {
-                    Helper.ShowMessage("Πλοήγηση", "Δεν βρέθηκε έγκυρη διεύθυνση", -2, MessageBoxButtons.OK, false);
+                    Helper.ShowMessage("Πλοήγηση", "Δεν βρέθηκε έγκυρη διεύθυνση", Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
                 }
 
 
