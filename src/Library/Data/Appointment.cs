@@ -221,8 +221,8 @@ namespace AlsaTix.Library.Data
             Pricelist = thisRow.Pricelist;
             Type = thisRow.Type;
             Serie = thisRow.Serie;
-            // Group is assigned a second time from the same value; the result is the same as line
-            // 199.
+            // Group is assigned a second time from the same value; the result is the same as the
+            // first assignment above.
             Group = thisRow.Group;
         }
         
