@@ -15,6 +15,7 @@ using AlsaTix.Fragments;
 using AlsaTix.HelperClasses;
 using AlsaTix.Library.Data;
 using AlsaTix.Library.Touch;
+using Google.Android.Material.Snackbar;
 using Xamarin.Essentials;
 using XamarinTextDrawable;
 using XamarinTextDrawable.Util;
@@ -75,7 +76,7 @@ namespace AlsaTix.Library.Adapters
                     }
                     else
                     {
-                        Helper.ShowMessage("Παραστατικό παραλαβής", "Το παραστατικό είναι κλειδωμένο", -2, MessageBoxButtons.OK, false);
+                        Helper.ShowMessage("Παραστατικό παραλαβής", "Το παραστατικό είναι κλειδωμένο", Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
                     }
                 }
 
@@ -100,7 +101,7 @@ namespace AlsaTix.Library.Adapters
                     }
                     else
                     {
-                        Helper.ShowMessage("Παραστατικό παράδοσης", "Το παραστατικό είναι κλειδωμένο", -2, MessageBoxButtons.OK, false);
+                        Helper.ShowMessage("Παραστατικό παράδοσης", "Το παραστατικό είναι κλειδωμένο", Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
                     }
                 }
                 catch (Exception ex)
@@ -131,7 +132,7 @@ namespace AlsaTix.Library.Adapters
                 }
                 else
                 {
-                    Helper.ShowMessage("Πλοήγηση", "Δεν βρέθηκε έγκυρη διεύθυνση", -2, MessageBoxButtons.OK, false);
+                    Helper.ShowMessage("Πλοήγηση", "Δεν βρέθηκε έγκυρη διεύθυνση", Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
                 }
 
 
@@ -288,11 +289,11 @@ namespace AlsaTix.Library.Adapters
             // SwipeRowLayout directly inside a LinearLayout.
             if (selectedItemPosition == position)
             {
-                ((LinearLayout)((View)VH.SwipeRowLayout).Parent).SetBackgroundColor(Android.Graphics.Color.LightGray);
+                ((LinearLayout)VH.SwipeRowLayout.Parent).SetBackgroundColor(Android.Graphics.Color.LightGray);
             }
             else
             {
-                ((LinearLayout)((View)VH.SwipeRowLayout).Parent).SetBackgroundColor(Android.Graphics.Color.White);
+                ((LinearLayout)VH.SwipeRowLayout.Parent).SetBackgroundColor(Android.Graphics.Color.White);
             }
 
 
@@ -466,9 +467,9 @@ namespace AlsaTix.Library.Adapters
         /// </summary>
         public bool OnItemMove(int fromPosition, int toPosition)
         {
-            Appointment tempObject = items[fromPosition];
+            Appointment movedItem = items[fromPosition];
             items[fromPosition] = items[toPosition];
-            items[toPosition] = tempObject;
+            items[toPosition] = movedItem;
             NotifyItemMoved(fromPosition, toPosition);
             return true;
         }
@@ -497,7 +498,7 @@ namespace AlsaTix.Library.Adapters
 
         public void OnSelectedChanged(RecyclerView.ViewHolder viewHolder, int actionState)
         {
-            Apps Context = (Apps)((Root)context).mCurrentFragment;
+            Apps apps = (Apps)((Root)context).mCurrentFragment;
 
         }
 
@@ -538,7 +539,7 @@ namespace AlsaTix.Library.Adapters
 
         public RouteAppsAdapterViewHolder(View itemView) : base(itemView)
         {
-            SwipeRowLayout = ((View)base.ItemView).FindViewById<LinearLayout>(Resource.Id.SwipeRowLayout);
+            SwipeRowLayout = base.ItemView.FindViewById<LinearLayout>(Resource.Id.SwipeRowLayout);
             SortImage = itemView.FindViewById<ImageView>(Resource.Id.SortImage);
             FullName = itemView.FindViewById<TextView>(Resource.Id.txtFullName);
             Address = itemView.FindViewById<TextView>(Resource.Id.txtAddress);
@@ -550,7 +551,7 @@ namespace AlsaTix.Library.Adapters
             DoorBell = itemView.FindViewById<TextView>(Resource.Id.txtDoorBell);
             Floor = itemView.FindViewById<TextView>(Resource.Id.txtFloor);
             Region = itemView.FindViewById<TextView>(Resource.Id.txtRegion);
-            Tasks = ((View)base.ItemView).FindViewById<TextView>(Resource.Id.txtTasks);
+            Tasks = base.ItemView.FindViewById<TextView>(Resource.Id.txtTasks);
             Receipt = itemView.FindViewById<TextView>(Resource.Id.btnReceipt);
             Delivery = itemView.FindViewById<TextView>(Resource.Id.btnDelivery);
             ShowMore = itemView.FindViewById<TextView>(Resource.Id.btnShowMore);
