@@ -536,7 +536,7 @@ namespace AlsaTix.Library.Printing
             {
                 try
                 {
-                    string serviceLines = "";
+                    string repairLines = "";
 
                     foreach (AlsaTix.Data.Tables.Incoming Lines in Inc.OrderBy(x => x.Carpet).ToList())
                     {
@@ -547,19 +547,19 @@ namespace AlsaTix.Library.Printing
 
                         if (!string.IsNullOrEmpty(Lines.Repairs))
                         {
-                            string servic = Helper.dbHelper.GetRepairs(Lines.Repairs, false);
-                            string line = string.Format("{0} {1}\r\n", car, servic);
-                            serviceLines += line;
+                            string repairs = Helper.dbHelper.GetRepairs(Lines.Repairs, false);
+                            string line = string.Format("{0} {1}\r\n", car, repairs);
+                            repairLines += line;
                         }
                     }
-                    if (serviceLines != "")
+                    if (repairLines != "")
                     {
                         Service.SendRAWData(new byte[] { 0x1B, 0x45, 0x01 }, callback);
                         Service.PrintTextWithFont("ΕΠΙΣΚΕΥΕΣ\r\n", "", 26, callback);
                         Service.SendRAWData(new byte[] { 0x1B, 0x45, 0x00 }, callback);
                         PrintLine(Service, callback);
 
-                        Service.PrintOriginalText(serviceLines, callback);
+                        Service.PrintOriginalText(repairLines, callback);
                         PrintLine(Service, callback);
                     }
                 }
@@ -948,8 +948,8 @@ namespace AlsaTix.Library.Printing
                             totalItems += Lines.Count;
                             totalValue += app.Advance;
 
-                            string lastName = string.Format("{0} {1}\r\n", cust.LastName, cust.FirstName);
-                            connService.Service.PrintOriginalText(lastName, callback);
+                            string fullName = string.Format("{0} {1}\r\n", cust.LastName, cust.FirstName);
+                            connService.Service.PrintOriginalText(fullName, callback);
 
                             // Number, item count, advance in currency with no decimals, main
                             // service code, then the keeping and repairs flags.

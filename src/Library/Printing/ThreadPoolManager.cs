@@ -14,8 +14,8 @@ namespace AlsaTix.Library.Printing
         
         private ThreadPoolManager()
         {
-            int cpucount = Runtime.GetRuntime().AvailableProcessors() * 20;
-            service = Executors.NewFixedThreadPool(cpucount);
+            int threadCount = Runtime.GetRuntime().AvailableProcessors() * 20;
+            service = Executors.NewFixedThreadPool(threadCount);
         }
 
         public static ThreadPoolManager getInstance()
