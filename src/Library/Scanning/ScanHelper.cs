@@ -148,21 +148,21 @@ namespace AlsaTix.Library.Scanning
                 }
                 else if (frmt == BarcodeFormat.Ean8)
                 {
-                    string min;
+                    string codeYear;
                     if (code.StartsWith("]"))
                     {
-                        string _mindd = code.Substring(prefix.Length, code.Length - prefix.Length);
+                        string number = code.Substring(prefix.Length, code.Length - prefix.Length);
                         // The first two digits are years after 2000 and the next five are the
                         // number. Anything past the seventh character is ignored, so "24123456"
                         // becomes "2024" + "000" + "12345". Fewer than seven characters, or
                         // non-digits in the first two, throw.
-                        min = (2000 + int.Parse(_mindd.Substring(0, 2))).ToString();
-                        hd = string.Format("{0}{1}{2:00000}", min, technicos, _mindd.Substring(2, 5));
+                        codeYear = (2000 + int.Parse(number.Substring(0, 2))).ToString();
+                        hd = string.Format("{0}{1}{2:00000}", codeYear, technicos, number.Substring(2, 5));
                     }
                     else
                     {
-                        min = (2000 + int.Parse(code.Substring(0, 2))).ToString();
-                        hd = string.Format("{0}{1}{2:00000}", min, technicos, code.Substring(2, 5));
+                        codeYear = (2000 + int.Parse(code.Substring(0, 2))).ToString();
+                        hd = string.Format("{0}{1}{2:00000}", codeYear, technicos, code.Substring(2, 5));
                     }
                 }
                 else if (frmt == BarcodeFormat.Unknown)
