@@ -352,7 +352,7 @@ namespace AlsaTix.Library.Printing
                         category = (string.Format("{0} {1}", category, quality)).TrimEnd();
                         // Cut or padded to exactly 15 characters. That is wider than the {1,-12}
                         // slot, so the slot never adds padding.
-                        category = category.Substring(0, Convert.ToInt32(category.Length) > 15 ? 15 : category.Length).PadRight(15, ' ');
+                        category = category.Substring(0, category.Length > 15 ? 15 : category.Length).PadRight(15, ' ');
 
                         string serviceDesc = "";
                         string sizeDesc = "--";
@@ -371,12 +371,12 @@ namespace AlsaTix.Library.Printing
 
                         // Codes are cut or padded to exactly two characters so the columns stay
                         // aligned. Sizes default to "--" when none is set.
-                        serviceDesc = serviceDesc.Substring(0, Convert.ToInt32(serviceDesc.Length) > 2 ? 2 : serviceDesc.Length).PadRight(2, ' ');
+                        serviceDesc = serviceDesc.Substring(0, serviceDesc.Length > 2 ? 2 : serviceDesc.Length).PadRight(2, ' ');
                         if (Lines.Size != Guid.Empty)
                         {
                             sizeDesc = Helper.dbHelper.Sizes.Where(x => x.OID == Lines.Size).FirstOrDefault().CODE;
                         }
-                        sizeDesc = sizeDesc.Substring(0, Convert.ToInt32(sizeDesc.Length) > 2 ? 2 : sizeDesc.Length).PadRight(2, ' ');
+                        sizeDesc = sizeDesc.Substring(0, sizeDesc.Length > 2 ? 2 : sizeDesc.Length).PadRight(2, ' ');
                         // Keeping -1 means the item follows the appointment's keeping flag. 0
                         // prints Ε and 1 prints Φ. Any other value leaves the column blank.
                         if (Lines.Keeping != -1)
@@ -619,7 +619,7 @@ namespace AlsaTix.Library.Printing
                         categoryQualityDescription = (string.Format("{0} {1}", catDescription, qualityDescription)).TrimStart().TrimEnd();
                         // Cut or padded to exactly 13 characters. That is wider than the {0,8}
                         // slot, so the slot adds nothing.
-                        categoryQualityDescription = categoryQualityDescription.Substring(0, Convert.ToInt32(categoryQualityDescription.Length) > 13 ? 13 : categoryQualityDescription.Length).PadRight(13, ' ');
+                        categoryQualityDescription = categoryQualityDescription.Substring(0, categoryQualityDescription.Length > 13 ? 13 : categoryQualityDescription.Length).PadRight(13, ' ');
 
                         servDescription = serv.CODE;
 
@@ -974,7 +974,7 @@ namespace AlsaTix.Library.Printing
                                 category = (string.Format("{0} {1}", category, quality)).TrimEnd();
                                 // Cut to 12 characters, wider than the {1,-9} slot, so the slot
                                 // adds nothing.
-                                category = category.Substring(0, Convert.ToInt32(category.Length) > 12 ? 12 : category.Length).PadRight(12, ' ');
+                                category = category.Substring(0, category.Length > 12 ? 12 : category.Length).PadRight(12, ' ');
 
                                 string serviceDesc = "";
                                 string sizeDesc = "--";
@@ -989,12 +989,12 @@ namespace AlsaTix.Library.Printing
                                 {
                                     serviceDesc = Helper.dbHelper.Services.Where(x => x.OID == inc.Service).FirstOrDefault().CODE;
                                 }
-                                serviceDesc = serviceDesc.Substring(0, Convert.ToInt32(serviceDesc.Length) > 2 ? 2 : serviceDesc.Length).PadRight(2, ' ');
+                                serviceDesc = serviceDesc.Substring(0, serviceDesc.Length > 2 ? 2 : serviceDesc.Length).PadRight(2, ' ');
                                 if (inc.Size != Guid.Empty)
                                 {
                                     sizeDesc = Helper.dbHelper.Sizes.Where(x => x.OID == inc.Size).FirstOrDefault().CODE;
                                 }
-                                sizeDesc = sizeDesc.Substring(0, Convert.ToInt32(sizeDesc.Length) > 2 ? 2 : sizeDesc.Length).PadRight(2, ' ');
+                                sizeDesc = sizeDesc.Substring(0, sizeDesc.Length > 2 ? 2 : sizeDesc.Length).PadRight(2, ' ');
                                 if (inc.Keeping != -1)
                                 {
                                     switch (inc.Keeping)
@@ -1128,7 +1128,7 @@ namespace AlsaTix.Library.Printing
                                     string quality = qu.OID == Guid.Empty ? "" : qu.DESCRIPTION;
                                     string category = Helper.dbHelper.Categories.Where(x => x.OID == inc.Category).FirstOrDefault().DESCRIPTION;
                                     category = (string.Format("{0} {1}", category, quality)).TrimEnd();
-                                    category = category.Substring(0, Convert.ToInt32(category.Length) > 12 ? 12 : category.Length).PadRight(12, ' ');
+                                    category = category.Substring(0, category.Length > 12 ? 12 : category.Length).PadRight(12, ' ');
 
                                     string serviceDesc = "";
                                     string sizeDesc = "--";
@@ -1142,12 +1142,12 @@ namespace AlsaTix.Library.Printing
                                     {
                                         serviceDesc = Helper.dbHelper.Services.Where(x => x.OID == inc.Service).FirstOrDefault().CODE;
                                     }
-                                    serviceDesc = serviceDesc.Substring(0, Convert.ToInt32(serviceDesc.Length) > 2 ? 2 : serviceDesc.Length).PadRight(2, ' ');
+                                    serviceDesc = serviceDesc.Substring(0, serviceDesc.Length > 2 ? 2 : serviceDesc.Length).PadRight(2, ' ');
                                     if (inc.Size != Guid.Empty)
                                     {
                                         sizeDesc = Helper.dbHelper.Sizes.Where(x => x.OID == inc.Size).FirstOrDefault().CODE;
                                     }
-                                    sizeDesc = sizeDesc.Substring(0, Convert.ToInt32(sizeDesc.Length) > 2 ? 2 : sizeDesc.Length).PadRight(2, ' ');
+                                    sizeDesc = sizeDesc.Substring(0, sizeDesc.Length > 2 ? 2 : sizeDesc.Length).PadRight(2, ' ');
 
                                     string line = string.Format("{0,5} {1,-9} {2,2} {3,2} {4,1} {5,2}\r\n", car, category, sizeDesc, serviceDesc, keep, repairsFlag);
 
@@ -1162,7 +1162,7 @@ namespace AlsaTix.Library.Printing
                         }
                     }
                     connService.Service.PrintTextWithFont(Line, "", 20, callback);
-                    string line2 = string.Format("{0,-5} {1,3} {2,6} {3,2} {4,1}\r\n", "".ToString().PadLeft(5, ' '), totalItems.ToString().PadLeft(3, ' '), "".ToString(), "", "");
+                    string line2 = string.Format("{0,-5} {1,3} {2,6} {3,2} {4,1}\r\n", "".PadLeft(5, ' '), totalItems.ToString().PadLeft(3, ' '), "", "", "");
                     connService.Service.PrintOriginalText(line2, callback);
                     connService.Service.PrintTextWithFont(Line, "", 20, callback);
 
@@ -1249,7 +1249,7 @@ namespace AlsaTix.Library.Printing
                                 string quality = qu.OID == Guid.Empty ? "" : qu.DESCRIPTION;
                                 string category = Helper.dbHelper.Categories.Where(x => x.OID == inc.Category).FirstOrDefault().DESCRIPTION;
                                 category = (string.Format("{0} {1}", category, quality)).TrimEnd();
-                                category = category.Substring(0, Convert.ToInt32(category.Length) > 12 ? 12 : category.Length).PadRight(12, ' ');
+                                category = category.Substring(0, category.Length > 12 ? 12 : category.Length).PadRight(12, ' ');
 
                                 string serviceDesc = "";
                                 string sizeDesc = "--";
@@ -1267,12 +1267,12 @@ namespace AlsaTix.Library.Printing
                                     {
                                         serviceDesc = Helper.dbHelper.Services.Where(x => x.OID == inc.Service).FirstOrDefault().CODE;
                                     }
-                                    serviceDesc = serviceDesc.Substring(0, Convert.ToInt32(serviceDesc.Length) > 2 ? 2 : serviceDesc.Length).PadRight(2, ' ');
+                                    serviceDesc = serviceDesc.Substring(0, serviceDesc.Length > 2 ? 2 : serviceDesc.Length).PadRight(2, ' ');
                                     if (inc.Size != Guid.Empty)
                                     {
                                         sizeDesc = Helper.dbHelper.Sizes.Where(x => x.OID == inc.Size).FirstOrDefault().CODE;
                                     }
-                                    sizeDesc = sizeDesc.Substring(0, Convert.ToInt32(sizeDesc.Length) > 2 ? 2 : sizeDesc.Length).PadRight(2, ' ');
+                                    sizeDesc = sizeDesc.Substring(0, sizeDesc.Length > 2 ? 2 : sizeDesc.Length).PadRight(2, ' ');
 
                                     string line = string.Format("{0,5} {1,-9} {2,2} {3,2} {4,1} {5,2}\r\n", car, category, sizeDesc, serviceDesc, keep, repairsFlag);
 
@@ -1288,7 +1288,7 @@ namespace AlsaTix.Library.Printing
                         }
                     }
                     connService.Service.PrintTextWithFont(Line, "", 20, callback);
-                    string line2 = string.Format("{0,-5} {1,3} {2,6} {3,2} {4,1}\r\n", "".ToString().PadLeft(5, ' '), totalItems.ToString().PadLeft(3, ' '), "".ToString(), "", "");
+                    string line2 = string.Format("{0,-5} {1,3} {2,6} {3,2} {4,1}\r\n", "".PadLeft(5, ' '), totalItems.ToString().PadLeft(3, ' '), "", "", "");
                     connService.Service.PrintOriginalText(line2, callback);
                     connService.Service.PrintTextWithFont(Line, "", 20, callback);
 
@@ -1390,7 +1390,7 @@ namespace AlsaTix.Library.Printing
                         }
                     }
                     connService.Service.PrintTextWithFont(Line, "", 20, callback);
-                    string line2 = string.Format("{0,-5} {1,3} {2,6} {3,2} {4,1}\r\n", "".ToString().PadLeft(5, ' '), totalItems.ToString().PadLeft(3, ' '), "".ToString(), "", "");
+                    string line2 = string.Format("{0,-5} {1,3} {2,6} {3,2} {4,1}\r\n", "".PadLeft(5, ' '), totalItems.ToString().PadLeft(3, ' '), "", "", "");
                     connService.Service.PrintOriginalText(line2, callback);
                     connService.Service.PrintTextWithFont(Line, "", 20, callback);
 
