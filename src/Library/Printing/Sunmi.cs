@@ -11,6 +11,7 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
+using Google.Android.Material.Snackbar;
 
 using Woyou.Aidlservice.Jiuiv5;
 using AlsaTix.Data.Templates;
@@ -887,7 +888,7 @@ namespace AlsaTix.Library.Printing
 
                 }
                 else
-                    Helper.ShowMessage("Εκτύπωση", "Δεν ήταν δυνατή η εκτύπωση", -2, MessageBoxButtons.OK, false);
+                    Helper.ShowMessage("Εκτύπωση", "Δεν ήταν δυνατή η εκτύπωση", Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
             }
             ));
 
@@ -1044,7 +1045,7 @@ namespace AlsaTix.Library.Printing
                 }
                 else
                 {
-                    Helper.ShowMessage("Εκτύπωση", "Δεν ήταν δυνατή η εκτύπωση", -2, MessageBoxButtons.OK, false);
+                    Helper.ShowMessage("Εκτύπωση", "Δεν ήταν δυνατή η εκτύπωση", Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
                 }
             }));
 
@@ -1176,7 +1177,7 @@ namespace AlsaTix.Library.Printing
                 }
                 else
                 {
-                    Helper.ShowMessage("Εκτύπωση", "Δεν ήταν δυνατή η εκτύπωση", -2, MessageBoxButtons.OK, false);
+                    Helper.ShowMessage("Εκτύπωση", "Δεν ήταν δυνατή η εκτύπωση", Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
                 }
             }));
 
@@ -1302,7 +1303,7 @@ namespace AlsaTix.Library.Printing
                 }
                 else
                 {
-                    Helper.ShowMessage("Εκτύπωση", "Δεν ήταν δυνατή η εκτύπωση", -2, MessageBoxButtons.OK, false);
+                    Helper.ShowMessage("Εκτύπωση", "Δεν ήταν δυνατή η εκτύπωση", Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
                 }
             }));
 
@@ -1403,7 +1404,7 @@ namespace AlsaTix.Library.Printing
                 }
                 else
                 {
-                    Helper.ShowMessage("Εκτύπωση", "Δεν ήταν δυνατή η εκτύπωση", -2, MessageBoxButtons.OK, false);
+                    Helper.ShowMessage("Εκτύπωση", "Δεν ήταν δυνατή η εκτύπωση", Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
                 }
             }));
 
@@ -1423,7 +1424,7 @@ namespace AlsaTix.Library.Printing
             rows = Helper.dbHelper.db.Table<AlsaTix.Data.Tables.Appointment>().Where(o => o.Truck == truck && o.DoDate == Day && o.Delivery != Guid.Empty).ToList().Select(o => new AlsaTix.Library.Data.Appointment(o)).ToList().OrderBy(x => x.Group).ThenBy(x => x.Sort).ToList();
             if (rows.Count == 0)
             {
-                Helper.ShowMessage("Εκτύπωση δελτίων", "Δεν βρέθηκαν παραστατικά για εκτύπωση", -2, MessageBoxButtons.OK, false);
+                Helper.ShowMessage("Εκτύπωση δελτίων", "Δεν βρέθηκαν παραστατικά για εκτύπωση", Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
 
                 return;
             }
@@ -1444,11 +1445,11 @@ namespace AlsaTix.Library.Printing
                     }
 
                     connService.Service.LineWrap(5, callback);
-                    Helper.ShowMessage("Εκτύπωση", success, -2, MessageBoxButtons.OK, false);
+                    Helper.ShowMessage("Εκτύπωση", success, Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
                 }
                 else
                 {
-                    Helper.ShowMessage("Εκτύπωση", failed, -2, MessageBoxButtons.OK, false);
+                    Helper.ShowMessage("Εκτύπωση", failed, Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
                 }
             }));
 
@@ -1526,7 +1527,7 @@ namespace AlsaTix.Library.Printing
                 }
                 else
                 {
-                    Helper.ShowMessage("Εκτύπωση", "Δεν ήταν δυνατή η εκτύπωση", -2, MessageBoxButtons.OK, false);
+                    Helper.ShowMessage("Εκτύπωση", "Δεν ήταν δυνατή η εκτύπωση", Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
                 }
             }));
 
@@ -1573,7 +1574,7 @@ namespace AlsaTix.Library.Printing
                     connService.Service.LineWrap(3, callback);
                 }
                 else
-                    Helper.ShowMessage("Εκτύπωση", "Δεν ήταν δυνατή η εκτύπωση", -2, MessageBoxButtons.OK, false);
+                    Helper.ShowMessage("Εκτύπωση", "Δεν ήταν δυνατή η εκτύπωση", Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
 
 
             }
@@ -1601,7 +1602,7 @@ namespace AlsaTix.Library.Printing
                     connService.Service.LineWrap(5, callback);
                 }
                 else
-                    Helper.ShowMessage("Εκτύπωση", "Δεν ήταν δυνατή η εκτύπωση", -2, MessageBoxButtons.OK, false);
+                    Helper.ShowMessage("Εκτύπωση", "Δεν ήταν δυνατή η εκτύπωση", Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
 
 
             }
