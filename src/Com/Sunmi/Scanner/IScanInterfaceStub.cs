@@ -121,13 +121,14 @@ namespace Com.Sunmi.Scanner {
                     // alone for null.
                     if ((key != null)) {
                         data.WriteInt (1);
-                        key.WriteToParcel (data, (Android.OS.ParcelableWriteFlags) 0);
+                        key.WriteToParcel (data, Android.OS.ParcelableWriteFlags.None);
                     }
                     else {
                         data.WriteInt (0);
                     }
-                    // Flags 0 makes this a two-way call that blocks until the service replies.
-                    _ = this.remote.Transact (IScanInterfaceStub.TransactionSendKeyEvent, data, reply, (Android.OS.TransactionFlags) 0);
+                    // TransactionFlags.None makes this a two-way call that blocks until the service
+                    // replies.
+                    _ = this.remote.Transact (IScanInterfaceStub.TransactionSendKeyEvent, data, reply, Android.OS.TransactionFlags.None);
                     reply.ReadException ();
                 } finally {
                     reply.Recycle ();
@@ -141,7 +142,7 @@ namespace Com.Sunmi.Scanner {
                 Android.OS.Parcel reply = Android.OS.Parcel.Obtain ();
                 try {
                     data.WriteInterfaceToken (IScanInterfaceStub.descriptor);
-                    _ = this.remote.Transact (IScanInterfaceStub.TransactionScan, data, reply, (Android.OS.TransactionFlags) 0);
+                    _ = this.remote.Transact (IScanInterfaceStub.TransactionScan, data, reply, Android.OS.TransactionFlags.None);
                     reply.ReadException ();
                 } finally {
                     reply.Recycle ();
@@ -155,7 +156,7 @@ namespace Com.Sunmi.Scanner {
                 Android.OS.Parcel reply = Android.OS.Parcel.Obtain ();
                 try {
                     data.WriteInterfaceToken (IScanInterfaceStub.descriptor);
-                    _ = this.remote.Transact (IScanInterfaceStub.TransactionStop, data, reply, (Android.OS.TransactionFlags) 0);
+                    _ = this.remote.Transact (IScanInterfaceStub.TransactionStop, data, reply, Android.OS.TransactionFlags.None);
                     reply.ReadException ();
                 } finally {
                     reply.Recycle ();
@@ -170,7 +171,7 @@ namespace Com.Sunmi.Scanner {
                 int __result = default;
                 try {
                     data.WriteInterfaceToken (IScanInterfaceStub.descriptor);
-                    _ = this.remote.Transact (IScanInterfaceStub.TransactionGetScannerModel, data, reply, (Android.OS.TransactionFlags) 0);
+                    _ = this.remote.Transact (IScanInterfaceStub.TransactionGetScannerModel, data, reply, Android.OS.TransactionFlags.None);
                     // Must come before ReadInt: the exception header precedes the result in the
                     // reply.
                     reply.ReadException ();

@@ -135,7 +135,7 @@ namespace Woyou.Aidlservice.Jiuiv5 {
                     data.WriteInterfaceToken (ICallbackStub.descriptor);
                     // Encoded as 1 or 0 to match the stub's nonzero test.
                     data.WriteInt (isSuccess ? 1 : 0);
-                    _ = this.remote.Transact (ICallbackStub.TransactionOnRunResult, data, reply, (Android.OS.TransactionFlags) 0);
+                    _ = this.remote.Transact (ICallbackStub.TransactionOnRunResult, data, reply, Android.OS.TransactionFlags.None);
                     // Rethrows locally any exception the remote side recorded in the reply header.
                     reply.ReadException ();
                 } finally {
@@ -151,7 +151,7 @@ namespace Woyou.Aidlservice.Jiuiv5 {
                 try {
                     data.WriteInterfaceToken (ICallbackStub.descriptor);
                     data.WriteString (result);
-                    _ = this.remote.Transact (ICallbackStub.TransactionOnReturnString, data, reply, (Android.OS.TransactionFlags) 0);
+                    _ = this.remote.Transact (ICallbackStub.TransactionOnReturnString, data, reply, Android.OS.TransactionFlags.None);
                     reply.ReadException ();
                 } finally {
                     reply.Recycle ();
@@ -167,7 +167,7 @@ namespace Woyou.Aidlservice.Jiuiv5 {
                     data.WriteInterfaceToken (ICallbackStub.descriptor);
                     data.WriteInt (code);
                     data.WriteString (msg);
-                    _ = this.remote.Transact (ICallbackStub.TransactionOnRaiseException, data, reply, (Android.OS.TransactionFlags) 0);
+                    _ = this.remote.Transact (ICallbackStub.TransactionOnRaiseException, data, reply, Android.OS.TransactionFlags.None);
                     reply.ReadException ();
                 } finally {
                     reply.Recycle ();
@@ -183,7 +183,7 @@ namespace Woyou.Aidlservice.Jiuiv5 {
                     data.WriteInterfaceToken (ICallbackStub.descriptor);
                     data.WriteInt (code);
                     data.WriteString (msg);
-                    _ = this.remote.Transact (ICallbackStub.TransactionOnPrintResult, data, reply, (Android.OS.TransactionFlags) 0);
+                    _ = this.remote.Transact (ICallbackStub.TransactionOnPrintResult, data, reply, Android.OS.TransactionFlags.None);
                     reply.ReadException ();
                 } finally {
                     reply.Recycle ();

@@ -85,7 +85,7 @@ namespace Woyou.Aidlservice.Jiuiv5 {
                     // The token goes first because the stub verifies it before reading the array.
                     data_.WriteInterfaceToken (ITaxStub.descriptor);
                     data_.WriteByteArray (data);
-                    _ = this.remote.Transact (ITaxStub.TransactionOnDataResult, data_, reply, (Android.OS.TransactionFlags) 0);
+                    _ = this.remote.Transact (ITaxStub.TransactionOnDataResult, data_, reply, Android.OS.TransactionFlags.None);
                     // Surfaces any exception the remote side wrote into the reply.
                     reply.ReadException ();
                 } finally {

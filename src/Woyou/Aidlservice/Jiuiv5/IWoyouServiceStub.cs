@@ -107,7 +107,7 @@ namespace Woyou.Aidlservice.Jiuiv5 {
                     data_.WriteLong (size);
                     data_.WriteString (filename);
                     data_.WriteStrongBinder (iapInterface?.AsBinder ());
-                    _ = this.remote.Transact (IWoyouServiceStub.TransactionUpdateFirmware, data_, reply, (Android.OS.TransactionFlags) 0);
+                    _ = this.remote.Transact (IWoyouServiceStub.TransactionUpdateFirmware, data_, reply, Android.OS.TransactionFlags.None);
                     reply.ReadException ();
                 } finally {
                     data_.Recycle ();
@@ -120,7 +120,7 @@ namespace Woyou.Aidlservice.Jiuiv5 {
                 Android.OS.Parcel reply = Android.OS.Parcel.Obtain ();
                 try {
                     data_.WriteInterfaceToken (IWoyouServiceStub.descriptor);
-                    _ = this.remote.Transact (IWoyouServiceStub.TransactionGetFirmwareStatus, data_, reply, (Android.OS.TransactionFlags) 0);
+                    _ = this.remote.Transact (IWoyouServiceStub.TransactionGetFirmwareStatus, data_, reply, Android.OS.TransactionFlags.None);
                     reply.ReadException ();
                     return reply.ReadInt ();
                 } finally {
@@ -134,7 +134,7 @@ namespace Woyou.Aidlservice.Jiuiv5 {
                 Android.OS.Parcel reply = Android.OS.Parcel.Obtain ();
                 try {
                     data_.WriteInterfaceToken (IWoyouServiceStub.descriptor);
-                    _ = this.remote.Transact (IWoyouServiceStub.TransactionGetServiceVersion, data_, reply, (Android.OS.TransactionFlags) 0);
+                    _ = this.remote.Transact (IWoyouServiceStub.TransactionGetServiceVersion, data_, reply, Android.OS.TransactionFlags.None);
                     reply.ReadException ();
                     return reply.ReadString ();
                 } finally {
@@ -149,7 +149,7 @@ namespace Woyou.Aidlservice.Jiuiv5 {
                 try {
                     data_.WriteInterfaceToken (IWoyouServiceStub.descriptor);
                     data_.WriteStrongBinder (callback?.AsBinder ());
-                    _ = this.remote.Transact (IWoyouServiceStub.TransactionPrinterInit, data_, reply, (Android.OS.TransactionFlags) 0);
+                    _ = this.remote.Transact (IWoyouServiceStub.TransactionPrinterInit, data_, reply, Android.OS.TransactionFlags.None);
                     reply.ReadException ();
                 } finally {
                     data_.Recycle ();
@@ -163,7 +163,7 @@ namespace Woyou.Aidlservice.Jiuiv5 {
                 try {
                     data_.WriteInterfaceToken (IWoyouServiceStub.descriptor);
                     data_.WriteStrongBinder (callback?.AsBinder ());
-                    _ = this.remote.Transact (IWoyouServiceStub.TransactionPrinterSelfChecking, data_, reply, (Android.OS.TransactionFlags) 0);
+                    _ = this.remote.Transact (IWoyouServiceStub.TransactionPrinterSelfChecking, data_, reply, Android.OS.TransactionFlags.None);
                     reply.ReadException ();
                 } finally {
                     data_.Recycle ();
@@ -176,7 +176,7 @@ namespace Woyou.Aidlservice.Jiuiv5 {
                 Android.OS.Parcel reply = Android.OS.Parcel.Obtain ();
                 try {
                     data_.WriteInterfaceToken (IWoyouServiceStub.descriptor);
-                    _ = this.remote.Transact (IWoyouServiceStub.TransactionGetPrinterSerialNo, data_, reply, (Android.OS.TransactionFlags) 0);
+                    _ = this.remote.Transact (IWoyouServiceStub.TransactionGetPrinterSerialNo, data_, reply, Android.OS.TransactionFlags.None);
                     reply.ReadException ();
                     return reply.ReadString ();
                 } finally {
@@ -190,7 +190,7 @@ namespace Woyou.Aidlservice.Jiuiv5 {
                 Android.OS.Parcel reply = Android.OS.Parcel.Obtain ();
                 try {
                     data_.WriteInterfaceToken (IWoyouServiceStub.descriptor);
-                    _ = this.remote.Transact (IWoyouServiceStub.TransactionGetPrinterVersion, data_, reply, (Android.OS.TransactionFlags) 0);
+                    _ = this.remote.Transact (IWoyouServiceStub.TransactionGetPrinterVersion, data_, reply, Android.OS.TransactionFlags.None);
                     reply.ReadException ();
                     return reply.ReadString ();
                 } finally {
@@ -204,7 +204,7 @@ namespace Woyou.Aidlservice.Jiuiv5 {
                 Android.OS.Parcel reply = Android.OS.Parcel.Obtain ();
                 try {
                     data_.WriteInterfaceToken (IWoyouServiceStub.descriptor);
-                    _ = this.remote.Transact (IWoyouServiceStub.TransactionGetPrinterModal, data_, reply, (Android.OS.TransactionFlags) 0);
+                    _ = this.remote.Transact (IWoyouServiceStub.TransactionGetPrinterModal, data_, reply, Android.OS.TransactionFlags.None);
                     reply.ReadException ();
                     return reply.ReadString ();
                 } finally {
@@ -219,7 +219,7 @@ namespace Woyou.Aidlservice.Jiuiv5 {
                 try {
                     data_.WriteInterfaceToken (IWoyouServiceStub.descriptor);
                     data_.WriteStrongBinder (callback?.AsBinder ());
-                    _ = this.remote.Transact (IWoyouServiceStub.TransactionGetPrintedLength, data_, reply, (Android.OS.TransactionFlags) 0);
+                    _ = this.remote.Transact (IWoyouServiceStub.TransactionGetPrintedLength, data_, reply, Android.OS.TransactionFlags.None);
                     reply.ReadException ();
                 } finally {
                     data_.Recycle ();
@@ -234,7 +234,7 @@ namespace Woyou.Aidlservice.Jiuiv5 {
                     data_.WriteInterfaceToken (IWoyouServiceStub.descriptor);
                     data_.WriteInt (n);
                     data_.WriteStrongBinder (callback?.AsBinder ());
-                    _ = this.remote.Transact (IWoyouServiceStub.TransactionLineWrap, data_, reply, (Android.OS.TransactionFlags) 0);
+                    _ = this.remote.Transact (IWoyouServiceStub.TransactionLineWrap, data_, reply, Android.OS.TransactionFlags.None);
                     reply.ReadException ();
                 } finally {
                     data_.Recycle ();
@@ -249,7 +249,7 @@ namespace Woyou.Aidlservice.Jiuiv5 {
                     data_.WriteInterfaceToken (IWoyouServiceStub.descriptor);
                     data_.WriteByteArray (data);
                     data_.WriteStrongBinder (callback?.AsBinder ());
-                    _ = this.remote.Transact (IWoyouServiceStub.TransactionSendRAWData, data_, reply, (Android.OS.TransactionFlags) 0);
+                    _ = this.remote.Transact (IWoyouServiceStub.TransactionSendRAWData, data_, reply, Android.OS.TransactionFlags.None);
                     reply.ReadException ();
                 } finally {
                     data_.Recycle ();
@@ -264,7 +264,7 @@ namespace Woyou.Aidlservice.Jiuiv5 {
                     data_.WriteInterfaceToken (IWoyouServiceStub.descriptor);
                     data_.WriteInt (alignment);
                     data_.WriteStrongBinder (callback?.AsBinder ());
-                    _ = this.remote.Transact (IWoyouServiceStub.TransactionSetAlignment, data_, reply, (Android.OS.TransactionFlags) 0);
+                    _ = this.remote.Transact (IWoyouServiceStub.TransactionSetAlignment, data_, reply, Android.OS.TransactionFlags.None);
                     reply.ReadException ();
                 } finally {
                     data_.Recycle ();
@@ -279,7 +279,7 @@ namespace Woyou.Aidlservice.Jiuiv5 {
                     data_.WriteInterfaceToken (IWoyouServiceStub.descriptor);
                     data_.WriteString (typeface);
                     data_.WriteStrongBinder (callback?.AsBinder ());
-                    _ = this.remote.Transact (IWoyouServiceStub.TransactionSetFontName, data_, reply, (Android.OS.TransactionFlags) 0);
+                    _ = this.remote.Transact (IWoyouServiceStub.TransactionSetFontName, data_, reply, Android.OS.TransactionFlags.None);
                     reply.ReadException ();
                 } finally {
                     data_.Recycle ();
@@ -294,7 +294,7 @@ namespace Woyou.Aidlservice.Jiuiv5 {
                     data_.WriteInterfaceToken (IWoyouServiceStub.descriptor);
                     data_.WriteFloat (fontsize);
                     data_.WriteStrongBinder (callback?.AsBinder ());
-                    _ = this.remote.Transact (IWoyouServiceStub.TransactionSetFontSize, data_, reply, (Android.OS.TransactionFlags) 0);
+                    _ = this.remote.Transact (IWoyouServiceStub.TransactionSetFontSize, data_, reply, Android.OS.TransactionFlags.None);
                     reply.ReadException ();
                 } finally {
                     data_.Recycle ();
@@ -309,7 +309,7 @@ namespace Woyou.Aidlservice.Jiuiv5 {
                     data_.WriteInterfaceToken (IWoyouServiceStub.descriptor);
                     data_.WriteString (text);
                     data_.WriteStrongBinder (callback?.AsBinder ());
-                    _ = this.remote.Transact (IWoyouServiceStub.TransactionPrintText, data_, reply, (Android.OS.TransactionFlags) 0);
+                    _ = this.remote.Transact (IWoyouServiceStub.TransactionPrintText, data_, reply, Android.OS.TransactionFlags.None);
                     reply.ReadException ();
                 } finally {
                     data_.Recycle ();
@@ -326,7 +326,7 @@ namespace Woyou.Aidlservice.Jiuiv5 {
                     data_.WriteString (typeface);
                     data_.WriteFloat (fontsize);
                     data_.WriteStrongBinder (callback?.AsBinder ());
-                    _ = this.remote.Transact (IWoyouServiceStub.TransactionPrintTextWithFont, data_, reply, (Android.OS.TransactionFlags) 0);
+                    _ = this.remote.Transact (IWoyouServiceStub.TransactionPrintTextWithFont, data_, reply, Android.OS.TransactionFlags.None);
                     reply.ReadException ();
                 } finally {
                     data_.Recycle ();
@@ -343,7 +343,7 @@ namespace Woyou.Aidlservice.Jiuiv5 {
                     data_.WriteIntArray (colsWidthArr);
                     data_.WriteIntArray (colsAlign);
                     data_.WriteStrongBinder (callback?.AsBinder ());
-                    _ = this.remote.Transact (IWoyouServiceStub.TransactionPrintColumnsText, data_, reply, (Android.OS.TransactionFlags) 0);
+                    _ = this.remote.Transact (IWoyouServiceStub.TransactionPrintColumnsText, data_, reply, Android.OS.TransactionFlags.None);
                     reply.ReadException ();
                 } finally {
                     data_.Recycle ();
@@ -363,7 +363,7 @@ namespace Woyou.Aidlservice.Jiuiv5 {
                         data_.WriteInt (0);
                     }
                     data_.WriteStrongBinder (callback?.AsBinder ());
-                    _ = this.remote.Transact (IWoyouServiceStub.TransactionPrintBitmap, data_, reply, (Android.OS.TransactionFlags) 0);
+                    _ = this.remote.Transact (IWoyouServiceStub.TransactionPrintBitmap, data_, reply, Android.OS.TransactionFlags.None);
                     reply.ReadException ();
                 } finally {
                     data_.Recycle ();
@@ -382,7 +382,7 @@ namespace Woyou.Aidlservice.Jiuiv5 {
                     data_.WriteInt (width);
                     data_.WriteInt (textposition);
                     data_.WriteStrongBinder (callback?.AsBinder ());
-                    _ = this.remote.Transact (IWoyouServiceStub.TransactionPrintBarCode, data_, reply, (Android.OS.TransactionFlags) 0);
+                    _ = this.remote.Transact (IWoyouServiceStub.TransactionPrintBarCode, data_, reply, Android.OS.TransactionFlags.None);
                     reply.ReadException ();
                 } finally {
                     data_.Recycle ();
@@ -399,7 +399,7 @@ namespace Woyou.Aidlservice.Jiuiv5 {
                     data_.WriteInt (modulesize);
                     data_.WriteInt (errorlevel);
                     data_.WriteStrongBinder (callback?.AsBinder ());
-                    _ = this.remote.Transact (IWoyouServiceStub.TransactionPrintQRCode, data_, reply, (Android.OS.TransactionFlags) 0);
+                    _ = this.remote.Transact (IWoyouServiceStub.TransactionPrintQRCode, data_, reply, Android.OS.TransactionFlags.None);
                     reply.ReadException ();
                 } finally {
                     data_.Recycle ();
@@ -414,7 +414,7 @@ namespace Woyou.Aidlservice.Jiuiv5 {
                     data_.WriteInterfaceToken (IWoyouServiceStub.descriptor);
                     data_.WriteString (text);
                     data_.WriteStrongBinder (callback?.AsBinder ());
-                    _ = this.remote.Transact (IWoyouServiceStub.TransactionPrintOriginalText, data_, reply, (Android.OS.TransactionFlags) 0);
+                    _ = this.remote.Transact (IWoyouServiceStub.TransactionPrintOriginalText, data_, reply, Android.OS.TransactionFlags.None);
                     reply.ReadException ();
                 } finally {
                     data_.Recycle ();
