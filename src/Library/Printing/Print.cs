@@ -22,8 +22,7 @@ namespace AlsaTix.Library.Printing
         /// </summary>
         public static bool OnSuccess(Android.Content.Context context, Guid OID, bool Detailed)
         {
-            bool result = false;
-            return result;
+            return false;
         }
    
         public static void PrintInvoice(Context context, Guid OID, bool Detailed)

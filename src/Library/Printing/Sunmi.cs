@@ -864,8 +864,7 @@ namespace AlsaTix.Library.Printing
                             AlsaTix.Data.Tables.Customer cust = Helper.dbHelper.db.Find<AlsaTix.Data.Tables.Customer>(ord.App.Customer);
                             AlsaTix.Data.Tables.Branch branch = Helper.dbHelper.db.Find<AlsaTix.Data.Tables.Branch>(cust.Branch);
                             AlsaTix.Data.Tables.Company comp = Helper.dbHelper.db.Find<AlsaTix.Data.Tables.Company>(branch.Company);
-                            var page_terms = comp.page_terms;
-                            connService.Service.PrintQRCode(page_terms
+                            connService.Service.PrintQRCode(comp.page_terms
                                 , 4
             , 2/*ErrorLevel*/
                                 , callback);
