@@ -75,11 +75,9 @@ namespace AlsaTix.Library
                 {
                     CleanData = Data.Replace("\r", "").Replace("\n", "").Replace("*", "");
 
-                    int L = CleanData.Length;
-
                     // Lengths 1, 11 and 14 or more fall through to Unknown and get the fixed
                     // FullID.
-                    switch (L)
+                    switch (CleanData.Length)
                     {
                         case 2:
                         case 3:

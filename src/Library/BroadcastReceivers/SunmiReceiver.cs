@@ -144,14 +144,12 @@ namespace AlsaTix.Library.BroadcastReceivers
                         if ((StartFrom != null))
                         {
                             string number = data.Substring(StartFrom.Length, 7);
-                            var m = 2000 + int.Parse(number.Substring(0, 2));
-                            string yy = m.ToString();
+                            string yy = (2000 + int.Parse(number.Substring(0, 2))).ToString();
                             gtin = $"{yy}{code}{number.Substring(2, 5)}";
                         }
                         else
                         {
-                            var m = 2000 + int.Parse(data.Substring(0, 2));
-                            string yy = m.ToString();
+                            string yy = (2000 + int.Parse(data.Substring(0, 2))).ToString();
                             gtin = $"{yy}{code}{data.Substring(2, 5)}";
 
                         }
