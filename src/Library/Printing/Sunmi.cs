@@ -11,6 +11,7 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
+using Google.Android.Material.Snackbar;
 
 using Woyou.Aidlservice.Jiuiv5;
 using AlsaTix.Data.Templates;
@@ -352,7 +353,7 @@ namespace AlsaTix.Library.Printing
                         category = (string.Format("{0} {1}", category, quality)).TrimEnd();
                         // Cut or padded to exactly 15 characters. That is wider than the {1,-12}
                         // slot, so the slot never adds padding.
-                        category = category.Substring(0, Convert.ToInt32(category.Length) > 15 ? 15 : category.Length).PadRight(15, ' ');
+                        category = category.Substring(0, category.Length > 15 ? 15 : category.Length).PadRight(15, ' ');
 
                         string serviceDesc = "";
                         string sizeDesc = "--";
@@ -371,12 +372,12 @@ namespace AlsaTix.Library.Printing
 
                         // Codes are cut or padded to exactly two characters so the columns stay
                         // aligned. Sizes default to "--" when none is set.
-                        serviceDesc = serviceDesc.Substring(0, Convert.ToInt32(serviceDesc.Length) > 2 ? 2 : serviceDesc.Length).PadRight(2, ' ');
+                        serviceDesc = serviceDesc.Substring(0, serviceDesc.Length > 2 ? 2 : serviceDesc.Length).PadRight(2, ' ');
                         if (Lines.Size != Guid.Empty)
                         {
                             sizeDesc = Helper.dbHelper.Sizes.Where(x => x.OID == Lines.Size).FirstOrDefault().CODE;
                         }
-                        sizeDesc = sizeDesc.Substring(0, Convert.ToInt32(sizeDesc.Length) > 2 ? 2 : sizeDesc.Length).PadRight(2, ' ');
+                        sizeDesc = sizeDesc.Substring(0, sizeDesc.Length > 2 ? 2 : sizeDesc.Length).PadRight(2, ' ');
                         // Keeping -1 means the item follows the appointment's keeping flag. 0
                         // prints Ε and 1 prints Φ. Any other value leaves the column blank.
                         if (Lines.Keeping != -1)
@@ -536,7 +537,7 @@ namespace AlsaTix.Library.Printing
             {
                 try
                 {
-                    string serviceLines = "";
+                    string repairLines = "";
 
                     foreach (AlsaTix.Data.Tables.Incoming Lines in Inc.OrderBy(x => x.Carpet).ToList())
                     {
@@ -547,19 +548,19 @@ namespace AlsaTix.Library.Printing
 
                         if (!string.IsNullOrEmpty(Lines.Repairs))
                         {
-                            string servic = Helper.dbHelper.GetRepairs(Lines.Repairs, false);
-                            string line = string.Format("{0} {1}\r\n", car, servic);
-                            serviceLines += line;
+                            string repairs = Helper.dbHelper.GetRepairs(Lines.Repairs, false);
+                            string line = string.Format("{0} {1}\r\n", car, repairs);
+                            repairLines += line;
                         }
                     }
-                    if (serviceLines != "")
+                    if (repairLines != "")
                     {
                         Service.SendRAWData(new byte[] { 0x1B, 0x45, 0x01 }, callback);
                         Service.PrintTextWithFont("ΕΠΙΣΚΕΥΕΣ\r\n", "", 26, callback);
                         Service.SendRAWData(new byte[] { 0x1B, 0x45, 0x00 }, callback);
                         PrintLine(Service, callback);
 
-                        Service.PrintOriginalText(serviceLines, callback);
+                        Service.PrintOriginalText(repairLines, callback);
                         PrintLine(Service, callback);
                     }
                 }
@@ -619,7 +620,7 @@ namespace AlsaTix.Library.Printing
                         categoryQualityDescription = (string.Format("{0} {1}", catDescription, qualityDescription)).TrimStart().TrimEnd();
                         // Cut or padded to exactly 13 characters. That is wider than the {0,8}
                         // slot, so the slot adds nothing.
-                        categoryQualityDescription = categoryQualityDescription.Substring(0, Convert.ToInt32(categoryQualityDescription.Length) > 13 ? 13 : categoryQualityDescription.Length).PadRight(13, ' ');
+                        categoryQualityDescription = categoryQualityDescription.Substring(0, categoryQualityDescription.Length > 13 ? 13 : categoryQualityDescription.Length).PadRight(13, ' ');
 
                         servDescription = serv.CODE;
 
@@ -863,8 +864,7 @@ namespace AlsaTix.Library.Printing
                             AlsaTix.Data.Tables.Customer cust = Helper.dbHelper.db.Find<AlsaTix.Data.Tables.Customer>(ord.App.Customer);
                             AlsaTix.Data.Tables.Branch branch = Helper.dbHelper.db.Find<AlsaTix.Data.Tables.Branch>(cust.Branch);
                             AlsaTix.Data.Tables.Company comp = Helper.dbHelper.db.Find<AlsaTix.Data.Tables.Company>(branch.Company);
-                            var page_terms = comp.page_terms;
-                            connService.Service.PrintQRCode(page_terms
+                            connService.Service.PrintQRCode(comp.page_terms
                                 , 4
             , 2/*ErrorLevel*/
                                 , callback);
@@ -887,7 +887,7 @@ namespace AlsaTix.Library.Printing
 
                 }
                 else
-                    Helper.ShowMessage("Εκτύπωση", "Δεν ήταν δυνατή η εκτύπωση", -2, MessageBoxButtons.OK, false);
+                    Helper.ShowMessage("Εκτύπωση", "Δεν ήταν δυνατή η εκτύπωση", Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
             }
             ));
 
@@ -948,8 +948,8 @@ namespace AlsaTix.Library.Printing
                             totalItems += Lines.Count;
                             totalValue += app.Advance;
 
-                            string lastName = string.Format("{0} {1}\r\n", cust.LastName, cust.FirstName);
-                            connService.Service.PrintOriginalText(lastName, callback);
+                            string fullName = string.Format("{0} {1}\r\n", cust.LastName, cust.FirstName);
+                            connService.Service.PrintOriginalText(fullName, callback);
 
                             // Number, item count, advance in currency with no decimals, main
                             // service code, then the keeping and repairs flags.
@@ -974,7 +974,7 @@ namespace AlsaTix.Library.Printing
                                 category = (string.Format("{0} {1}", category, quality)).TrimEnd();
                                 // Cut to 12 characters, wider than the {1,-9} slot, so the slot
                                 // adds nothing.
-                                category = category.Substring(0, Convert.ToInt32(category.Length) > 12 ? 12 : category.Length).PadRight(12, ' ');
+                                category = category.Substring(0, category.Length > 12 ? 12 : category.Length).PadRight(12, ' ');
 
                                 string serviceDesc = "";
                                 string sizeDesc = "--";
@@ -989,12 +989,12 @@ namespace AlsaTix.Library.Printing
                                 {
                                     serviceDesc = Helper.dbHelper.Services.Where(x => x.OID == inc.Service).FirstOrDefault().CODE;
                                 }
-                                serviceDesc = serviceDesc.Substring(0, Convert.ToInt32(serviceDesc.Length) > 2 ? 2 : serviceDesc.Length).PadRight(2, ' ');
+                                serviceDesc = serviceDesc.Substring(0, serviceDesc.Length > 2 ? 2 : serviceDesc.Length).PadRight(2, ' ');
                                 if (inc.Size != Guid.Empty)
                                 {
                                     sizeDesc = Helper.dbHelper.Sizes.Where(x => x.OID == inc.Size).FirstOrDefault().CODE;
                                 }
-                                sizeDesc = sizeDesc.Substring(0, Convert.ToInt32(sizeDesc.Length) > 2 ? 2 : sizeDesc.Length).PadRight(2, ' ');
+                                sizeDesc = sizeDesc.Substring(0, sizeDesc.Length > 2 ? 2 : sizeDesc.Length).PadRight(2, ' ');
                                 if (inc.Keeping != -1)
                                 {
                                     switch (inc.Keeping)
@@ -1044,7 +1044,7 @@ namespace AlsaTix.Library.Printing
                 }
                 else
                 {
-                    Helper.ShowMessage("Εκτύπωση", "Δεν ήταν δυνατή η εκτύπωση", -2, MessageBoxButtons.OK, false);
+                    Helper.ShowMessage("Εκτύπωση", "Δεν ήταν δυνατή η εκτύπωση", Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
                 }
             }));
 
@@ -1128,7 +1128,7 @@ namespace AlsaTix.Library.Printing
                                     string quality = qu.OID == Guid.Empty ? "" : qu.DESCRIPTION;
                                     string category = Helper.dbHelper.Categories.Where(x => x.OID == inc.Category).FirstOrDefault().DESCRIPTION;
                                     category = (string.Format("{0} {1}", category, quality)).TrimEnd();
-                                    category = category.Substring(0, Convert.ToInt32(category.Length) > 12 ? 12 : category.Length).PadRight(12, ' ');
+                                    category = category.Substring(0, category.Length > 12 ? 12 : category.Length).PadRight(12, ' ');
 
                                     string serviceDesc = "";
                                     string sizeDesc = "--";
@@ -1142,12 +1142,12 @@ namespace AlsaTix.Library.Printing
                                     {
                                         serviceDesc = Helper.dbHelper.Services.Where(x => x.OID == inc.Service).FirstOrDefault().CODE;
                                     }
-                                    serviceDesc = serviceDesc.Substring(0, Convert.ToInt32(serviceDesc.Length) > 2 ? 2 : serviceDesc.Length).PadRight(2, ' ');
+                                    serviceDesc = serviceDesc.Substring(0, serviceDesc.Length > 2 ? 2 : serviceDesc.Length).PadRight(2, ' ');
                                     if (inc.Size != Guid.Empty)
                                     {
                                         sizeDesc = Helper.dbHelper.Sizes.Where(x => x.OID == inc.Size).FirstOrDefault().CODE;
                                     }
-                                    sizeDesc = sizeDesc.Substring(0, Convert.ToInt32(sizeDesc.Length) > 2 ? 2 : sizeDesc.Length).PadRight(2, ' ');
+                                    sizeDesc = sizeDesc.Substring(0, sizeDesc.Length > 2 ? 2 : sizeDesc.Length).PadRight(2, ' ');
 
                                     string line = string.Format("{0,5} {1,-9} {2,2} {3,2} {4,1} {5,2}\r\n", car, category, sizeDesc, serviceDesc, keep, repairsFlag);
 
@@ -1162,7 +1162,7 @@ namespace AlsaTix.Library.Printing
                         }
                     }
                     connService.Service.PrintTextWithFont(Line, "", 20, callback);
-                    string line2 = string.Format("{0,-5} {1,3} {2,6} {3,2} {4,1}\r\n", "".ToString().PadLeft(5, ' '), totalItems.ToString().PadLeft(3, ' '), "".ToString(), "", "");
+                    string line2 = string.Format("{0,-5} {1,3} {2,6} {3,2} {4,1}\r\n", "".PadLeft(5, ' '), totalItems.ToString().PadLeft(3, ' '), "", "", "");
                     connService.Service.PrintOriginalText(line2, callback);
                     connService.Service.PrintTextWithFont(Line, "", 20, callback);
 
@@ -1176,7 +1176,7 @@ namespace AlsaTix.Library.Printing
                 }
                 else
                 {
-                    Helper.ShowMessage("Εκτύπωση", "Δεν ήταν δυνατή η εκτύπωση", -2, MessageBoxButtons.OK, false);
+                    Helper.ShowMessage("Εκτύπωση", "Δεν ήταν δυνατή η εκτύπωση", Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
                 }
             }));
 
@@ -1249,7 +1249,7 @@ namespace AlsaTix.Library.Printing
                                 string quality = qu.OID == Guid.Empty ? "" : qu.DESCRIPTION;
                                 string category = Helper.dbHelper.Categories.Where(x => x.OID == inc.Category).FirstOrDefault().DESCRIPTION;
                                 category = (string.Format("{0} {1}", category, quality)).TrimEnd();
-                                category = category.Substring(0, Convert.ToInt32(category.Length) > 12 ? 12 : category.Length).PadRight(12, ' ');
+                                category = category.Substring(0, category.Length > 12 ? 12 : category.Length).PadRight(12, ' ');
 
                                 string serviceDesc = "";
                                 string sizeDesc = "--";
@@ -1267,12 +1267,12 @@ namespace AlsaTix.Library.Printing
                                     {
                                         serviceDesc = Helper.dbHelper.Services.Where(x => x.OID == inc.Service).FirstOrDefault().CODE;
                                     }
-                                    serviceDesc = serviceDesc.Substring(0, Convert.ToInt32(serviceDesc.Length) > 2 ? 2 : serviceDesc.Length).PadRight(2, ' ');
+                                    serviceDesc = serviceDesc.Substring(0, serviceDesc.Length > 2 ? 2 : serviceDesc.Length).PadRight(2, ' ');
                                     if (inc.Size != Guid.Empty)
                                     {
                                         sizeDesc = Helper.dbHelper.Sizes.Where(x => x.OID == inc.Size).FirstOrDefault().CODE;
                                     }
-                                    sizeDesc = sizeDesc.Substring(0, Convert.ToInt32(sizeDesc.Length) > 2 ? 2 : sizeDesc.Length).PadRight(2, ' ');
+                                    sizeDesc = sizeDesc.Substring(0, sizeDesc.Length > 2 ? 2 : sizeDesc.Length).PadRight(2, ' ');
 
                                     string line = string.Format("{0,5} {1,-9} {2,2} {3,2} {4,1} {5,2}\r\n", car, category, sizeDesc, serviceDesc, keep, repairsFlag);
 
@@ -1288,7 +1288,7 @@ namespace AlsaTix.Library.Printing
                         }
                     }
                     connService.Service.PrintTextWithFont(Line, "", 20, callback);
-                    string line2 = string.Format("{0,-5} {1,3} {2,6} {3,2} {4,1}\r\n", "".ToString().PadLeft(5, ' '), totalItems.ToString().PadLeft(3, ' '), "".ToString(), "", "");
+                    string line2 = string.Format("{0,-5} {1,3} {2,6} {3,2} {4,1}\r\n", "".PadLeft(5, ' '), totalItems.ToString().PadLeft(3, ' '), "", "", "");
                     connService.Service.PrintOriginalText(line2, callback);
                     connService.Service.PrintTextWithFont(Line, "", 20, callback);
 
@@ -1302,7 +1302,7 @@ namespace AlsaTix.Library.Printing
                 }
                 else
                 {
-                    Helper.ShowMessage("Εκτύπωση", "Δεν ήταν δυνατή η εκτύπωση", -2, MessageBoxButtons.OK, false);
+                    Helper.ShowMessage("Εκτύπωση", "Δεν ήταν δυνατή η εκτύπωση", Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
                 }
             }));
 
@@ -1390,7 +1390,7 @@ namespace AlsaTix.Library.Printing
                         }
                     }
                     connService.Service.PrintTextWithFont(Line, "", 20, callback);
-                    string line2 = string.Format("{0,-5} {1,3} {2,6} {3,2} {4,1}\r\n", "".ToString().PadLeft(5, ' '), totalItems.ToString().PadLeft(3, ' '), "".ToString(), "", "");
+                    string line2 = string.Format("{0,-5} {1,3} {2,6} {3,2} {4,1}\r\n", "".PadLeft(5, ' '), totalItems.ToString().PadLeft(3, ' '), "", "", "");
                     connService.Service.PrintOriginalText(line2, callback);
                     connService.Service.PrintTextWithFont(Line, "", 20, callback);
 
@@ -1403,7 +1403,7 @@ namespace AlsaTix.Library.Printing
                 }
                 else
                 {
-                    Helper.ShowMessage("Εκτύπωση", "Δεν ήταν δυνατή η εκτύπωση", -2, MessageBoxButtons.OK, false);
+                    Helper.ShowMessage("Εκτύπωση", "Δεν ήταν δυνατή η εκτύπωση", Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
                 }
             }));
 
@@ -1423,7 +1423,7 @@ namespace AlsaTix.Library.Printing
             rows = Helper.dbHelper.db.Table<AlsaTix.Data.Tables.Appointment>().Where(o => o.Truck == truck && o.DoDate == Day && o.Delivery != Guid.Empty).ToList().Select(o => new AlsaTix.Library.Data.Appointment(o)).ToList().OrderBy(x => x.Group).ThenBy(x => x.Sort).ToList();
             if (rows.Count == 0)
             {
-                Helper.ShowMessage("Εκτύπωση δελτίων", "Δεν βρέθηκαν παραστατικά για εκτύπωση", -2, MessageBoxButtons.OK, false);
+                Helper.ShowMessage("Εκτύπωση δελτίων", "Δεν βρέθηκαν παραστατικά για εκτύπωση", Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
 
                 return;
             }
@@ -1444,11 +1444,11 @@ namespace AlsaTix.Library.Printing
                     }
 
                     connService.Service.LineWrap(5, callback);
-                    Helper.ShowMessage("Εκτύπωση", success, -2, MessageBoxButtons.OK, false);
+                    Helper.ShowMessage("Εκτύπωση", success, Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
                 }
                 else
                 {
-                    Helper.ShowMessage("Εκτύπωση", failed, -2, MessageBoxButtons.OK, false);
+                    Helper.ShowMessage("Εκτύπωση", failed, Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
                 }
             }));
 
@@ -1526,7 +1526,7 @@ namespace AlsaTix.Library.Printing
                 }
                 else
                 {
-                    Helper.ShowMessage("Εκτύπωση", "Δεν ήταν δυνατή η εκτύπωση", -2, MessageBoxButtons.OK, false);
+                    Helper.ShowMessage("Εκτύπωση", "Δεν ήταν δυνατή η εκτύπωση", Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
                 }
             }));
 
@@ -1573,7 +1573,7 @@ namespace AlsaTix.Library.Printing
                     connService.Service.LineWrap(3, callback);
                 }
                 else
-                    Helper.ShowMessage("Εκτύπωση", "Δεν ήταν δυνατή η εκτύπωση", -2, MessageBoxButtons.OK, false);
+                    Helper.ShowMessage("Εκτύπωση", "Δεν ήταν δυνατή η εκτύπωση", Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
 
 
             }
@@ -1601,7 +1601,7 @@ namespace AlsaTix.Library.Printing
                     connService.Service.LineWrap(5, callback);
                 }
                 else
-                    Helper.ShowMessage("Εκτύπωση", "Δεν ήταν δυνατή η εκτύπωση", -2, MessageBoxButtons.OK, false);
+                    Helper.ShowMessage("Εκτύπωση", "Δεν ήταν δυνατή η εκτύπωση", Snackbar.LengthIndefinite, MessageBoxButtons.OK, false);
 
 
             }
