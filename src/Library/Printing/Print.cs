@@ -12,7 +12,7 @@ namespace AlsaTix.Library.Printing
     internal class Print
     {
         /// <summary>
-        /// Static field, so a single scanner connection is shared by every caller until it is
+        /// Static field, so a single printer connection is shared by every caller until it is
         /// replaced.
         /// </summary>
         public static Sunmi sunmi;
